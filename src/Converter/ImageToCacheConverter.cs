@@ -1,0 +1,45 @@
+using System;
+using System.Globalization;
+using System.IO;
+using TorveNex.App.d;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace TorveNex.App.Converter
+{
+    public class ImageToCacheConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if ((string)value == null)
+            {
+                return null;
+            }
+
+            if (value.ToString() == "")
+            {
+                return null;
+            }
+
+            if (HttpHelpers.IsConnected())
+            {
+                var image = APIProvider.GetImageSourceFromURL(value.ToString());
+                return image;
+            }
+            else
+            {
+                var filename = Path.GetFileName(value.ToString());
+                var cacheDir = FileSystem.CacheDirectory;
+                var path = Path.Combine(cacheDir, filename);
+
+                var localFilename = Path.GetFileName(path);
+
+                return ImageSource.FromFile(localFilename);
+            }
+        }
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

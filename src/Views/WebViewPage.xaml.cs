@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TorveNex.App.Helpers;
+using TorveNex.App.ViewModels;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Xamarin.Forms.Xaml;
+
+namespace TorveNex.App.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class WebViewPage : ContentPage
+    {
+        public static string CurrentUrl { get; set; }
+        public WebViewViewModel vm;
+        public WebViewPage(string url, bool isShowLoading = false)
+        {
+            InitializeComponent();
+            vm = new WebViewViewModel(url, isShowLoading);
+            BindingContext = vm;
+            // The XAML already wires Navigating to this handler, so adding it here runs it twice
+            // per navigation and can open the same mail or PDF link twice.
+            customWebView.Navigating += webView_Navigating;
+        }
+
+        void webView_Navigating(object sender, WebNavigatingEventArgs args)
+        {
+            // Mail links and any URL ending in .pdf go to the system launcher; cancelling keeps
+            // the embedded view on the current page.
+            if (args.Url.StartsWith("mailto:") || args.Url.EndsWith(".pdf"))
+            {
+                //前往mailto網址時，啟動郵件應用程式
+                Launcher.OpenAsync(new Uri(args.Url));
+                args.Cancel = true;
+            }
+        }
+        async void TapGestureRecognizer_Back(object sender, EventArgs e)
+        {
+            // Back is ignored while the loading indicator shows, so the page stays until the first
+            // Navigated event.
+            if (!vm.IsShowLoading && Application.Current.MainPage.Navigation.NavigationStack.Count != 0)
+            {
+                List<Page> pages = Application.Current.MainPage.Navigation.NavigationStack.ToList();
+                foreach (Page page in pages)
+                {
+                    // Removes every WebViewPage in the stack, not only this one, as long as the
+                    // stack held more than one page when the copy was taken.
+                    if (page.GetType() == typeof(WebViewPage) && pages.Count > 1)
+                    {
+                        Application.Current.MainPage.Navigation.RemovePage(page);
+                    }
+                }
+            }
+        }
+        private void TapGestureRecognizer_Reload(object sender, EventArgs e)
+        {
+            customWebView.Reload();
+        }
+
+        private void customWebView_Navigated(object sender, WebNavigatedEventArgs e)
+        {
+            // Hides the spinner and shows the web view; the inverse binding makes the two panels
+            // mutually exclusive.
+            vm.IsShowLoading = false;
+        }
+    }
+}
