@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using TorveNex.App.d;
@@ -9,6 +10,19 @@ namespace TorveNex.App.Converter
 {
     public class ImageToCacheConverter : IValueConverter
     {
+        /// <summary>
+        /// 圖片快取(網址 -> 圖片)
+        /// </summary>
+        public static readonly ImageCache IMGCache = new ImageCache();
+
+        public class ImageCache : Dictionary<string, byte[]>
+        {
+            public byte[] Get(string url)
+            {
+                return TryGetValue(url, out byte[] data) ? data : null;
+            }
+        }
+
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if ((string)value == null)

@@ -1,4 +1,3 @@
-using TorveNex.App.Service;
 
 namespace TorveNex.App.Models
 {

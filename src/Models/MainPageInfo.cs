@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using TorveNex.App.DataHandler;
-using TorveNex.App.DTO;
-using TorveNex.App.Repository;
-using TorveNex.App.Service;
 
 namespace TorveNex.App.Models
 {

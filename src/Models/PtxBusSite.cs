@@ -1,5 +1,4 @@
 using System;
-using TorveNex.App.Models.Common;
 
 namespace TorveNex.App.Models
 {

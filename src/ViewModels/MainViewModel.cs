@@ -12,9 +12,6 @@ using Xamarin.Essentials;
 using System.Collections.ObjectModel;
 using Rg.Plugins.Popup.Services;
 using System.Security.Cryptography.X509Certificates;
-using TorveNex.App.Enums;
-using TorveNex.App.Services.SQLite.Interface;
-using TorveNex.App.Services.SQLite;
 using TorveNex.App.Models.SQLite.DataBase;
 using TorveNex.App.Services.Member;
 

@@ -1,5 +1,4 @@
 using Rg.Plugins.Popup.Extensions;
-using TorveNex.App.ViewModels.ArrivalTime;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,10 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TorveNex.App.Extensions;
 using TorveNex.App.Services;
-using TorveNex.App.Helpers;
 using TorveNex.App.Models;
-using TorveNex.App.Views.Templates;
 using Rg.Plugins.Popup.Services;
 using TorveNex.App.ViewModels;
 

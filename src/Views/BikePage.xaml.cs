@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using TorveNex.App.Models;
 using TorveNex.App.ViewModels;
-using TorveNex.App.UtilityLibraries;
 using Xamarin.Forms.Xaml;
 using TorveNex.App.Renderer;
 

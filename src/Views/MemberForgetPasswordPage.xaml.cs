@@ -1,5 +1,4 @@
 using System;
-using Plugin.InputKit.Shared.Controls;
 using TorveNex.App.Renderer;
 using TorveNex.App.ViewModels.Member;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using Plugin.InputKit.Shared.Controls;
 using System;
 using TorveNex.App.Services;
 using TorveNex.App.ViewModels.Member;

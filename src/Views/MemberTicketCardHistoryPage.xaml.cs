@@ -1,9 +1,5 @@
 using System;
 using Rg.Plugins.Popup.Services;
-using TorveNex.App.Convert;
-using TorveNex.App.Component.System;
-using TorveNex.App.Convert.Response;
-using TorveNex.App.Runtime.User;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;

@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TorveNex.App.Api;
 using Xamarin.Essentials;
 using Xamarin.Forms.PlatformConfiguration;
 

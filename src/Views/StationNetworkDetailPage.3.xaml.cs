@@ -1,8 +1,6 @@
 using Plugin.NFC;
 using System.Collections.Generic;
 using System.Dynamic;
-using TorveNex.App.Interface;
-using TorveNex.App.LocalData;
 using TorveNex.App.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -2,13 +2,11 @@ using Xamarin.Forms;
 using TorveNex.App.Services;
 using TorveNex.App.ViewModels;
 using TorveNex.App.Renderer;
-using TorveNex.App.Helpers;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;
 using Xam.TabView.Control;
 using TorveNex.App.Models;
 using FFImageLoading.Forms;
-using FFImageLoading;
 
 namespace TorveNex.App.Views
 {

@@ -1,7 +1,6 @@
 using TorveNex.App.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TorveNex.App.Resources;
 
 namespace TorveNex.App.Views
 {

@@ -1,15 +1,10 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TorveNex.App.LocalResources;
-using TorveNex.App.RefreshService;
 using FFImageLoading.Forms;
 using Xamarin.Essentials;
-using TorveNex.App.NFCService.DataModels;
 using RestSharp;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
-using TorveNex.App.DialogResources;
-using TorveNex.App.DataManager;
 
 namespace TorveNex.App.Views
 {

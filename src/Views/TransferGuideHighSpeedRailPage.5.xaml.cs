@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TorveNex.App.Resources;
 using static TorveNex.App.Common.AppConfig;
 
 namespace TorveNex.App.Views

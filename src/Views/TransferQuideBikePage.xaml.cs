@@ -1,5 +1,4 @@
 using TorveNex.App.Models;
-using TorveNex.App.Resources;
 using TorveNex.App.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

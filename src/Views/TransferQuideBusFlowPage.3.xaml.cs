@@ -1,11 +1,8 @@
 using System;
 using System.Runtime.CompilerServices;
-using TorveNex.App.Api;
 using TorveNex.App.Converter;
-using TorveNex.App.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static TorveNex.App.Enums.Enums;
 
 namespace TorveNex.App.Views
 {

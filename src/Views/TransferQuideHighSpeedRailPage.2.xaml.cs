@@ -4,7 +4,6 @@ using System.Linq;
 using TorveNex.App.Models;
 using TorveNex.App.Renderer;
 using TorveNex.App.ViewModels;
-using TorveNex.App.Views.Popoups;
 
 using Xam.TabView;
 using Xam.TabView.Control;

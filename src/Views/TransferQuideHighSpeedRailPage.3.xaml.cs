@@ -3,8 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using TorveNex.App.Components;
-using TorveNex.App.Helpers;
 
 namespace TorveNex.App.Views
 {

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Maps;
 using Xamarin.Essentials;
 using Xamarin.Forms.Shapes;
 using Xam.TabView;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TorveNex.App.Helpers;
 using TorveNex.App.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -41,16 +40,16 @@ namespace TorveNex.App.Views
         {
             // Back is ignored while the loading indicator shows, so the page stays until the first
             // Navigated event.
-            if (!vm.IsShowLoading && Application.Current.MainPage.Navigation.NavigationStack.Count != 0)
+            if (!vm.IsShowLoading && Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count != 0)
             {
-                List<Page> pages = Application.Current.MainPage.Navigation.NavigationStack.ToList();
+                List<Page> pages = Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.ToList();
                 foreach (Page page in pages)
                 {
                     // Removes every WebViewPage in the stack, not only this one, as long as the
                     // stack held more than one page when the copy was taken.
                     if (page.GetType() == typeof(WebViewPage) && pages.Count > 1)
                     {
-                        Application.Current.MainPage.Navigation.RemovePage(page);
+                        Xamarin.Forms.Application.Current.MainPage.Navigation.RemovePage(page);
                     }
                 }
             }

@@ -5,7 +5,6 @@ using System.Linq;
 using Xamarin.Forms;
 using TorveNex.App.Models;
 using TorveNex.App.Services;
-using TorveNex.App.Helpers;
 using System.Collections.ObjectModel;
 
 namespace TorveNex.App.ViewModels.MyFavorite

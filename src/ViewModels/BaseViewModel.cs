@@ -1,0 +1,190 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Rg.Plugins.Popup.Services;
+using TorveNex.App.Models;
+using TorveNex.App.Services;
+using TorveNex.App.Views;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace TorveNex.App.ViewModels
+{
+    /// <summary>
+    /// ViewModel基底：建構式不做任何事，服務與Command在第一次使用時才建立
+    /// </summary>
+    public class BaseViewModel : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// 通知畫面屬性已變更
+        /// </summary>
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// 是否處理中 - 控制變數
+        /// </summary>
+        private bool _IsBusy;
+
+        /// <summary>
+        /// 是否處理中 - 控制變數
+        /// </summary>
+        public bool IsBusy
+        {
+            get { return _IsBusy; }
+            set { _IsBusy = value; OnPropertyChanged("IsBusy"); }
+        }
+
+        /// <summary>
+        /// 目前網路狀態
+        /// </summary>
+        public NetworkAccess ConnectStatus => Connectivity.NetworkAccess;
+
+        private SystemConfigService _SystemConfigService;
+
+        /// <summary>
+        /// 系統設定
+        /// </summary>
+        protected SystemConfigService SystemConfigService => _SystemConfigService ??= new SystemConfigService();
+
+        private ObservableCollection<Event> _EventCollection;
+
+        /// <summary>
+        /// 活動訊息(輪播) - 控制變數
+        /// </summary>
+        public ObservableCollection<Event> EventCollection
+        {
+            get { return _EventCollection; }
+            set { _EventCollection = value; OnPropertyChanged("EventCollection"); }
+        }
+
+        /// <summary>
+        /// 站點清單
+        /// </summary>
+        public ObservableCollection<Site> SiteCollection { get; set; }
+
+        private ObservableCollection<FunctionMenu> _FunctionMenuCollection;
+
+        /// <summary>
+        /// 全部功能選單 - 控制變數
+        /// </summary>
+        public ObservableCollection<FunctionMenu> FunctionMenuCollection
+        {
+            get { return _FunctionMenuCollection; }
+            set { _FunctionMenuCollection = value; OnPropertyChanged("FunctionMenuCollection"); }
+        }
+
+        /// <summary>
+        /// 目前位置
+        /// </summary>
+        public Location CurrentLocation { get; set; }
+
+        private string _IsLoginedSource;
+
+        /// <summary>
+        /// 會員登入狀態圖示 - 控制變數
+        /// </summary>
+        public string IsLoginedSource
+        {
+            get { return _IsLoginedSource; }
+            set { _IsLoginedSource = value; OnPropertyChanged("IsLoginedSource"); }
+        }
+
+        private ICommand _OpenMenuCommand;
+
+        /// <summary>
+        /// 開啟側邊選單CommandInterface
+        /// </summary>
+        public ICommand OpenMenuCommand => _OpenMenuCommand ??= new Command(() =>
+        {
+            // TODO(menu issue): push MenuPopupPage(new MenuPopupPageViewModel(FunctionMenuCollection))
+        });
+
+        private Command _MemberFunctionCommand;
+
+        /// <summary>
+        /// 會員CommandInterface
+        /// </summary>
+        public Command MemberFunctionCommand => _MemberFunctionCommand ??= new Command(() =>
+        {
+            // TODO(issue 5): open MemberPage(LoginPhoneNumber) when logged in, else MemberLoginPage()
+        });
+
+        /// <summary>
+        /// 顯示錯誤訊息
+        /// </summary>
+        public Task PopError(string message)
+        {
+            return Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("錯誤", message, "關閉"));
+        }
+
+        /// <summary>
+        /// 顯示讀取中
+        /// </summary>
+        public Task ShowLoading()
+        {
+            return Device.InvokeOnMainThreadAsync(() => PopupNavigation.Instance.PushAsync(new LoadingScreenPage()));
+        }
+
+        /// <summary>
+        /// 關閉讀取中(在最上層時)
+        /// </summary>
+        public Task HideLoading()
+        {
+            return Device.InvokeOnMainThreadAsync(async () =>
+            {
+                if (PopupNavigation.PopupStack.LastOrDefault() is LoadingScreenPage)
+                {
+                    await PopupNavigation.Instance.PopAsync();
+                }
+            });
+        }
+
+        /// <summary>
+        /// 建立功能選單(各功能的選單項目由其issue加入)
+        /// </summary>
+        public void ExecuteFunctionMenuCommand()
+        {
+            FunctionMenuCollection = new ObservableCollection<FunctionMenu>();
+        }
+
+        /// <summary>
+        /// 依本機會員資料設定登入狀態圖示
+        /// </summary>
+        public void CheckAppMemberDataBase()
+        {
+            IsLoginedSource = new MemberDataBaseService().GetMemberLoginInfo() == null ? "login.png" : "logined.png";
+        }
+
+        /// <summary>
+        /// 載入站點清單
+        /// </summary>
+        public void LoadSite()
+        {
+            // TODO(issue 3): SiteCollection from SiteService
+        }
+
+        /// <summary>
+        /// 取得裝置推播Token
+        /// </summary>
+        protected string GetToken()
+        {
+            return new DeviceDataBaseService().GetDevice()?.Token ?? "";
+        }
+
+        /// <summary>
+        /// 讀取選單設定值("True"/"False")，未設定時為true
+        /// </summary>
+        protected bool GetMenuSystemSettingBool(string value)
+        {
+            return !bool.TryParse(value, out bool result) || result;
+        }
+    }
+}

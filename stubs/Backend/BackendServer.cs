@@ -1,0 +1,182 @@
+// Stand-in for the app's web API: a minimal API at {url}api/{Area}/{Action} answering from the invented line data
+using System.Text.Encodings.Web;
+
+public static class BackendServer
+{
+    /// <summary>The backend's clock, local time of the line (UTC+8); tests may replace it.</summary>
+    public static Func<DateTime> Clock = () => DateTime.SpecifyKind(DateTime.UtcNow.AddHours(8), DateTimeKind.Unspecified);
+
+    public static void Main(string[] args)
+    {
+        var app = Start(args.FirstOrDefault() ?? "http://127.0.0.1:5080");
+        Console.WriteLine("Backend stand-in on " + app.Urls.First());
+        app.WaitForShutdown();
+    }
+
+    /// <summary>Builds and starts the backend on url (port 0 = a free port); the bound address is app.Urls.First().</summary>
+    public static WebApplication Start(string url)
+    {
+        var b = WebApplication.CreateSlimBuilder();
+        b.Logging.ClearProviders();
+        b.WebHost.UseUrls(url);
+        b.Services.ConfigureHttpJsonOptions(o =>
+        {
+            o.SerializerOptions.PropertyNamingPolicy = null;
+            o.SerializerOptions.Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping;
+        });
+        var app = b.Build();
+        Map(app, LineData.Load());
+        app.Start();
+        return app;
+    }
+
+    static string Base(HttpRequest r) => $"{r.Scheme}://{r.Host}{r.PathBase}/";
+    static string Abs(string s, HttpRequest r) => s?.Replace("{base}", Base(r));
+    /// <summary>The result of a member call.</summary>
+    static object R(object data, string code = "0000", string msg = "成功") => new { Code = code, Message = msg, Data = data };
+
+    static void Map(WebApplication app, LineData d)
+    {
+        var st = new State(d);
+        var now = () => Clock();
+        var api = app.MapGroup("api");
+
+        // ---- shared: config, images, web pages
+        api.MapGet("SystemConfig/GetSystemConfigList", (HttpRequest r) => d.Config.Select(c => new { ConfigItem = c.Key, ConfigValue = Abs(c.Value, r) }));
+        app.MapGet("img/{name}", (string name) => Results.File(LineData.Png(name), "image/png"));
+        app.MapGet("web/{page}", (string page) => d.Pages.TryGetValue(page, out var t)
+            ? Results.Content($"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{t}</title></head><body><h1>{t}</h1><p>{d.Operator} {d.Line}</p></body></html>", "text/html; charset=utf-8")
+            : Results.NotFound());
+
+        // ---- stations
+        object SiteVm(int i, HttpRequest r)
+        {
+            var s = d.Stations[i];
+            string x = s.X ?? "", img = Base(r) + "img/";
+            return new
+            {
+                ID = i + 1, Guid = LineData.G("site", s.Code), SiteCode = s.Code, SiteName = s.Name, SiteNameEn = s.En,
+                SiteNote = $"本站位於{s.Addr}，共有{s.Exits.Length}個出口。", SiteLine = d.Line, SiteSn = i + 1, Active = true,
+                ProjSiteCode = "L" + i, PositionLat = LineData.F(s.Lat), PositionLon = LineData.F(s.Lon),
+                IsShowTRA = x.Contains('T'), TRAFilePath = x.Contains('T') ? img + "icon-tra.png" : null,
+                IsShowTHSR = x.Contains('H'), THSRFilePath = x.Contains('H') ? img + "icon-thsr.png" : null,
+                IsShowMetroBus = x.Contains('B'), MetroBusFilePath = x.Contains('B') ? img + "icon-bus.png" : null,
+            };
+        }
+        object Location(double lat, double lon)
+        {
+            if (d.Nearest(lat, lon) is not var (i, m)) return null;
+            var s = d.Stations[i];
+            return new
+            {
+                AdjacentStationName = s.Name, AdjacentStationCode = s.Code, AdjacentStationGuid = LineData.G("site", s.Code), AdjacentStationLine = d.Line,
+                Distance = Math.Round(m), DisView = LineData.DisView(m), PositionLat = LineData.F(s.Lat), PositionLon = LineData.F(s.Lon), AdjacentStationAddress = s.Addr,
+            };
+        }
+        api.MapGet("Site/GetSites", (HttpRequest r) => d.Stations.Select((_, i) => SiteVm(i, r)));
+        api.MapGet("Site/GetLocationInformation", (double lat, double lon) => Location(lat, lon) is { } l ? Results.Ok(l) : Results.NotFound());
+
+        // ---- operating status: running in service hours, else closed
+        object Status(string site)
+        {
+            int i = site == null ? -1 : d.Index(site);
+            var (open, close) = d.Hours(i);
+            int m = LineData.ServiceMin(now());
+            bool on = m >= open && m < close;
+            string text = on ? (i < 0 ? "全線營運正常" : $"{d.Stations[i].Name}站營運正常") : $"非營運時段，首班車 {LineData.Hhmm(open)}";
+            return new { SequenceNo = 1, ID = LineData.G("status", site), ConfigKey = "OperatingStatus", ConfigValue = text, UpdateTime = now(), RunStatus = text, RunColor = on ? "G" : "GRAY" };
+        }
+        api.MapGet("OperatingStatus/GetOperatingStatusBySite", (string siteCode) =>
+            siteCode != null && d.Index(siteCode) < 0 ? Results.NotFound() : Results.Ok(Status(siteCode)));
+
+        // ---- events
+        object Event(Ev e, HttpRequest r)
+        {
+            string img = Base(r) + "img/ev" + e.ID;
+            return new
+            {
+                e.ID, Guid = LineData.G("event", e.ID), IsEnabled = true, IsDeleted = false, CreateTime = e.Start, Creator = "admin",
+                e.Title, Desc = e.Sub, e.Content, StartDate = e.Start, EndDate = e.End, ShowDate = e.Start,
+                ShowDateInfo = $"{e.Start:yyyy/MM/dd} ~ {e.End:yyyy/MM/dd}", BannerFileName1 = $"ev{e.ID}-2.png", BannerFileName2 = $"ev{e.ID}-1.png",
+                MainBanner = 1, BannerUrl = Abs(e.BannerUrl, r), BannerShowIndex = e.Banner, File1ActualPath = img + "-1.png", File2ActualPath = img + "-2.png",
+                BannerStatus = "上架", e.Sort, SubTitle = e.Sub, IsIndexAdvertise = e.Ad,
+                IndexAdvertiseFileName = e.Ad ? $"ev{e.ID}-ad.png" : null, IndexAdvertiseFileActualPath = e.Ad ? img + "-ad.png" : null,
+                IndexAdvertiseUrl = Abs(e.AdUrl, r), RedPointShow = true,
+            };
+        }
+        IEnumerable<Ev> Live() => d.Events.Where(e => LineData.Active(e, now())).OrderBy(e => e.Sort);
+        api.MapGet("Event/GetEvent", (string id, HttpRequest r) =>
+            d.Events.FirstOrDefault(e => e.ID.ToString() == id || LineData.G("event", e.ID).ToString().Equals(id, StringComparison.OrdinalIgnoreCase)) is { } e
+                ? Results.Ok(Event(e, r)) : Results.NotFound());
+        api.MapGet("Event/GetEvents", (HttpRequest r) => Live().Select(e => Event(e, r)));
+        api.MapGet("Event/GetEventsIndexAdvertise", (HttpRequest r) => Live().Where(e => e.Ad).Select(e => Event(e, r)));
+        api.MapGet("Event/GetEventsGuidList", () => Live().Select(e => LineData.G("event", e.ID)));
+
+        // ---- home page
+        object Background(HttpRequest r) => new { ConfigItem = "CarouselIndexPicture", ConfigValue = "home-bg.png", FileActualPath = Base(r) + "img/home-bg.png", SiteStoreList = Array.Empty<object>() };
+        api.MapGet("MainPage/GetMainPageInfo", (double? lat, double? lon, HttpRequest r) => new
+        {
+            OperatingStatus = Status(null),
+            LocationInformation = lat is { } la && lon is { } lo ? Location(la, lo) : null,
+            EventList = Live().Where(e => e.Banner).Select(e => Event(e, r)),
+            AccompanyMelletoConfigViewModel = Background(r),
+        });
+        api.MapGet("AccompanyMelletoConfig/GetCarouselIndexPicture", Background);
+        api.MapGet("MainPage/GetEmergencyWebsitSetting", (HttpRequest r) => new { st.Emergency.Status, Url = Abs(st.Emergency.Url, r) });
+        api.MapPost("MainPage/SetEmergencyWebsitSetting", (Emergency e, HttpRequest r) =>
+        {
+            st.Emergency = new(e.Status == "on" ? "on" : "off", e.Url ?? d.Emergency.Url);
+            return new { st.Emergency.Status, Url = Abs(st.Emergency.Url, r) };
+        });
+
+        // ---- maintenance: the current or next weekly window
+        api.MapGet("SystemMaintenance/GetSystemMaintenance", () =>
+        {
+            var mt = d.Maintenance;
+            for (var day = now().Date; ; day = day.AddDays(1))
+            {
+                var (from, to) = (day + TimeSpan.Parse(mt.From), day + TimeSpan.Parse(mt.To));
+                if ((int)day.DayOfWeek == mt.Weekday && to > now())
+                    return new[] { new { Guid = LineData.G("maint", day.ToString("yyyyMMdd")), StartTime = from, EndTime = to, MaintenanceMessage = mt.Message, IsDeleted = false, Creator = "system", CreateTime = from.AddDays(-7) } };
+            }
+        });
+
+        // ---- device push tokens (kept in memory)
+        api.MapPost("UserToken/SaveUserToken", (TokenReq q) =>
+        {
+            if (string.IsNullOrEmpty(q.Token) || string.IsNullOrEmpty(q.UUID)) return Results.BadRequest(false);
+            lock (st) st.Tokens[q.UUID] = new(q.UUID, q.Token, st.Tokens.GetValueOrDefault(q.UUID)?.IsPush ?? true, now());
+            return Results.Ok(true);
+        });
+        api.MapPost("UserToken/UpdateUserToken", (TokenReq q) =>
+        {
+            lock (st)
+            {
+                var hit = st.Tokens.Values.Where(t => t.Value == q.Token).ToList();
+                foreach (var t in hit) st.Tokens[t.UUID] = t with { IsPush = q.IsPush ?? t.IsPush, UpdateTime = now() };
+                return hit.Count > 0 ? Results.Ok(true) : Results.NotFound(false);
+            }
+        });
+        api.MapGet("UserToken/GetUserToken", (string token) =>
+        {
+            lock (st) return st.Tokens.Values.FirstOrDefault(t => t.Value == token) is { } t ? Results.Ok(new { Token = t.Value, t.UUID, t.IsPush, t.UpdateTime }) : Results.NotFound();
+        });
+
+        // ---- member news (read marks kept in memory per phone)
+        IEnumerable<NewsItem> Published() => d.News.Where(n => n.Time <= now()).OrderByDescending(n => n.Time);
+        HashSet<int> Read(string phone) { lock (st) return st.NewsRead.TryGetValue(phone, out var h) ? h : st.NewsRead[phone] = new(); }
+        api.MapGet("Member/GetPushNew", (string id, string phone, HttpRequest r) =>
+        {
+            var n = Published().FirstOrDefault(n => n.ID.ToString() == id);
+            if (n == null) return R(null, "0001", "查無此訊息");
+            if (!string.IsNullOrEmpty(phone)) lock (st) Read(phone).Add(n.ID);
+            return R(new { ID = n.ID.ToString(), n.Title, n.Body, PushTime = n.Time, ContentHtml = n.Html, UrlLink = Abs(n.Url, r) });
+        });
+        api.MapGet("Member/GetPushNewList", (string phone, HttpRequest r) => string.IsNullOrEmpty(phone) ? R(null, "0002", "請輸入手機號碼")
+            : R(Published().Select(n => new { ID = n.ID.ToString(), n.Title, n.Body, PushTime = n.Time, UrlLink = Abs(n.Url, r), IsRead = Read(phone).Contains(n.ID) })));
+        api.MapGet("Member/GetMemberNewsNotReadCount", (string phone) => string.IsNullOrEmpty(phone) ? R(0, "0002", "請輸入手機號碼")
+            : R(Published().Count(n => !Read(phone).Contains(n.ID))));
+    }
+
+    record TokenReq(string Token, string UUID, bool? IsPush);
+}

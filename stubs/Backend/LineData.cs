@@ -1,0 +1,123 @@
+// Stand-in for the app's web API data store: the invented line loaded from data.json, the rules that compute from it, and what users create (kept in memory)
+using System.Globalization;
+using System.IO.Compression;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+
+public record Station(string Code, string Name, string En, double Lat, double Lon, string Addr, string[] Exits, int[] Lk, string X);
+public record Ev(int ID, string Title, string Sub, string Content, DateTime Start, DateTime End, int Sort, bool Banner, string BannerUrl, bool Ad, string AdUrl);
+public record NewsItem(int ID, string Title, string Body, string Html, DateTime Time, string Url);
+public record Service(string First, string Last, double SpeedKmh, int DwellSec);
+public record Maintenance(int Weekday, string From, string To, string Message);
+public record Emergency(string Status, string Url);
+
+/// <summary>The line's data (data.json beside the assembly, read once) and the answers computed from it.</summary>
+public class LineData
+{
+    public string Line, Operator;
+    public double NearbyKm;
+    public Station[] Stations;
+    public Ev[] Events;
+    public NewsItem[] News;
+    public Service Service;
+    public Maintenance Maintenance;
+    public Emergency Emergency;
+    public Dictionary<string, string> Config, Pages;
+
+    static readonly CultureInfo CI = CultureInfo.InvariantCulture;
+    static LineData loaded;
+    double[] km;
+
+    public static LineData Load()
+    {
+        if (loaded != null) return loaded;
+        var path = Path.Combine(Path.GetDirectoryName(typeof(LineData).Assembly.Location), "data.json");
+        var d = JsonSerializer.Deserialize<LineData>(File.ReadAllText(path), new JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true, ReadCommentHandling = JsonCommentHandling.Skip });
+        d.km = new double[d.Stations.Length];
+        for (int i = 1; i < d.km.Length; i++) d.km[i] = d.km[i - 1] + Meters(d.Stations[i - 1].Lat, d.Stations[i - 1].Lon, d.Stations[i].Lat, d.Stations[i].Lon) / 1000;
+        return loaded = d;
+    }
+
+    /// <summary>Stable id of a record, so the app's read marks survive a restart.</summary>
+    public static Guid G(string kind, object id) => new(MD5.HashData(Encoding.UTF8.GetBytes(kind + ":" + id)));
+    public static string F(double v) => v.ToString(CI);
+    static int Min(string hhmm) => int.Parse(hhmm[..2]) * 60 + int.Parse(hhmm[3..]);
+    public static string Hhmm(int m) => $"{m / 60 % 24:00}:{m % 60:00}";
+
+    public static double Meters(double lat1, double lon1, double lat2, double lon2)
+    {
+        double r = Math.PI / 180, a = Math.Pow(Math.Sin((lat2 - lat1) * r / 2), 2) + Math.Cos(lat1 * r) * Math.Cos(lat2 * r) * Math.Pow(Math.Sin((lon2 - lon1) * r / 2), 2);
+        return 6371000 * 2 * Math.Asin(Math.Sqrt(a));
+    }
+
+    public int Index(string code) => Array.FindIndex(Stations, s => s.Code == code);
+    /// <summary>Track length between two stations (sum of the spans), km.</summary>
+    public double Km(int a, int b) => Math.Abs(km[b] - km[a]);
+    /// <summary>Ride time between two stations: running at the line speed plus the stops in between, whole minutes.</summary>
+    public int RideMin(int a, int b) => a == b ? 0 : (int)Math.Ceiling(Km(a, b) / Service.SpeedKmh * 60 + (Math.Abs(a - b) - 1) * Service.DwellSec / 60.0);
+
+    /// <summary>Minutes after the service day's midnight (a day runs until 03:00 of the next date).</summary>
+    public static int ServiceMin(DateTime t) => t.Hour < 3 ? t.Hour * 60 + t.Minute + 1440 : t.Hour * 60 + t.Minute;
+
+    /// <summary>Service hours at a station (or the whole line): first departure and last train passing, in service-day minutes.</summary>
+    public (int open, int close) Hours(int i)
+    {
+        int first = Min(Service.First), last = Min(Service.Last), n = Stations.Length - 1;
+        if (i < 0) return (first, last + RideMin(0, n));
+        return (first + Math.Min(RideMin(0, i), RideMin(n, i)), last + Math.Max(RideMin(0, i), RideMin(n, i)));
+    }
+
+    /// <summary>Nearest station to a point, null when none lies within NearbyKm.</summary>
+    public (int i, double m)? Nearest(double lat, double lon)
+    {
+        var best = Stations.Select((s, i) => (i, m: Meters(lat, lon, s.Lat, s.Lon))).MinBy(x => x.m);
+        return best.m <= NearbyKm * 1000 ? best : null;
+    }
+
+    public static string DisView(double m) => m < 1000 ? $"{m:0}公尺" : $"{(m / 1000).ToString("0.0", CI)}公里";
+
+    public static bool Active(Ev e, DateTime now) => e.Start <= now && now < e.End.AddDays(1);
+
+    /// <summary>A small banner image made from its name: a colour band picked by a hash of the name.</summary>
+    public static byte[] Png(string name, int w = 320, int h = 160)
+    {
+        uint x = 2166136261;
+        foreach (var c in name) x = (x ^ c) * 16777619;
+        byte r = (byte)(80 + x % 150), g = (byte)(80 + (x >> 8) % 150), b = (byte)(80 + (x >> 16) % 150);
+        var raw = new byte[h * (w * 3 + 1)];
+        for (int y = 0, p = 0; y < h; y++)
+        {
+            raw[p++] = 0;
+            bool band = y > h * 2 / 3;
+            for (int i = 0; i < w; i++) { raw[p++] = band ? (byte)255 : r; raw[p++] = band ? (byte)255 : g; raw[p++] = band ? (byte)255 : b; }
+        }
+        var z = new MemoryStream();
+        using (var zs = new ZLibStream(z, CompressionLevel.Optimal, true)) zs.Write(raw);
+        var png = new MemoryStream();
+        png.Write([137, 80, 78, 71, 13, 10, 26, 10]);
+        void Chunk(string type, byte[] data)
+        {
+            var t = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            png.Write(BE((uint)data.Length)); png.Write(t);
+            uint crc = ~0u;
+            foreach (var bt in t) { crc ^= bt; for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320u & (uint)-(int)(crc & 1)); }
+            png.Write(BE(~crc));
+        }
+        Chunk("IHDR", [.. BE((uint)w), .. BE((uint)h), 8, 2, 0, 0, 0]);
+        Chunk("IDAT", z.ToArray());
+        Chunk("IEND", []);
+        return png.ToArray();
+    }
+    static byte[] BE(uint v) => [(byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v];
+}
+
+/// <summary>What users create while the backend runs: device tokens, read marks of member news, the emergency switch.</summary>
+public class State
+{
+    public record Token(string UUID, string Value, bool IsPush, DateTime UpdateTime);
+    public readonly Dictionary<string, Token> Tokens = new();
+    public readonly Dictionary<string, HashSet<int>> NewsRead = new();
+    public Emergency Emergency;
+    public State(LineData d) => Emergency = d.Emergency;
+}
