@@ -30,6 +30,8 @@ namespace TorveNex.App
 
             //註冊網路監聽
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
+            //網路狀態初期值
+            GlobalConnectStatus = Connectivity.NetworkAccess;
 
             // 客戶設定初期值
             CustomerInitialize(uuid);
@@ -217,9 +219,8 @@ namespace TorveNex.App
             // 設備未連線網路時，跳出網路狀態警示
             if (GlobalConnectStatus == NetworkAccess.None || GlobalConnectStatus == NetworkAccess.Unknown)
             {
-                // Before any change event arrives, GlobalConnectStatus holds its default,
-                // NetworkAccess.Unknown. So this notice shows at start unless an event has already
-                // set the status.
+                // GlobalConnectStatus is taken from Connectivity.NetworkAccess in the constructor,
+                // so this notice shows at start only when the device is offline at that time.
                 InternetTipsPage m = new InternetTipsPage("目前網路連線異常，請檢查網路連線");
                 Current.MainPage.Navigation.PushPopupAsync(m, true);
                 // This notice is not popped here. IsFirstOpen lets the next reconnect event close

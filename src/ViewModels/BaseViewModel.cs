@@ -168,7 +168,7 @@ namespace TorveNex.App.ViewModels
         /// </summary>
         public void LoadSite()
         {
-            // TODO(issue 3): SiteCollection from SiteService
+            SiteCollection = new ObservableCollection<Site>(new SiteService().GetSites());
         }
 
         /// <summary>

@@ -725,7 +725,7 @@ namespace TorveNex.App.ViewModels
                 // the URL externally.
                 if (String.IsNullOrEmpty(events.BannerUrl) && events.ID != 0)
                 {
-                    if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(SystemSettingPage))
+                    if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(NewsDetailPage))
                     {
                         await Application.Current.MainPage.Navigation.PushAsync(new NewsDetailPage(events));
                     }

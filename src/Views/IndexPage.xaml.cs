@@ -76,11 +76,6 @@ namespace TorveNex.App.Views
             }
         }
 
-        async void TapGestureRecognizer_GoPassengerServiceLockerPage(System.Object sender, System.EventArgs e)
-        {
-            await Navigation.PushAsync(new PassengerServiceLockerPage());
-        }
-
         private async void SaveSystemMaintenance()
         {
             var systemMaintenanceService = new SystemMaintenanceService();

@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Plugin.NFC;
@@ -111,7 +113,21 @@ namespace Platform
         }
 
         /// <summary>Turns the network on (Internet) or off (None); the app hears it on the main thread.</summary>
-        public static void SetOnline(bool online) => Invoke(() => Connectivity.Set(online ? NetworkAccess.Internet : NetworkAccess.None));
+        public static void SetOnline(bool online)
+        {
+            // Offline, no request leaves the phone: each one goes to a proxy that refuses it.
+            HttpClient.DefaultProxy = online ? SystemProxy : new NoNetwork();
+            Invoke(() => Connectivity.Set(online ? NetworkAccess.Internet : NetworkAccess.None));
+        }
+
+        static readonly IWebProxy SystemProxy = HttpClient.DefaultProxy;
+
+        class NoNetwork : IWebProxy
+        {
+            public ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) => new Uri("http://127.0.0.1:9");
+            public bool IsBypassed(Uri host) => false;
+        }
 
         /// <summary>Gives the phone a GPS fix.</summary>
         public static void SetGps(double latitude, double longitude) => Invoke(() => Geolocation.SetFix(new Location(latitude, longitude)));

@@ -32,12 +32,14 @@ namespace Rg.Plugins.Popup.Services
 
         public static IPopupNavigation Instance { get; } = new PopupNavigation();
 
-        public Task PushAsync(PopupPage page, bool animate = true)
+        /// <summary>Opens the popup; with animate the caller goes on once it has shown (as its fade-in ends).</summary>
+        public async Task PushAsync(PopupPage page, bool animate = true)
         {
             page.Parent = Application.Current;
             stack.Add(page);
             page.SendAppearing();
-            return Task.CompletedTask;
+            if (animate)
+                await Task.Delay(300);
         }
 
         /// <summary>Closes the top popup; nothing happens when none is open.</summary>

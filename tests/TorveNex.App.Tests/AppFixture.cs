@@ -1,8 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Platform;
+using Rg.Plugins.Popup.Services;
 using TorveNex.App.Common;
+using TorveNex.App.Models.SQLite.DataBase;
+using TorveNex.App.Services;
+using TorveNex.App.ViewModels;
+using TorveNex.App.Views;
+using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,6 +26,8 @@ namespace TorveNex.App.Tests
     {
         private static readonly object Gate = new object();
         private static bool started;
+        public static DateTime lastStart;
+        public const double Lat = 24.1760, Lon = 120.6290; // 62 m from 市政中心 (110)
 
         public static void Start()
         {
@@ -30,5 +41,35 @@ namespace TorveNex.App.Tests
                 started = true;
             }
         }
+
+        /// <summary>A fresh app as on a new process: device row, new App, start; notices shown are recorded.</summary>
+        public static App StartApp(string click = "", string eventId = "", string token = "token-test", List<string> notices = null, bool online = true)
+        {
+            // the earlier apps of this process stop hearing the network, as if their process had ended
+            typeof(Connectivity).GetField("ConnectivityChanged", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            foreach (var a in Phone.PendingAlerts) a.Answer(a.Buttons.Last());
+            Phone.SetOnline(online);
+            Phone.SetGps(Lat, Lon);
+            lastStart = DateTime.UtcNow;
+            return Phone.Invoke(() =>
+            {
+                PopupNavigation.Instance.PopAllAsync();
+                new DeviceDataBaseService().SaveDevice(new DeviceDataBase { UUID = "test-device", Token = token });
+                var app = new App("test-device", click, eventId);
+                Application.Current = app;
+                if (notices != null)
+                    app.PageAppearing += (s, p) => { if (p is InternetTipsPage t) notices.Add(t.FindByName<Label>("TipsLabel").Text); };
+                app.SendStart();
+                return app;
+            });
+        }
+
+        public static NavigationPage Nav(App app) => (NavigationPage)app.MainPage;
+        public static MainViewModel Vm(App app) => (MainViewModel)Nav(app).RootPage.BindingContext;
+        public static Page Top(App app) => Phone.Invoke(() => Nav(app).CurrentPage);
+        public static void Until(Func<bool> condition, int seconds = 5) => Assert.True(Phone.RunUntil(condition, TimeSpan.FromSeconds(seconds)));
+        public static void Loaded(App app) => Until(() => Vm(app).EventCollection.Count > 1 && Vm(app).AdjacentStationName != "定位中" && !Vm(app).IsBusy);
+        public static List<Rg.Plugins.Popup.Pages.PopupPage> Popups() => Phone.Invoke(() => PopupNavigation.PopupStack.ToList());
+        public static Alert LastAlert() => Phone.PendingAlerts.LastOrDefault();
     }
 }

@@ -7,5 +7,12 @@ namespace TorveNex.App.Services
     /// </summary>
     public class EventIsReadDataBaseService : DataBaseService<EventIsReadDataBase>
     {
+        /// <summary>
+        /// 儲存已讀的活動訊息
+        /// </summary>
+        public int SaveEventIsRead(EventIsReadDataBase eventIsReadDataBase)
+        {
+            return Connection.InsertOrReplace(eventIsReadDataBase);
+        }
     }
 }
