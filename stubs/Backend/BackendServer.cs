@@ -1,4 +1,5 @@
 // Stand-in for the app's web API: a minimal API at {url}api/{Area}/{Action} answering from the invented line data
+using System.Globalization;
 using System.Text.Encodings.Web;
 
 public static class BackendServer
@@ -176,6 +177,45 @@ public static class BackendServer
             : R(Published().Select(n => new { ID = n.ID.ToString(), n.Title, n.Body, PushTime = n.Time, UrlLink = Abs(n.Url, r), IsRead = Read(phone).Contains(n.ID) })));
         api.MapGet("Member/GetMemberNewsNotReadCount", (string phone) => string.IsNullOrEmpty(phone) ? R(0, "0002", "請輸入手機號碼")
             : R(Published().Count(n => !Read(phone).Contains(n.ID))));
+        // ---- buses: stops within 500 m, the routes through them, each stop's next bus by the timetable and the clock
+        string StopName(string id) => d.BusStop(id)[1].GetString();
+        object Transfer(string siteCode, BusRoute r, string stop)
+        {
+            var (dir, (min, plate, at)) = new[] { 0, 1 }.Where(w => LineData.Way(r, w).Last() != stop).Select(w => (w, d.BusDue(r, w, stop, now()))).MinBy(x => x.Item2.at);
+            string eta = min <= 1 ? "進站中" : min != null ? $"約{min}分" : at.Date == now().Date ? "尚未發車" : "末班駛離";
+            return new { SiteCode = siteCode, ManageUnit = r.Unit, DosplayFromText = $"{StopName(stop)} 往{StopName(LineData.Way(r, dir).Last())} {eta}", SubRouteNameTW = r.No, PlateNumb = plate ?? "", IsShowMetorBus = r.Metro };
+        }
+        api.MapGet("Bus/GetPublicSiteTransfer", (string siteCode) =>
+        {
+            if (siteCode == null || d.Index(siteCode) is var i && i < 0) return [];
+            var near = d.StopsNear(d.Stations[i].Lat, d.Stations[i].Lon).Select(x => x.s[0].GetString()).ToList();
+            return d.BusRoutes.Where(r => r.Stops.Any(near.Contains)).Select(r => Transfer(siteCode, r, near.First(r.Stops.Contains))).ToList();
+        });
+        api.MapGet("Bus/GetStopTransfer", (string stopUID) => d.BusRoutes.Where(r => r.Stops.Contains(stopUID)).Select(r => Transfer(null, r, stopUID)));
+        api.MapGet("Bus/GetBusStop", (string lat, string lon) =>
+            double.TryParse(lat, CultureInfo.InvariantCulture, out var la) && double.TryParse(lon, CultureInfo.InvariantCulture, out var lo)
+                ? d.StopsNear(la, lo).Select((x, i) => new
+                {
+                    ID = i + 1, StopUID = x.s[0].GetString(), StopID = x.s[0].GetString(), StopNameTW = x.s[1].GetString(),
+                    StopPositionLat = LineData.F(x.s[2].GetDouble()), StopPositionLon = LineData.F(x.s[3].GetDouble()), DisView = LineData.DisView(x.m), Dis = (int)Math.Round(x.m),
+                }).ToList<object>() : []);
+        object Flow(BusRoute r, int dir) => LineData.Way(r, dir).Select((s, k) =>
+        {
+            var (min, plate, at) = d.BusDue(r, dir, s, now());
+            // the text comes before the time: with no bus on the road the app shows the next bus's time in its place
+            return new
+            {
+                StopUID = s, StopID = s, StopName = new { Zh_tw = StopName(s) }, RouteID = r.No, Direction = dir, StopSequence = k + 1, EstimateTime = min * 60,
+                DisplayEstimateText = min?.ToString(), NextBusTime = new DateTimeOffset(at, TimeSpan.FromHours(8)), PlateNumb = plate ?? "-1", IsShowPlateNumb = plate != null,
+            };
+        });
+        api.MapGet("Bus/GetBusRouteEstimated", (string subRouteName) => d.BusRoutes.FirstOrDefault(r => r.No == subRouteName) is { } r
+            ? Results.Ok(new
+            {
+                RouteID = r.No, Inbound = Flow(r, 0), InboundDisplayEndStopText = "往" + StopName(r.Stops.Last()),
+                Outbound = Flow(r, 1), OutboundDisplayEndStopText = "往" + StopName(r.Stops.First()),
+            })
+            : Results.NotFound());
     }
 
     record TokenReq(string Token, string UUID, bool? IsPush);

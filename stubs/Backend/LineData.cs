@@ -11,6 +11,7 @@ public record NewsItem(int ID, string Title, string Body, string Html, DateTime 
 public record Service(string First, string Last, double SpeedKmh, int DwellSec);
 public record Maintenance(int Weekday, string From, string To, string Message);
 public record Emergency(string Status, string Url);
+public record BusRoute(string No, string Unit, string[] Stops, string First, string Last, int Headway, bool Metro);
 
 /// <summary>The line's data (data.json beside the assembly, read once) and the answers computed from it.</summary>
 public class LineData
@@ -24,6 +25,9 @@ public class LineData
     public Maintenance Maintenance;
     public Emergency Emergency;
     public Dictionary<string, string> Config, Pages;
+    /// <summary>Bus stops [id, name, lat, lon] and the routes through them.</summary>
+    public JsonElement[][] BusStops;
+    public BusRoute[] BusRoutes;
 
     static readonly CultureInfo CI = CultureInfo.InvariantCulture;
     static LineData loaded;
@@ -76,6 +80,33 @@ public class LineData
     }
 
     public static string DisView(double m) => m < 1000 ? $"{m:0}公尺" : $"{(m / 1000).ToString("0.0", CI)}公里";
+
+    public JsonElement[] BusStop(string id) => BusStops.FirstOrDefault(s => s[0].GetString() == id);
+
+    /// <summary>Bus stops within 500 m of a point, nearest first, with the distance in metres.</summary>
+    public IEnumerable<(JsonElement[] s, double m)> StopsNear(double lat, double lon) =>
+        BusStops.Select(s => (s, m: Meters(lat, lon, s[2].GetDouble(), s[3].GetDouble()))).Where(x => x.m <= 500).OrderBy(x => x.m);
+
+    /// <summary>A route's stops one way: direction 0 from its first stop to its last, 1 back.</summary>
+    public static string[] Way(BusRoute r, int dir) => dir == 0 ? r.Stops : r.Stops.Reverse().ToArray();
+
+    /// <summary>The bus due at a stop of a route one way at t: the minutes until the nearest bus on the road gets there and its plate,
+    /// else none and the time the next bus will (tomorrow's first after the last). Buses leave the end stop from First to Last every
+    /// Headway minutes, run at 20 km/h and stand half a minute at each stop.</summary>
+    public (int? min, string plate, DateTime at) BusDue(BusRoute r, int dir, string stop, DateTime t)
+    {
+        var way = Way(r, dir);
+        double off = 0, now = t.TimeOfDay.TotalMinutes;
+        for (int k = 1; k <= Array.IndexOf(way, stop); k++)
+        {
+            JsonElement[] a = BusStop(way[k - 1]), b = BusStop(way[k]);
+            off += Meters(a[2].GetDouble(), a[3].GetDouble(), b[2].GetDouble(), b[3].GetDouble()) / 20000 * 60 + 0.5;
+        }
+        for (int dep = Min(r.First), j = 0; dep <= Min(r.Last); dep += r.Headway, j++)
+            if (dep + off >= now)
+                return dep <= now ? ((int)(dep + off - now), $"KKA-{(r.No.Sum(c => c) * 97 + j * 31 + dir * 17) % 9000 + 1000}", t.Date.AddMinutes(dep + off)) : (null, null, t.Date.AddMinutes(dep + off));
+        return (null, null, t.Date.AddDays(1).AddMinutes(Min(r.First) + off));
+    }
 
     public static bool Active(Ev e, DateTime now) => e.Start <= now && now < e.End.AddDays(1);
 
