@@ -23,5 +23,13 @@ namespace TorveNex.App.Services
         {
             return ApiClient.Get<List<Site>>("Site", "GetSites") ?? new List<Site>();
         }
+
+        /// <summary>
+        /// 取得下拉選單用的車站清單(失敗時為null)
+        /// </summary>
+        public List<Site> GetSiteForDdl()
+        {
+            return ApiClient.Get<List<Site>>("Site", "GetSiteForDdl");
+        }
     }
 }

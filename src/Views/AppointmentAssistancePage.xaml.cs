@@ -1,5 +1,4 @@
 using System;
-using Rg.Plugins.Popup.Services;
 using System.Linq;
 using TorveNex.App.ViewModels;
 using Xamarin.Forms;
@@ -25,10 +24,10 @@ namespace TorveNex.App.Views
         async void OnOpenPupup(object sender, EventArgs e)
         {
             // 判斷是否已經開啟
-            var isOpenedPopup = Application.Current.MainPage.Navigation.NavigationStack.Count > 0 && Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() == typeof(PersonalInformationUsePopPage);
+            var isOpenedPopup = Application.Current.MainPage.Navigation.NavigationStack.Count > 0 && Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() == typeof(PersonalInformationUsePage);
             if (!isOpenedPopup)
             {
-                await PopupNavigation.Instance.PushAsync(new PersonalInformationUsePopPage());
+                await Application.Current.MainPage.Navigation.PushAsync(new PersonalInformationUsePage());
             }
         }
     }

@@ -74,6 +74,7 @@ public static class BackendServer
             };
         }
         api.MapGet("Site/GetSites", (HttpRequest r) => d.Stations.Select((_, i) => SiteVm(i, r)));
+        api.MapGet("Site/GetSiteForDdl", (HttpRequest r) => d.Stations.Select((_, i) => SiteVm(i, r)));
         api.MapGet("Site/GetLocationInformation", (double lat, double lon) => Location(lat, lon) is { } l ? Results.Ok(l) : Results.NotFound());
 
         // ---- operating status: running in service hours, else closed
@@ -176,7 +177,53 @@ public static class BackendServer
             : R(Published().Select(n => new { ID = n.ID.ToString(), n.Title, n.Body, PushTime = n.Time, UrlLink = Abs(n.Url, r), IsRead = Read(phone).Contains(n.ID) })));
         api.MapGet("Member/GetMemberNewsNotReadCount", (string phone) => string.IsNullOrEmpty(phone) ? R(0, "0002", "請輸入手機號碼")
             : R(Published().Count(n => !Read(phone).Contains(n.ID))));
+
+        // ---- assistance bookings (kept in memory per device)
+        object Reserve(State.Booking b)
+        {
+            var (a, z) = (d.Stations[d.Index(b.Start)], d.Stations[d.Index(b.End)]);
+            return new
+            {
+                b.ID, b.Guid, b.ServiceDateTime, StartSitesid = a.Code, StartSitesName = a.Name, EndSitesid = z.Code, EndSitesName = z.Name, b.UserName, b.UserMobile,
+                ReserverStates = State.BookingState(b, now()), CancelService = b.Cancelled != null, b.DeviceId, IsEnabled = true, IsDeleted = false,
+                b.CreateTime, Creator = b.DeviceId, ModifyTime = b.Cancelled, Modifier = b.Cancelled == null ? null : b.DeviceId,
+            };
+        }
+        api.MapPost("Reserve/AddReserve", (ReserveReq q) =>
+        {
+            var today = now().Date;
+            if (string.IsNullOrEmpty(q.DeviceId)) return R(null, "0001", "無法識別裝置，請重新開啟APP");
+            if (d.Index(q.StartSitesid ?? "") < 0 || d.Index(q.EndSitesid ?? "") < 0) return R(null, "0002", "請選擇出發站與到達站");
+            if (q.StartSitesid == q.EndSitesid) return R(null, "0003", "出發站與到達站不可相同");
+            if (string.IsNullOrWhiteSpace(q.UserName) || string.IsNullOrWhiteSpace(q.UserMobile)) return R(null, "0004", "請填寫姓名與連絡電話");
+            if (q.ServiceDateTime.Date <= today || q.ServiceDateTime.Date > today.AddDays(10)) return R(null, "0005", "僅受理十日內（不含今日）之預約");
+            lock (st)
+            {
+                var b = new State.Booking { ID = st.Bookings.Count + 1, Guid = Guid.NewGuid(), ServiceDateTime = q.ServiceDateTime, Start = q.StartSitesid, End = q.EndSitesid,
+                    UserName = q.UserName, UserMobile = q.UserMobile, DeviceId = q.DeviceId, CreateTime = now() };
+                st.Bookings.Add(b);
+                return R(Reserve(b), "0000", "預約申請已送出，請至預約查詢確認預約狀態");
+            }
+        });
+        api.MapGet("Reserve/GetReserveList", (string deviceId) =>
+        {
+            lock (st) return st.Bookings.Where(b => b.DeviceId == deviceId).OrderBy(b => b.ServiceDateTime).Select(Reserve).ToList();
+        });
+        api.MapPost("Reserve/CancelReserve", (CancelReq q) =>
+        {
+            lock (st)
+            {
+                var b = st.Bookings.FirstOrDefault(b => b.Guid == q.Guid && b.DeviceId == q.DeviceId);
+                if (b == null) return R(null, "0001", "查無此預約");
+                var state = State.BookingState(b, now());
+                if (state != "申請中" && state != "預約成功") return R(Reserve(b), "0002", $"{state}的預約無法取消");
+                b.Cancelled = now();
+                return R(Reserve(b), "0000", "預約已取消");
+            }
+        });
     }
 
+    record ReserveReq(DateTime ServiceDateTime, string StartSitesid, string EndSitesid, string UserName, string UserMobile, string DeviceId);
+    record CancelReq(Guid Guid, string DeviceId);
     record TokenReq(string Token, string UUID, bool? IsPush);
 }

@@ -112,12 +112,21 @@ public class LineData
     static byte[] BE(uint v) => [(byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v];
 }
 
-/// <summary>What users create while the backend runs: device tokens, read marks of member news, the emergency switch.</summary>
+/// <summary>What users create while the backend runs: device tokens, read marks of member news, the emergency switch, assistance bookings.</summary>
 public class State
 {
     public record Token(string UUID, string Value, bool IsPush, DateTime UpdateTime);
     public readonly Dictionary<string, Token> Tokens = new();
     public readonly Dictionary<string, HashSet<int>> NewsRead = new();
     public Emergency Emergency;
+
+    /// <summary>An assistance booking of one device; Cancelled is when the device cancelled it.</summary>
+    public class Booking { public int ID; public Guid Guid; public DateTime ServiceDateTime, CreateTime; public DateTime? Cancelled; public string Start, End, UserName, UserMobile, DeviceId; }
+    public readonly List<Booking> Bookings = new();
+
+    /// <summary>A booking is 申請中 until the station confirms it a minute after it came in (預約成功), 已完成 from its time on, 已取消 once cancelled.</summary>
+    public static string BookingState(Booking b, DateTime now) =>
+        b.Cancelled != null ? "已取消" : now >= b.ServiceDateTime ? "已完成" : now >= b.CreateTime.AddMinutes(1) ? "預約成功" : "申請中";
+
     public State(LineData d) => Emergency = d.Emergency;
 }
