@@ -8,45 +8,39 @@ using TorveNex.App.ViewModels;
 using TorveNex.App.Views;
 using Xamarin.Forms;
 using Xunit;
+using static TorveNex.App.Tests.AppFixture;
 
 namespace TorveNex.App.Tests
 {
     /// <summary>預約協助、預約查詢與取消、誤點證明</summary>
     public class PassengerServiceTests : IDisposable
     {
-        static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
         readonly Func<DateTime> clock = BackendServer.Clock;
         readonly string uuid = "test-" + Guid.NewGuid().ToString("N");
+        readonly App app;
 
         public PassengerServiceTests()
         {
             AppFixture.Start();
             // the phone's clock is the line's clock
             BackendServer.Clock = () => DateTime.Now;
+            app = StartApp();
             new SystemConfigService()["UUID"] = uuid;
-            Phone.Invoke(() =>
-            {
-                if (Application.Current == null) Application.Current = new Application { MainPage = new NavigationPage(new ContentPage()) };
-            });
         }
 
-        public void Dispose()
-        {
-            BackendServer.Clock = clock;
-            Phone.Invoke(() => Application.Current.MainPage.Navigation.PopToRootAsync(false));
-        }
+        public void Dispose() => BackendServer.Clock = clock;
 
-        static T Open<T>(Func<T> page) where T : Page
+        T Open<T>(Func<T> page) where T : Page
         {
             var p = Phone.Invoke(page);
-            Phone.Invoke(() => Application.Current.MainPage.Navigation.PushAsync(p));
-            Assert.True(Phone.RunUntil(() => Application.Current.MainPage.Navigation.NavigationStack.Last() == p, Wait));
+            Phone.Invoke(() => Nav(app).PushAsync(p));
+            Until(() => Nav(app).CurrentPage == p);
             return p;
         }
 
         static string Answer()
         {
-            Assert.True(Phone.RunUntil(() => Phone.PendingAlerts.Count > 0, Wait));
+            Until(() => Phone.PendingAlerts.Count > 0);
             var alert = Phone.PendingAlerts.Last();
             alert.Answer("關閉");
             return alert.Message;
@@ -117,7 +111,7 @@ namespace TorveNex.App.Tests
             Phone.Invoke(() => cancel.SendClicked());
             Assert.Equal("預約已取消", Answer());
 
-            Assert.True(Phone.RunUntil(() => ((AppointmentInquiryViewModel)page.BindingContext).ReserveCollection[0].ReserverStates == "已取消", Wait));
+            Until(() => ((AppointmentInquiryViewModel)page.BindingContext).ReserveCollection[0].ReserverStates == "已取消");
             Assert.False(Phone.Invoke(() => CancelButton().IsVisible));
         }
     
@@ -128,10 +122,10 @@ namespace TorveNex.App.Tests
             var page = Open(() => new AppointmentAssistancePage());
             var consent = Phone.Invoke(() => Below(page).OfType<Button>().Single(b => b.Text == "個人資料收集暨使用同意"));
             Phone.Invoke(() => consent.SendClicked());
-            Assert.True(Phone.RunUntil(() => Application.Current.MainPage.Navigation.NavigationStack.Last() is PersonalInformationUsePage, Wait));
+            Until(() => Nav(app).CurrentPage is PersonalInformationUsePage);
             Phone.Invoke(() => consent.SendClicked());
             Phone.Run(TimeSpan.FromMilliseconds(200));
-            Assert.Single(Phone.Invoke(() => Application.Current.MainPage.Navigation.NavigationStack.OfType<PersonalInformationUsePage>().ToList()));
+            Assert.Single(Phone.Invoke(() => Nav(app).Navigation.NavigationStack.OfType<PersonalInformationUsePage>().ToList()));
         }
 
         [Theory]
