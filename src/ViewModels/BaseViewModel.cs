@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
@@ -102,9 +103,14 @@ namespace TorveNex.App.ViewModels
         /// <summary>
         /// 開啟側邊選單CommandInterface
         /// </summary>
-        public ICommand OpenMenuCommand => _OpenMenuCommand ??= new Command(() =>
+        public ICommand OpenMenuCommand => _OpenMenuCommand ??= new Command(async () =>
         {
-            // TODO(menu issue): push MenuPopupPage(new MenuPopupPageViewModel(FunctionMenuCollection))
+            // 側邊選單與本頁共用同一份功能選單，尚未建立時先建立
+            if (FunctionMenuCollection == null)
+            {
+                ExecuteFunctionMenuCommand();
+            }
+            await PopupNavigation.Instance.PushAsync(new MenuPopupPage(FunctionMenuCollection));
         });
 
         private Command _MemberFunctionCommand;
@@ -148,11 +154,38 @@ namespace TorveNex.App.ViewModels
         }
 
         /// <summary>
-        /// 建立功能選單(各功能的選單項目由其issue加入)
+        /// 建立功能選單：只由選單開啟的頁面各一個項目，依序顯示
         /// </summary>
         public void ExecuteFunctionMenuCommand()
         {
-            FunctionMenuCollection = new ObservableCollection<FunctionMenu>();
+            FunctionMenuCollection = new ObservableCollection<FunctionMenu>
+            {
+                NewFunctionMenu("SystemSetting", "設定", "選單推播、字型大小、版權宣告", "H_ICON6.png", () => new SystemSettingPage()),
+            };
+        }
+
+        /// <summary>
+        /// 功能選單項目：是否顯示於首頁(IsCheck)讀自系統設定的FunctionCode項目(選單設定頁寫入)，
+        /// 點擊時開啟頁面，該頁已在最上層時不重複開啟
+        /// </summary>
+        protected FunctionMenu NewFunctionMenu<TPage>(string functionCode, string title, string description, string iconSource, Func<TPage> createPage) where TPage : Page
+        {
+            return new FunctionMenu
+            {
+                FunctionCode = functionCode,
+                Title = title,
+                Description = description,
+                IconSource = iconSource,
+                IsCheck = GetMenuSystemSettingBool(SystemConfigService[functionCode]),
+                TapCommand = new Command(async () =>
+                {
+                    var navigation = Application.Current.MainPage.Navigation;
+                    if (navigation.NavigationStack.Count == 0 || navigation.NavigationStack.Last().GetType() != typeof(TPage))
+                    {
+                        await navigation.PushAsync(createPage());
+                    }
+                })
+            };
         }
 
         /// <summary>

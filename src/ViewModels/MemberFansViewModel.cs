@@ -7,7 +7,7 @@ using Xamarin.Forms;
 
 namespace TorveNex.App.ViewModels
 {
-    public class MemberFansViewModel
+    public class MemberFansViewModel : BaseViewModel
     {
         public SystemConfigService _SystemConfigServices;
 

@@ -111,6 +111,9 @@ public static class BackendServer
         api.MapGet("Event/GetEvents", (HttpRequest r) => Live().Select(e => Event(e, r)));
         api.MapGet("Event/GetEventsIndexAdvertise", (HttpRequest r) => Live().Where(e => e.Ad).Select(e => Event(e, r)));
         api.MapGet("Event/GetEventsGuidList", () => Live().Select(e => LineData.G("event", e.ID)));
+        // a push went out at 09:00 on each event's first day
+        api.MapGet("FcmPush/GetTop10", () => d.Events.Select(e => (e, t: e.Start.AddHours(9))).Where(x => x.t <= now()).OrderByDescending(x => x.t).Take(10)
+            .Select(x => new { x.e.ID, Guid = LineData.G("push", x.e.ID), x.e.Title, Body = x.e.Sub, PushTime = x.t, PushStatus = "已推播", CreateTime = x.e.Start, ModifyTime = x.t, EventID = x.e.ID.ToString(), NowBatchNumber = 1, MaxBatchNumber = 1 }));
 
         // ---- home page
         object Background(HttpRequest r) => new { ConfigItem = "CarouselIndexPicture", ConfigValue = "home-bg.png", FileActualPath = Base(r) + "img/home-bg.png", SiteStoreList = Array.Empty<object>() };
