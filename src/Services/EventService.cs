@@ -18,6 +18,14 @@ namespace TorveNex.App.Services
         }
 
         /// <summary>
+        /// 取得進行中活動
+        /// </summary>
+        public List<Event> GetEvents()
+        {
+            return ApiClient.Get<List<Event>>("Event", "GetEvents");
+        }
+
+        /// <summary>
         /// 取得首頁廣告活動
         /// </summary>
         public List<Event> GetEventsIndexAdvertise()

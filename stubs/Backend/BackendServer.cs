@@ -115,6 +115,10 @@ public static class BackendServer
         api.MapGet("FcmPush/GetTop10", () => d.Events.Select(e => (e, t: e.Start.AddHours(9))).Where(x => x.t <= now()).OrderByDescending(x => x.t).Take(10)
             .Select(x => new { x.e.ID, Guid = LineData.G("push", x.e.ID), x.e.Title, Body = x.e.Sub, PushTime = x.t, PushStatus = "已推播", CreateTime = x.e.Start, ModifyTime = x.t, EventID = x.e.ID.ToString(), NowBatchNumber = 1, MaxBatchNumber = 1 }));
 
+        // ---- bulletins: the published ones, newest first, each a page of the web site
+        api.MapGet("News/GetNewsList", (HttpRequest r) => d.Bulletins.Where(b => b.Time <= now()).OrderByDescending(b => b.Time)
+            .Select((b, i) => new { ID = LineData.G("news", b.ID), Sort = i + 1, ArticleType = b.Type, b.Title, URL = Base(r) + "web/" + b.Page, CreateTime = b.Time.ToString("yyyy/MM/dd") }));
+
         // ---- home page
         object Background(HttpRequest r) => new { ConfigItem = "CarouselIndexPicture", ConfigValue = "home-bg.png", FileActualPath = Base(r) + "img/home-bg.png", SiteStoreList = Array.Empty<object>() };
         api.MapGet("MainPage/GetMainPageInfo", (double? lat, double? lon, HttpRequest r) => new

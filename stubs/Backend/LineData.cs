@@ -8,6 +8,7 @@ using System.Text.Json;
 public record Station(string Code, string Name, string En, double Lat, double Lon, string Addr, string[] Exits, int[] Lk, string X);
 public record Ev(int ID, string Title, string Sub, string Content, DateTime Start, DateTime End, int Sort, bool Banner, string BannerUrl, bool Ad, string AdUrl);
 public record NewsItem(int ID, string Title, string Body, string Html, DateTime Time, string Url);
+public record Bulletin(int ID, string Title, string Type, DateTime Time, string Page);
 public record Service(string First, string Last, double SpeedKmh, int DwellSec);
 public record Maintenance(int Weekday, string From, string To, string Message);
 public record Emergency(string Status, string Url);
@@ -20,6 +21,7 @@ public class LineData
     public Station[] Stations;
     public Ev[] Events;
     public NewsItem[] News;
+    public Bulletin[] Bulletins;
     public Service Service;
     public Maintenance Maintenance;
     public Emergency Emergency;

@@ -7,5 +7,12 @@ namespace TorveNex.App.Services
     /// </summary>
     public class EventIsReadDataBaseService : DataBaseService<EventIsReadDataBase>
     {
+        /// <summary>
+        /// 記錄活動已讀
+        /// </summary>
+        public void SaveEventIsRead(string guid)
+        {
+            Connection.InsertOrReplace(new EventIsReadDataBase { Guid = guid });
+        }
     }
 }
