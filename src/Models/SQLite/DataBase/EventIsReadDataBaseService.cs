@@ -8,11 +8,11 @@ namespace TorveNex.App.Services
     public class EventIsReadDataBaseService : DataBaseService<EventIsReadDataBase>
     {
         /// <summary>
-        /// 記錄活動已讀
+        /// 儲存已讀的活動訊息
         /// </summary>
-        public void SaveEventIsRead(string guid)
+        public int SaveEventIsRead(EventIsReadDataBase eventIsReadDataBase)
         {
-            Connection.InsertOrReplace(new EventIsReadDataBase { Guid = guid });
+            return Connection.InsertOrReplace(eventIsReadDataBase);
         }
     }
 }
