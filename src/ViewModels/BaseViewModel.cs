@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
@@ -160,6 +161,8 @@ namespace TorveNex.App.ViewModels
         {
             FunctionMenuCollection = new ObservableCollection<FunctionMenu>
             {
+                NewFunctionMenu("Bulletin", "公告訊息", "最新公告", "H_ICON2.png", () => new BulletinPage(new List<Event>())),
+                NewFunctionMenu("Information", "活動訊息", "優惠好康、宣傳活動", "H_ICON2.png", () => new InformationPage(new List<Event>())),
                 NewFunctionMenu("SystemSetting", "設定", "選單推播、字型大小、版權宣告", "H_ICON6.png", () => new SystemSettingPage()),
             };
         }

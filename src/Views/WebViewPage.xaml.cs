@@ -20,9 +20,6 @@ namespace TorveNex.App.Views
             InitializeComponent();
             vm = new WebViewViewModel(url, isShowLoading);
             BindingContext = vm;
-            // The XAML already wires Navigating to this handler, so adding it here runs it twice
-            // per navigation and can open the same mail or PDF link twice.
-            customWebView.Navigating += webView_Navigating;
         }
 
         void webView_Navigating(object sender, WebNavigatingEventArgs args)

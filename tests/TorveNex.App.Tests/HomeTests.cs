@@ -341,7 +341,6 @@ namespace TorveNex.App.Tests
             var app = StartApp();
             Loaded(app);
             var vm = Vm(app);
-            Assert.Empty(vm.MainPageFunctionMenuCollection); // the menu's entries come with the menu issue
             int events = Count(vm, "GetInformationNotReadCount");
             Assert.True(events > 0);
             Phone.Invoke(() => vm.CarouselViewEventCommand.Execute(2));
