@@ -163,6 +163,9 @@ namespace TorveNex.App.ViewModels
             {
                 NewFunctionMenu("Bulletin", "公告訊息", "最新公告", "H_ICON2.png", () => new BulletinPage(new List<Event>())),
                 NewFunctionMenu("Information", "活動訊息", "優惠好康、宣傳活動", "H_ICON2.png", () => new InformationPage(new List<Event>())),
+                NewFunctionMenu("AppointmentAssistance", "預約協助", "無障礙服務預約", "H_ICON4.png", () => new AppointmentAssistancePage()),
+                NewFunctionMenu("AppointmentInquiry", "預約查詢", "預約紀錄、取消預約", "H_ICON4.png", () => new AppointmentInquiryPage()),
+                NewFunctionMenu("DelayCertificate", "誤點證明", "列車延誤證明", "H_ICON4.png", () => new DelayCertificatePage()),
                 NewFunctionMenu("SystemSetting", "設定", "選單推播、字型大小、版權宣告", "H_ICON6.png", () => new SystemSettingPage()),
             };
         }

@@ -1,3 +1,4 @@
+using TorveNex.App.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -10,6 +11,7 @@ namespace TorveNex.App.Views
         {
             // Builds the XAML-declared controls; must run before any code uses them.
             InitializeComponent();
+            BindingContext = new BaseViewModel();
         }
     }
 }

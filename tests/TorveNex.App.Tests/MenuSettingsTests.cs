@@ -92,7 +92,7 @@ namespace TorveNex.App.Tests
                 Screen.Back();
                 Screen.Back();
                 Until(() => Top(app) is IndexPage);
-                Assert.Equal(new[] { "活動訊息", "設定" }, Vm(app).MainPageFunctionMenuCollection.Select(m => m.Title));
+                Assert.Equal(Vm(app).FunctionMenuCollection.Where(m => m.FunctionCode != "Bulletin"), Vm(app).MainPageFunctionMenuCollection);
                 Menu("公告訊息");
                 Until(() => Top(app) is BulletinPage);
             }

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Host;
 using Platform;
+using Rg.Plugins.Popup.Services;
 using TorveNex.App.Models;
 using TorveNex.App.Services;
-using TorveNex.App.ViewModels;
 using TorveNex.App.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -12,88 +13,86 @@ using static TorveNex.App.Tests.AppFixture;
 
 namespace TorveNex.App.Tests
 {
-    /// <summary>預約協助、預約查詢與取消、誤點證明</summary>
+    /// <summary>Assistance booking, booking inquiry and cancel, delay certificate (issue 12), from the side menu of a started app.</summary>
     public class PassengerServiceTests : IDisposable
     {
         readonly Func<DateTime> clock = BackendServer.Clock;
         readonly string uuid = "test-" + Guid.NewGuid().ToString("N");
-        readonly App app;
 
         public PassengerServiceTests()
         {
             AppFixture.Start();
             // the phone's clock is the line's clock
             BackendServer.Clock = () => DateTime.Now;
-            app = StartApp();
-            new SystemConfigService()["UUID"] = uuid;
         }
 
         public void Dispose() => BackendServer.Clock = clock;
 
-        T Open<T>(Func<T> page) where T : Page
+        /// <summary>A started app on its loaded home page with this test's device uuid, the entry opened from the side menu.</summary>
+        App Open<TPage>(string entry)
         {
-            var p = Phone.Invoke(page);
-            Phone.Invoke(() => Nav(app).PushAsync(p));
-            Until(() => Nav(app).CurrentPage == p);
-            return p;
+            var app = StartApp();
+            Loaded(app);
+            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
+            new SystemConfigService()["UUID"] = uuid;
+            Tap("OpenMenu");
+            Until(() => Popups().LastOrDefault() is MenuPopupPage);
+            Tap(entry);
+            Until(() => Top(app) is TPage);
+            return app;
         }
+
+        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
 
         static string Answer()
         {
-            Until(() => Phone.PendingAlerts.Count > 0);
-            var alert = Phone.PendingAlerts.Last();
-            alert.Answer("關閉");
-            return alert.Message;
+            Until(() => LastAlert() != null);
+            var message = LastAlert().Message;
+            Tap("關閉");
+            return message;
         }
 
         static IEnumerable<Element> Below(Element e) =>
             ((IElementController)e).LogicalChildren.SelectMany(k => new[] { k }.Concat(Below(k)));
 
-        Reserve Book(int daysAhead)
+        Reserve Book(int daysAhead, string from = "105", string to = "110")
         {
-            var r = new ReserveService().AddReserve(new Reserve
+            return new ReserveService().AddReserve(new Reserve
             {
-                ServiceDateTime = DateTime.Today.AddDays(daysAhead).AddHours(10), StartSitesid = "105", EndSitesid = "110",
+                ServiceDateTime = DateTime.Today.AddDays(daysAhead).AddHours(10), StartSitesid = from, EndSitesid = to,
                 UserName = "林小安", UserMobile = "0912345678", DeviceId = uuid
-            });
-            Assert.Equal("0000", r.Code);
-            return r.Data;
+            }).Data;
+        }
+
+        void FillForm()
+        {
+            Assert.True(Screen.Pick("出發站", "松濤"));
+            Assert.True(Screen.Pick("到達站", "市政中心"));
+            Assert.True(Screen.Type("姓名", "王小明"));
+            Assert.True(Screen.Type("連絡電話", "0912000111"));
         }
 
         [Fact]
         public void BookAssistance()
         {
-            var vm = (AppointmentAssistanceViewModel)Open(() => new AppointmentAssistancePage()).BindingContext;
-            Phone.Invoke(() =>
-            {
-                Assert.Equal(DateTime.Today.AddDays(1), vm.AppointmentDate);
-                vm.SelectedStartSite = vm.StartSiteCollection.First(s => s.SiteName == "松濤");
-                vm.SelectedEndSite = vm.EndSiteCollection.First(s => s.SiteName == "市政中心");
-                vm.Name = "王小明";
-                vm.Phone = "0912000111";
-                vm.IsPrivacyCheck = true;
-                vm.SendCommand.Execute(null);
-            });
-            Assert.StartsWith("預約申請已送出", Answer());
+            Open<AppointmentAssistancePage>("預約協助");
+            FillForm();
+            Tap("我已詳細閱讀並同意");
+            Tap("送出");
+            Assert.Equal("預約申請已送出，請至預約查詢確認預約狀態", Answer());
 
             var booked = Assert.Single(new ReserveService().GetReserveList(uuid));
-            Assert.Equal(("104", "松濤", "110", "市政中心", "王小明", "申請中"),
-                (booked.StartSitesid, booked.StartSitesName, booked.EndSitesid, booked.EndSitesName, booked.UserName, booked.ReserverStates));
-            Assert.Equal(DateTime.Today.AddDays(1) + vm.AppointmentTime, booked.ServiceDateTime);
+            Assert.Equal(("104", "松濤", "110", "市政中心", "王小明", "0912000111", "申請中"),
+                (booked.StartSitesid, booked.StartSitesName, booked.EndSitesid, booked.EndSitesName, booked.UserName, booked.UserMobile, booked.ReserverStates));
+            Assert.Equal(DateTime.Today.AddDays(1).AddHours(DateTime.Now.Hour), booked.ServiceDateTime);
         }
 
         [Fact]
         public void BookingWithoutConsentIsRejected()
         {
-            var vm = (AppointmentAssistanceViewModel)Open(() => new AppointmentAssistancePage()).BindingContext;
-            Phone.Invoke(() =>
-            {
-                vm.SelectedStartSite = vm.StartSiteCollection[0];
-                vm.SelectedEndSite = vm.EndSiteCollection[3];
-                vm.Name = "王小明";
-                vm.Phone = "0912000111";
-                vm.SendCommand.Execute(null);
-            });
+            Open<AppointmentAssistancePage>("預約協助");
+            FillForm();
+            Tap("送出");
             Assert.Equal("請詳細閱讀並同意個人資料收集暨使用", Answer());
             Assert.Empty(new ReserveService().GetReserveList(uuid));
         }
@@ -102,27 +101,33 @@ namespace TorveNex.App.Tests
         public void InquireAndCancelBooking()
         {
             Book(2);
-            var page = Open(() => new AppointmentInquiryPage());
-            Button CancelButton() => Below(((ViewCell)((ITemplatedItemsView<Cell>)Below(page).OfType<ListView>().Single()).TemplatedItems[0]).View)
-                .OfType<Button>().Single();
-            var cancel = Phone.Invoke(CancelButton);
-            Assert.True(Phone.Invoke(() => cancel.IsVisible));
+            Open<AppointmentInquiryPage>("預約查詢");
+            Assert.Contains("105→110", Screen.Render());
+            Assert.Contains("申請中", Screen.Render());
 
-            Phone.Invoke(() => cancel.SendClicked());
+            Tap("取消");
             Assert.Equal("預約已取消", Answer());
 
-            Until(() => ((AppointmentInquiryViewModel)page.BindingContext).ReserveCollection[0].ReserverStates == "已取消");
-            Assert.False(Phone.Invoke(() => CancelButton().IsVisible));
+            Until(() => Screen.Render().Contains("已取消"));
+            Assert.DoesNotContain("[取消]", Screen.Render());
         }
-    
+
+        [Fact]
+        public void DelayCertificate()
+        {
+            Open<DelayCertificatePage>("誤點證明");
+            Assert.Contains("誤點證明.pdf(100.32KB)", Screen.Render());
+            Tap("OpenMenu");
+            Until(() => Popups().LastOrDefault() is MenuPopupPage);
+        }
 
         [Fact]
         public void ConsentButtonOpensTheConsentPageOnce()
         {
-            var page = Open(() => new AppointmentAssistancePage());
-            var consent = Phone.Invoke(() => Below(page).OfType<Button>().Single(b => b.Text == "個人資料收集暨使用同意"));
+            var app = Open<AppointmentAssistancePage>("預約協助");
+            var consent = Phone.Invoke(() => Below(Top(app)).OfType<Button>().Single(b => b.Text == "個人資料收集暨使用同意"));
             Phone.Invoke(() => consent.SendClicked());
-            Until(() => Nav(app).CurrentPage is PersonalInformationUsePage);
+            Until(() => Top(app) is PersonalInformationUsePage);
             Phone.Invoke(() => consent.SendClicked());
             Phone.Run(TimeSpan.FromMilliseconds(200));
             Assert.Single(Phone.Invoke(() => Nav(app).Navigation.NavigationStack.OfType<PersonalInformationUsePage>().ToList()));
@@ -153,8 +158,8 @@ namespace TorveNex.App.Tests
             Assert.All(new ReserveService().GetReserveList(uuid), r => Assert.Equal("預約成功", r.ReserverStates));
 
             BackendServer.Clock = () => served.ServiceDateTime.AddMinutes(1);
-            var page = Open(() => new AppointmentInquiryPage());
-            var rows = Phone.Invoke(() => ((ITemplatedItemsView<Cell>)Below(page).OfType<ListView>().Single()).TemplatedItems
+            var app = Open<AppointmentInquiryPage>("預約查詢");
+            var rows = Phone.Invoke(() => ((ITemplatedItemsView<Cell>)Below(Top(app)).OfType<ListView>().Single()).TemplatedItems
                 .Select(c => (((Reserve)c.BindingContext).ReserverStates, Below(((ViewCell)c).View).OfType<Button>().Single().IsVisible)).ToList());
             Assert.Equal(new[] { ("已完成", false), ("預約成功", true) }, rows);
             Assert.Equal("已完成的預約無法取消", new ReserveService().CancelReserve(served).Message);
