@@ -3,8 +3,8 @@ using System.Text.Encodings.Web;
 
 public static class BackendServer
 {
-    /// <summary>The backend's clock, local time of the line (UTC+8); tests may replace it.</summary>
-    public static Func<DateTime> Clock = () => DateTime.SpecifyKind(DateTime.UtcNow.AddHours(8), DateTimeKind.Unspecified);
+    /// <summary>The backend's clock: local time, the time the phone shows too; tests may replace it.</summary>
+    public static Func<DateTime> Clock = () => DateTime.Now;
 
     public static void Main(string[] args)
     {
