@@ -4,8 +4,8 @@ using System.Text.Encodings.Web;
 
 public static class BackendServer
 {
-    /// <summary>The backend's clock, local time of the line (UTC+8); tests may replace it.</summary>
-    public static Func<DateTime> Clock = () => DateTime.SpecifyKind(DateTime.UtcNow.AddHours(8), DateTimeKind.Unspecified);
+    /// <summary>The backend's clock: local time, the time the phone shows too; tests may replace it.</summary>
+    public static Func<DateTime> Clock = () => DateTime.Now;
 
     public static void Main(string[] args)
     {
@@ -75,6 +75,7 @@ public static class BackendServer
             };
         }
         api.MapGet("Site/GetSites", (HttpRequest r) => d.Stations.Select((_, i) => SiteVm(i, r)));
+        api.MapGet("Site/GetSiteForDdl", (HttpRequest r) => d.Stations.Select((_, i) => SiteVm(i, r)));
         api.MapGet("Site/GetLocationInformation", (double lat, double lon) => Location(lat, lon) is { } l ? Results.Ok(l) : Results.NotFound());
 
         // ---- operating status: running in service hours, else closed
@@ -112,6 +113,13 @@ public static class BackendServer
         api.MapGet("Event/GetEvents", (HttpRequest r) => Live().Select(e => Event(e, r)));
         api.MapGet("Event/GetEventsIndexAdvertise", (HttpRequest r) => Live().Where(e => e.Ad).Select(e => Event(e, r)));
         api.MapGet("Event/GetEventsGuidList", () => Live().Select(e => LineData.G("event", e.ID)));
+        // a push went out at 09:00 on each event's first day
+        api.MapGet("FcmPush/GetTop10", () => d.Events.Select(e => (e, t: e.Start.AddHours(9))).Where(x => x.t <= now()).OrderByDescending(x => x.t).Take(10)
+            .Select(x => new { x.e.ID, Guid = LineData.G("push", x.e.ID), x.e.Title, Body = x.e.Sub, PushTime = x.t, PushStatus = "已推播", CreateTime = x.e.Start, ModifyTime = x.t, EventID = x.e.ID.ToString(), NowBatchNumber = 1, MaxBatchNumber = 1 }));
+
+        // ---- bulletins: the published ones, newest first, each a page of the web site
+        api.MapGet("News/GetNewsList", (HttpRequest r) => d.Bulletins.Where(b => b.Time <= now()).OrderByDescending(b => b.Time)
+            .Select((b, i) => new { ID = LineData.G("news", b.ID), Sort = i + 1, ArticleType = b.Type, b.Title, URL = Base(r) + "web/" + b.Page, CreateTime = b.Time.ToString("yyyy/MM/dd") }));
 
         // ---- home page
         object Background(HttpRequest r) => new { ConfigItem = "CarouselIndexPicture", ConfigValue = "home-bg.png", FileActualPath = Base(r) + "img/home-bg.png", SiteStoreList = Array.Empty<object>() };
@@ -177,6 +185,51 @@ public static class BackendServer
             : R(Published().Select(n => new { ID = n.ID.ToString(), n.Title, n.Body, PushTime = n.Time, UrlLink = Abs(n.Url, r), IsRead = Read(phone).Contains(n.ID) })));
         api.MapGet("Member/GetMemberNewsNotReadCount", (string phone) => string.IsNullOrEmpty(phone) ? R(0, "0002", "請輸入手機號碼")
             : R(Published().Count(n => !Read(phone).Contains(n.ID))));
+
+        // ---- assistance bookings (kept in memory per device)
+        object Reserve(State.Booking b)
+        {
+            var (a, z) = (d.Stations[d.Index(b.Start)], d.Stations[d.Index(b.End)]);
+            return new
+            {
+                b.ID, b.Guid, b.ServiceDateTime, StartSitesid = a.Code, StartSitesName = a.Name, EndSitesid = z.Code, EndSitesName = z.Name, b.UserName, b.UserMobile,
+                ReserverStates = State.BookingState(b, now()), CancelService = b.Cancelled != null, b.DeviceId, IsEnabled = true, IsDeleted = false,
+                b.CreateTime, Creator = b.DeviceId, ModifyTime = b.Cancelled, Modifier = b.Cancelled == null ? null : b.DeviceId,
+            };
+        }
+        api.MapPost("Reserve/AddReserve", (ReserveReq q) =>
+        {
+            var today = now().Date;
+            if (string.IsNullOrEmpty(q.DeviceId)) return R(null, "0001", "無法識別裝置，請重新開啟APP");
+            if (d.Index(q.StartSitesid ?? "") < 0 || d.Index(q.EndSitesid ?? "") < 0) return R(null, "0002", "請選擇出發站與到達站");
+            if (q.StartSitesid == q.EndSitesid) return R(null, "0003", "出發站與到達站不可相同");
+            if (string.IsNullOrWhiteSpace(q.UserName) || string.IsNullOrWhiteSpace(q.UserMobile)) return R(null, "0004", "請填寫姓名與連絡電話");
+            if (q.ServiceDateTime.Date <= today || q.ServiceDateTime.Date > today.AddDays(10)) return R(null, "0005", "僅受理十日內（不含今日）之預約");
+            lock (st)
+            {
+                var b = new State.Booking { ID = st.Bookings.Count + 1, Guid = Guid.NewGuid(), ServiceDateTime = q.ServiceDateTime, Start = q.StartSitesid, End = q.EndSitesid,
+                    UserName = q.UserName, UserMobile = q.UserMobile, DeviceId = q.DeviceId, CreateTime = now() };
+                st.Bookings.Add(b);
+                return R(Reserve(b), "0000", "預約申請已送出，請至預約查詢確認預約狀態");
+            }
+        });
+        api.MapGet("Reserve/GetReserveList", (string deviceId) =>
+        {
+            lock (st) return st.Bookings.Where(b => b.DeviceId == deviceId).OrderBy(b => b.ServiceDateTime).Select(Reserve).ToList();
+        });
+        api.MapPost("Reserve/CancelReserve", (CancelReq q) =>
+        {
+            lock (st)
+            {
+                var b = st.Bookings.FirstOrDefault(b => b.Guid == q.Guid && b.DeviceId == q.DeviceId);
+                if (b == null) return R(null, "0001", "查無此預約");
+                var state = State.BookingState(b, now());
+                if (state != "申請中" && state != "預約成功") return R(Reserve(b), "0002", $"{state}的預約無法取消");
+                b.Cancelled = now();
+                return R(Reserve(b), "0000", "預約已取消");
+            }
+        });
+
         // ---- buses: stops within 500 m, the routes through them, each stop's next bus by the timetable and the clock
         string StopName(string id) => d.BusStop(id)[1].GetString();
         object Transfer(string siteCode, BusRoute r, string stop)
@@ -206,7 +259,7 @@ public static class BackendServer
             return new
             {
                 StopUID = s, StopID = s, StopName = new { Zh_tw = StopName(s) }, RouteID = r.No, Direction = dir, StopSequence = k + 1, EstimateTime = min * 60,
-                DisplayEstimateText = min?.ToString(), NextBusTime = new DateTimeOffset(at, TimeSpan.FromHours(8)), PlateNumb = plate ?? "-1", IsShowPlateNumb = plate != null,
+                DisplayEstimateText = min?.ToString(), NextBusTime = new DateTimeOffset(at), PlateNumb = plate ?? "-1", IsShowPlateNumb = plate != null,
             };
         });
         api.MapGet("Bus/GetBusRouteEstimated", (string subRouteName) => d.BusRoutes.FirstOrDefault(r => r.No == subRouteName) is { } r
@@ -218,5 +271,7 @@ public static class BackendServer
             : Results.NotFound());
     }
 
+    record ReserveReq(DateTime ServiceDateTime, string StartSitesid, string EndSitesid, string UserName, string UserMobile, string DeviceId);
+    record CancelReq(Guid Guid, string DeviceId);
     record TokenReq(string Token, string UUID, bool? IsPush);
 }

@@ -8,6 +8,7 @@ using System.Text.Json;
 public record Station(string Code, string Name, string En, double Lat, double Lon, string Addr, string[] Exits, int[] Lk, string X);
 public record Ev(int ID, string Title, string Sub, string Content, DateTime Start, DateTime End, int Sort, bool Banner, string BannerUrl, bool Ad, string AdUrl);
 public record NewsItem(int ID, string Title, string Body, string Html, DateTime Time, string Url);
+public record Bulletin(int ID, string Title, string Type, DateTime Time, string Page);
 public record Service(string First, string Last, double SpeedKmh, int DwellSec);
 public record Maintenance(int Weekday, string From, string To, string Message);
 public record Emergency(string Status, string Url);
@@ -21,6 +22,7 @@ public class LineData
     public Station[] Stations;
     public Ev[] Events;
     public NewsItem[] News;
+    public Bulletin[] Bulletins;
     public Service Service;
     public Maintenance Maintenance;
     public Emergency Emergency;
@@ -143,12 +145,21 @@ public class LineData
     static byte[] BE(uint v) => [(byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v];
 }
 
-/// <summary>What users create while the backend runs: device tokens, read marks of member news, the emergency switch.</summary>
+/// <summary>What users create while the backend runs: device tokens, read marks of member news, the emergency switch, assistance bookings.</summary>
 public class State
 {
     public record Token(string UUID, string Value, bool IsPush, DateTime UpdateTime);
     public readonly Dictionary<string, Token> Tokens = new();
     public readonly Dictionary<string, HashSet<int>> NewsRead = new();
     public Emergency Emergency;
+
+    /// <summary>An assistance booking of one device; Cancelled is when the device cancelled it.</summary>
+    public class Booking { public int ID; public Guid Guid; public DateTime ServiceDateTime, CreateTime; public DateTime? Cancelled; public string Start, End, UserName, UserMobile, DeviceId; }
+    public readonly List<Booking> Bookings = new();
+
+    /// <summary>A booking is 申請中 until the station confirms it a minute after it came in (預約成功), 已完成 from its time on, 已取消 once cancelled.</summary>
+    public static string BookingState(Booking b, DateTime now) =>
+        b.Cancelled != null ? "已取消" : now >= b.ServiceDateTime ? "已完成" : now >= b.CreateTime.AddMinutes(1) ? "預約成功" : "申請中";
+
     public State(LineData d) => Emergency = d.Emergency;
 }

@@ -50,8 +50,6 @@ namespace TorveNex.App.Tests
                 .SelectMany(l => ((ITemplatedItemsView<Cell>)l).TemplatedItems.Select(c => Text(((ViewCell)c).View))).ToList();
         });
 
-        static string Local(int hour, int minute) => new DateTimeOffset(2025, 5, 1, hour, minute, 0, TimeSpan.FromHours(8)).LocalDateTime.ToString("HH:mm");
-
         [Fact]
         public void GuideBusListsTheRoutesAtTheNearestStationAndFollowsThePicker()
         {
@@ -116,11 +114,11 @@ namespace TorveNex.App.Tests
             Assert.Equal(("往高鐵晴川", "往書院"), (vm.InboundBusSite, vm.OutboundBusSite));
             Assert.Equal(new[] { "書院", "市府大道", "市政中心轉運站", "晴川公園", "南湖路口", "晴川車站", "高鐵晴川" }, vm.InboundCollection.Select(s => s.StopName.Zh_tw));
             var rows = Rows(page);
-            Assert.Equal($"書院 {Local(10, 10)}", rows[0]);
+            Assert.Equal("書院 10:10", rows[0]);
             Assert.Equal("市府大道 5分 KKA-7313", rows[1]);
 
             Phone.Invoke(() => vm.Index = 1);
-            Assert.Equal($"高鐵晴川 {Local(10, 10)}", Rows(page)[0]);
+            Assert.Equal("高鐵晴川 10:10", Rows(page)[0]);
             Phone.Invoke(() => vm.Index = 0);
 
             Until(() => vm.ReloadCountDown < 15);
@@ -152,7 +150,7 @@ namespace TorveNex.App.Tests
 
             var flow = Push<TransferQuideBusFlowViewModel>(app, () => new TransferQuideBusFlowPage(CivicCenter(), vm.PtxBusInfoCollection[1]));
             var first = flow.InboundCollection[0];
-            Assert.Equal(Local(5, 30), first.DisplayEstimateText);
+            Assert.Equal("05:30", first.DisplayEstimateText);
             Assert.False(first.IsShowPlateNumb);
             Assert.Equal("", first.PlateNumb);
         }
