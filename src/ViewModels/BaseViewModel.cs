@@ -163,6 +163,12 @@ namespace TorveNex.App.ViewModels
             {
                 NewFunctionMenu("Bulletin", "公告訊息", "最新公告", "H_ICON2.png", () => new BulletinPage(new List<Event>())),
                 NewFunctionMenu("Information", "活動訊息", "優惠好康、宣傳活動", "H_ICON2.png", () => new InformationPage(new List<Event>())),
+                NewFunctionMenu("TransferGuide", "轉乘導引", "公車、自行車、台鐵、高鐵、停車場", "H_ICON3.png", () =>
+                {
+                    // 轉乘導引以最近車站開啟，站點清單尚未載入時先載入
+                    if (SiteCollection == null) LoadSite();
+                    return new TransferGuidIndexPage(new SiteViewModel { SiteCode = SystemConfigService[Cores.Strings.AdjacentSiteCode], SiteName = SystemConfigService[Cores.Strings.AdjacentSiteName] }, SiteCollection);
+                }),
                 NewFunctionMenu("AppointmentAssistance", "預約協助", "無障礙服務預約", "H_ICON4.png", () => new AppointmentAssistancePage()),
                 NewFunctionMenu("AppointmentInquiry", "預約查詢", "預約紀錄、取消預約", "H_ICON4.png", () => new AppointmentInquiryPage()),
                 NewFunctionMenu("DelayCertificate", "誤點證明", "列車延誤證明", "H_ICON4.png", () => new DelayCertificatePage()),

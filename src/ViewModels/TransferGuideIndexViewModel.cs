@@ -20,6 +20,8 @@ namespace TorveNex.App.ViewModels
     {
         public SiteViewModel Site { get; set; }
         public ICommand TransferGuideBusCommand { get; set; }
+        public ICommand MainLineBusCommand { get; set; }
+        public ICommand TransferQuideBikeCommand { get; set; }
         public ICommand TransferGuideTrainCommand { get; set; }
         public ICommand TransferGuideHighSpeedRailCommand { get; set; }
         public ICommand TransferGuideParkingCommand { get; set; }
@@ -36,6 +38,9 @@ namespace TorveNex.App.ViewModels
             // Each async lambda is awaited inside the Command, so the busy flag is released only
             // after the navigation finishes.
             TransferGuideBusCommand = new Command(async () => await ExecuteTransferGuideBusCommand());
+            // 幹線公車開啟與公車相同的公車轉乘頁
+            MainLineBusCommand = new Command(async () => await ExecuteTransferGuideBusCommand());
+            TransferQuideBikeCommand = new Command(async () => await ExecuteTransferQuideBikeCommand());
             TransferGuideTrainCommand = new Command(async () => await ExecuteTransferGuideTrainCommand());
             TransferGuideHighSpeedRailCommand = new Command(async () => await ExecuteTransferGuideHighSpeedRailCommand());
             TransferGuideParkingCommand = new Command(async () => await ExecuteTransferGuideParkingCommand());
@@ -108,7 +113,8 @@ namespace TorveNex.App.ViewModels
 
                 await ShowLoading();
                 // Same duplicate-page check as the bus guide, using the train page type.
-                if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideTrainPage))
+                // TODO(issue 11): TransferGuideTrainPage 進入建置後取消下列兩處註解
+                //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideTrainPage))
                 {
                     var siteViewModel = new SiteViewModel()
                     {
@@ -118,7 +124,7 @@ namespace TorveNex.App.ViewModels
                         PositionLon = SystemConfigService[Strings.AdjacentLongitude],
                         PositionLat = SystemConfigService[Strings.AdjacentLatitude]
                     };
-                    await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideTrainPage(siteViewModel, SiteCollection));
+                    //await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideTrainPage(siteViewModel, SiteCollection));
                 }
                 await HideLoading();
             }
@@ -145,7 +151,8 @@ namespace TorveNex.App.ViewModels
 
                 await ShowLoading();
                 // Same duplicate-page check as the bus guide, using the high-speed rail page type.
-                if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideHighSpeedRailPage))
+                // TODO(issue 11): TransferGuideHighSpeedRailPage 進入建置後取消下列兩處註解
+                //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideHighSpeedRailPage))
                 {
                     var siteViewModel = new SiteViewModel()
                     {
@@ -155,7 +162,44 @@ namespace TorveNex.App.ViewModels
                         PositionLon = SystemConfigService[Strings.AdjacentLongitude],
                         PositionLat = SystemConfigService[Strings.AdjacentLatitude]
                     };
-                    await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideHighSpeedRailPage(siteViewModel, SiteCollection));
+                    //await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideHighSpeedRailPage(siteViewModel, SiteCollection));
+                }
+                await HideLoading();
+            }
+            catch (Exception ex)
+            {
+            }
+            finally
+            {
+                IsBusy = false;
+            }
+        }
+
+        private async Task ExecuteTransferQuideBikeCommand()
+        {
+            if (IsBusy)
+                return;
+            IsBusy = true;
+            try
+            {
+                if (ConnectStatus == Xamarin.Essentials.NetworkAccess.Local || ConnectStatus == Xamarin.Essentials.NetworkAccess.None) { this.PopError("連線異常，請檢查網路連線"); return; }
+
+                // 關閉 Menu
+                if (PopupNavigation.PopupStack.Count > 0 && PopupNavigation.PopupStack.Last().GetType() == typeof(Views.MenuPopupPage)) await PopupNavigation.Instance.PopAsync(true);
+
+                await ShowLoading();
+                // TODO(issue 10): BikePage 進入建置後取消下列兩處註解
+                //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.BikePage))
+                {
+                    var siteViewModel = new SiteViewModel()
+                    {
+                        SiteLine = SystemConfigService[Strings.AdjacentStationLine],
+                        SiteCode = SystemConfigService[Strings.AdjacentSiteCode],
+                        SiteName = SystemConfigService[Strings.AdjacentSiteName],
+                        PositionLon = SystemConfigService[Strings.AdjacentLongitude],
+                        PositionLat = SystemConfigService[Strings.AdjacentLatitude]
+                    };
+                    //await Application.Current.MainPage.Navigation.PushAsync(new Views.BikePage(siteViewModel, SiteCollection));
                 }
                 await HideLoading();
             }
@@ -182,7 +226,8 @@ namespace TorveNex.App.ViewModels
 
                 await ShowLoading();
                 // Same duplicate-page check as the bus guide, using the parking page type.
-                if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideParkingPage))
+                // TODO(issue 10): TransferGuideParkingPage 進入建置後取消下列兩處註解
+                //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideParkingPage))
                 {
                     var siteViewModel = new SiteViewModel()
                     {
@@ -192,7 +237,7 @@ namespace TorveNex.App.ViewModels
                         PositionLon = SystemConfigService[Strings.AdjacentLongitude],
                         PositionLat = SystemConfigService[Strings.AdjacentLatitude]
                     };
-                    await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideParkingPage(siteViewModel, SiteCollection));
+                    //await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideParkingPage(siteViewModel, SiteCollection));
                 }
                 await HideLoading();
             }
@@ -219,11 +264,12 @@ namespace TorveNex.App.ViewModels
 
                 await ShowLoading();
                 // Same duplicate-page check as the bus guide, using the taxi page type as named.
-                if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTaxiPage))
+                // TODO(issue 10): TransferQuideTaxiPage 進入建置後取消下列兩處註解
+                //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTaxiPage))
                 {
                     // The taxi guide gets null instead of a station and the site collection,
                     // unlike the other four guides.
-                    await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTaxiPage(null));
+                    //await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTaxiPage(null));
                 }
                 await HideLoading();
             }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Host;
 using Platform;
+using Rg.Plugins.Popup.Services;
 using TorveNex.App.Models;
 using TorveNex.App.Renderer;
 using TorveNex.App.ViewModels;
@@ -50,28 +52,55 @@ namespace TorveNex.App.Tests
                 .SelectMany(l => ((ITemplatedItemsView<Cell>)l).TemplatedItems.Select(c => Text(((ViewCell)c).View))).ToList();
         });
 
-        [Fact]
-        public void GuideBusListsTheRoutesAtTheNearestStationAndFollowsThePicker()
+        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
+
+        /// <summary>A started app on its loaded home page (nearest station 市政中心), the transfer guide opened from the side menu.</summary>
+        static App TransferGuide()
         {
             var app = StartApp();
             Loaded(app);
-            var vm = Push<TransferGuideBusViewModel>(app, () => new TransferGuideBusPage(new SiteViewModel { SiteCode = "110", SiteName = "市政中心" }, Vm(app).SiteCollection));
+            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
+            Tap("OpenMenu");
+            Until(() => Popups().LastOrDefault() is MenuPopupPage);
+            Tap("轉乘導引");
+            Until(() => Top(app) is TransferGuidIndexPage && !Popups().Any());
+            return app;
+        }
 
+        [Fact]
+        public void TransferMenuOpensTheGuideWhoseMainLineBusCardOpensTheBusGuide()
+        {
+            var app = TransferGuide();
+            Tap("幹線公車轉乘資訊");
+            Until(() => Top(app) is TransferGuideBusPage && !Popups().Any());
+            var vm = (TransferGuideBusViewModel)Top(app).BindingContext;
             Assert.Equal("市政中心", vm.SelectedSite.SiteName);
             Assert.Equal(new[] { "35", "300" }, vm.PtxBusInfoCollection.Select(b => b.SubRouteNameTW));
-            Assert.Equal("市府大道 往市政中心轉運站 約6分", vm.PtxBusInfoCollection[0].DosplayFromText);
+        }
+
+        [Fact]
+        public void GuideBusListsTheRoutesAtTheNearestStationAndFollowsThePicker()
+        {
+            var app = TransferGuide();
+            Tap("公車轉乘資訊");
+            Until(() => Top(app) is TransferGuideBusPage && !Popups().Any());
+            var vm = (TransferGuideBusViewModel)Top(app).BindingContext;
+
+            Assert.Equal(new[] { "35 市府大道 往市政中心轉運站 約6分", "300 市府大道 往書院 約3分" }, Rows(Top(app)));
             Assert.True(vm.PtxBusInfoCollection[1].IsShowMetorBus);
 
-            Phone.Invoke(() => vm.SelectedSite = vm.SiteCollection.First(s => s.SiteCode == "104"));
-            Assert.True(vm.PtxBusInfoIsShow);
-            Phone.Invoke(() => vm.SelectedSite = vm.SiteCollection.First(s => s.SiteCode == "119"));
+            Assert.True(Screen.Pick("市政中心", "松濤"));
+            Assert.Contains("查無資料", Screen.Render());
+            Assert.True(Screen.Pick("松濤", "高鐵晴川"));
             Assert.Equal(new[] { "81", "300" }, vm.PtxBusInfoCollection.Select(b => b.SubRouteNameTW));
             Assert.False(vm.PtxBusInfoIsShow);
 
-            Run(vm.BusSiteCommand, vm.PtxBusInfoCollection[1]);
+            Tap("300");
             Until(() => Top(app) is TransferQuideBusFlowPage);
             Assert.Equal("高鐵晴川", ((TransferQuideBusFlowViewModel)Top(app).BindingContext).Site.SiteName);
-            Run(vm.OpenBusUrlCommand, null);
+            Screen.Back();
+            Until(() => Top(app) is TransferGuideBusPage);
+            Tap("公車官網");
             Until(() => Phone.Opened.LastOrDefault()?.EndsWith("web/bus") == true);
         }
 
