@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using TorveNex.App.Models;
 
@@ -19,9 +20,17 @@ namespace TorveNex.App.Services
         /// <summary>
         /// 取得全線車站(依路線順序)
         /// </summary>
-        public List<Site> GetSites()
+        public List<SiteViewModel> GetSites()
         {
-            return ApiClient.Get<List<Site>>("Site", "GetSites") ?? new List<Site>();
+            return ApiClient.Get<List<SiteViewModel>>("Site", "GetSites");
+        }
+
+        /// <summary>
+        /// 取得車站資訊(設施、出入口、置物櫃、首末班車與班距)
+        /// </summary>
+        public SiteViewModel GetSiteInformation(Guid siteGuid)
+        {
+            return ApiClient.Get<SiteViewModel>("Site", "GetSiteInformation", new { siteGuid });
         }
     }
 }

@@ -35,6 +35,7 @@ namespace TorveNex.App.ViewModels
             set
             {
                 _SiteNote = value;
+                OnPropertyChanged(nameof(SiteNote));
             }
         }
 
@@ -752,13 +753,14 @@ namespace TorveNex.App.ViewModels
 
             // Push only when the stack is empty or its top page is not of the compared type, so a
             // repeated tap does not stack duplicate pages.
-            if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
-                Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideBusPage))
+            // TODO(issue 9): TransferQuideBusPage 進入建置後取消下列三行的註解
+            //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
+            //    Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideBusPage))
             {
                 await ShowLoading();
                 // PushAsync is not awaited, so the loading indicator is hidden as soon as the push
                 // starts.
-                Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideBusSitePage(site));
+                //Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideBusPage(site));
                 await HideLoading();
             }
             IsBusy = false;
@@ -777,7 +779,8 @@ namespace TorveNex.App.ViewModels
             }
             IsBusy = true;
             await ShowLoading();
-            Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideBikePage(site));
+            // TODO(issue 10): TransferQuideBikePage 進入建置後取消註解
+            //Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideBikePage(site));
             // IsBusy is cleared before the loading indicator is hidden here. In the parking
             // command the order is reversed.
             IsBusy = false;
@@ -799,11 +802,12 @@ namespace TorveNex.App.ViewModels
 
             await ShowLoading();
 
-            if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
-                Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTrainPage))
-            {
-                Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTrainPage(site));
-            }
+            // TODO(issue 11): TransferQuideTrainPage 進入建置後取消下列註解
+            //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
+            //    Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTrainPage))
+            //{
+            //    Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTrainPage(site));
+            //}
             IsBusy = false;
             await HideLoading();
         }
@@ -822,11 +826,12 @@ namespace TorveNex.App.ViewModels
             IsBusy = true;
             await ShowLoading();
 
-            if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
-                Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideHighSpeedRailPage))
-            {
-                Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideHighSpeedRailPage(site));
-            }
+            // TODO(issue 11): TransferQuideHighSpeedRailPage 進入建置後取消下列註解
+            //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
+            //    Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideHighSpeedRailPage))
+            //{
+            //    Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideHighSpeedRailPage(site));
+            //}
             IsBusy = false;
             await HideLoading();
         }
@@ -846,11 +851,12 @@ namespace TorveNex.App.ViewModels
 
             await ShowLoading();
 
-            if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
-                Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideParkingPage))
-            {
-                Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideParkingPage(site));
-            }
+            // TODO(issue 10): TransferGuideParkingPage 進入建置後取消下列註解
+            //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
+            //    Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideParkingPage))
+            //{
+            //    Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideParkingPage(site));
+            //}
 
             await HideLoading();
 
@@ -873,11 +879,12 @@ namespace TorveNex.App.ViewModels
             }
             IsBusy = true;
 
-            if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
-                Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTaxiPage))
-            {
-                Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTaxiPage(site));
-            }
+            // TODO(issue 10): TransferQuideTaxiPage 進入建置後取消下列註解
+            //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
+            //    Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTaxiPage))
+            //{
+            //    Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTaxiPage(site));
+            //}
             IsBusy = false;
         }
 
@@ -900,6 +907,7 @@ namespace TorveNex.App.ViewModels
                 Application.Current.MainPage.Navigation.PushAsync(new Views.MerchantIntroductionPage(siteStore));
             }
             await HideLoading();
+            IsBusy = false;
         }
 
         public SiteStore SelectedSiteStore

@@ -49,10 +49,11 @@ public static class BackendServer
             : Results.NotFound());
 
         // ---- stations
-        object SiteVm(int i, HttpRequest r)
+        object SiteVm(int i, HttpRequest r, bool full = false)
         {
             var s = d.Stations[i];
             string x = s.X ?? "", img = Base(r) + "img/";
+            var sv = d.Service;
             return new
             {
                 ID = i + 1, Guid = LineData.G("site", s.Code), SiteCode = s.Code, SiteName = s.Name, SiteNameEn = s.En,
@@ -61,6 +62,30 @@ public static class BackendServer
                 IsShowTRA = x.Contains('T'), TRAFilePath = x.Contains('T') ? img + "icon-tra.png" : null,
                 IsShowTHSR = x.Contains('H'), THSRFilePath = x.Contains('H') ? img + "icon-thsr.png" : null,
                 IsShowMetroBus = x.Contains('B'), MetroBusFilePath = x.Contains('B') ? img + "icon-bus.png" : null,
+                PtxSiteID = d.Rail["TRA"].At.GetValueOrDefault(s.Code),
+                // the station page's information: layout map, facilities, exits, lockers (free ones by the clock), first/last trains and headways
+                SiteLayoutMapimgActualPath = full ? img + $"layout-{s.Code}.png" : null,
+                SiteDevice = full ? d.Facilities.Select((f, k) => new { SiteCode = s.Code, SiteID = LineData.G("site", s.Code), Sequence = k + 1,
+                    FacilityName = f[0], Position = string.Format(f[1], i % s.Exits.Length + 1), ImagePath = img + $"facility-{k + 1}.png" }) : null,
+                SiteGateway = full ? s.Exits.Select((e, k) => new { SiteCode = s.Code, SiteID = LineData.G("site", s.Code), Sequence = k + 1, GatewayNo = (k + 1).ToString(), Position = e,
+                    Attached = new[] { "exit", "elevator" }.Take(k == i % s.Exits.Length ? 2 : 1).Select((a, m) => new { SequenceNo = m + 1, FileName = $"{a}-{s.Code}-{k + 1}.png", FilePath = img + $"{a}-{s.Code}-{k + 1}.png" }) }) : null,
+                Locker = full && s.Lk != null ? new
+                {
+                    SiteCode = s.Code, SiteName = s.Name, LockersLLocation = s.Exits[0] + "出口旁", LockersLName = d.Locker.L[0], LockersLTotal = s.Lk[0], LockersLEmpty = LineData.FreeLockers(s.Lk[0], now()),
+                    LockersLFee = d.Locker.L[2], LockersLSize = d.Locker.L[1], LockersLHours = d.Locker.Hours, LockersLPay = d.Locker.Pay,
+                    LockersMLocation = s.Exits[^1] + "出口旁", LockersMName = d.Locker.M[0], LockersMTotal = s.Lk[1], LockersMEmpty = LineData.FreeLockers(s.Lk[1], now()),
+                    LockersMFee = d.Locker.M[2], LockersMSize = d.Locker.M[1], LockersMHours = d.Locker.Hours, LockersMPay = d.Locker.Pay,
+                    DescriptionAddress = s.Addr, HasEmpty = LineData.FreeLockers(s.Lk[0], now()) + LineData.FreeLockers(s.Lk[1], now()) > 0,
+                } : null,
+                ShiftDistance = full ? new
+                {
+                    SequenceNo = i + 1, SiteName = s.Name,
+                    PeakMinuteWeekday = sv.Weekday.Min(b => b[1].GetDouble()), OffPeakMinuteWeekday = LineData.Headway(sv.Weekday, 12 * 60), LateNightMinuteWeekday = LineData.Headway(sv.Weekday, 23 * 60),
+                    PeakMinuteHoliday = sv.Holiday.Min(b => b[1].GetDouble()), OffPeakMinuteHoliday = LineData.Headway(sv.Holiday, 12 * 60), LateNightMinuteHoliday = LineData.Headway(sv.Holiday, 23 * 60),
+                    FirstTrainToStartStop = LineData.Hhmm(LineData.Min(sv.First) + d.RideMin(d.Stations.Length - 1, i)), FirstTrainToEndStop = LineData.Hhmm(LineData.Min(sv.First) + d.RideMin(0, i)),
+                    LastTrainToStartStop = LineData.Hhmm(LineData.Min(sv.Last) + d.RideMin(d.Stations.Length - 1, i)), LastTrainToEndStop = LineData.Hhmm(LineData.Min(sv.Last) + d.RideMin(0, i)),
+                    ServiceRemark = $"全線營運時間 {sv.First}～{sv.Last}（末班車自起點站發車時間）", TimeRemark = $"平日尖峰時段 {d.PeakSpans(sv.Weekday)}；假日尖峰時段 {d.PeakSpans(sv.Holiday)}",
+                } : null,
             };
         }
         object Location(double lat, double lon)
@@ -74,6 +99,49 @@ public static class BackendServer
             };
         }
         api.MapGet("Site/GetSites", (HttpRequest r) => d.Stations.Select((_, i) => SiteVm(i, r)));
+        api.MapGet("Site/GetSiteInformation", (Guid siteGuid, HttpRequest r) =>
+            Array.FindIndex(d.Stations, s => LineData.G("site", s.Code) == siteGuid) is var i && i >= 0 ? Results.Ok(SiteVm(i, r, true)) : Results.NotFound());
+        api.MapGet("FareTime/GetFareTime", (string siteCode) =>
+        {
+            int a = siteCode == null ? -1 : d.Index(siteCode);
+            if (a < 0) return Results.NotFound();
+            var s = d.Stations[a];
+            return Results.Ok(d.Stations.Select((e, b) => (e, b)).Where(x => x.b != a).Select(x =>
+            {
+                var (g, el, re) = d.Fares(a, x.b);
+                return new
+                {
+                    StartStation = s.Name, StartStationSiteCode = s.Code, StartStationProjSiteCode = "L" + a, EndStation = x.e.Name, EndStationSiteCode = x.e.Code, EndStationProjSiteCode = "L" + x.b,
+                    GeneralFare = g.ToString(), ElectronicFare = el.ToString(), RespectFare = re.ToString(), SpendTime = d.RideMin(a, x.b).ToString(), SN = x.b + 1,
+                };
+            }));
+        });
+
+        // ---- shops at a station and their current activities
+        object Store(int k, HttpRequest r)
+        {
+            var c = d.Shops[k];
+            int i = d.Index(c[0]);
+            var s = d.Stations[i];
+            return new
+            {
+                ID = k + 1, Guid = LineData.G("store", k), SiteID = LineData.G("site", s.Code), StoreName = c[1], StoreDesc = c[2], StoreOpenDesc = c[3],
+                StorePhone = $"(04) 2{300 + i * 11:000}-{1000 + k * 257:0000}", StoreAddress = $"{s.Addr}（{s.Exits[0]}出口）", GpsLatitude = LineData.F(s.Lat), GpsLongitude = LineData.F(s.Lon),
+                OperatorName = c[1], Active = true, StoreLogoFileActualPath = Base(r) + $"img/store-{k + 1}.png",
+            };
+        }
+        api.MapGet("SiteStore/GetSiteStore", (Guid siteGuid, HttpRequest r) =>
+            d.Shops.Select((c, k) => (c, k)).Where(x => LineData.G("site", x.c[0]) == siteGuid).Select(x => Store(x.k, r)));
+        api.MapGet("SiteStore/GetSiteStoreActivity", (Guid storeId) =>
+        {
+            int k = Enumerable.Range(0, d.Shops.Length).FirstOrDefault(n => LineData.G("store", n) == storeId, -1);
+            if (k < 0) return Results.NotFound();
+            return Results.Ok(d.Deals.Select((a, n) => (a, n)).Where(x => x.a.Shop == k && x.a.Start <= now() && now() < x.a.End.AddDays(1)).Select(x => new
+            {
+                ID = x.n + 1, Guid = LineData.G("deal", x.n), StoreID = storeId, ActivityStartDate = x.a.Start, ActivityEndDate = x.a.End, ActivityContent = x.a.Content,
+                Active = true, CreateTime = x.a.Start, Creator = "admin", StoreName = d.Shops[k][1],
+            }));
+        });
         api.MapGet("Site/GetLocationInformation", (double lat, double lon) => Location(lat, lon) is { } l ? Results.Ok(l) : Results.NotFound());
 
         // ---- operating status: running in service hours, else closed

@@ -8,7 +8,11 @@ using System.Text.Json;
 public record Station(string Code, string Name, string En, double Lat, double Lon, string Addr, string[] Exits, int[] Lk, string X);
 public record Ev(int ID, string Title, string Sub, string Content, DateTime Start, DateTime End, int Sort, bool Banner, string BannerUrl, bool Ad, string AdUrl);
 public record NewsItem(int ID, string Title, string Body, string Html, DateTime Time, string Url);
-public record Service(string First, string Last, double SpeedKmh, int DwellSec);
+public record Service(string First, string Last, double SpeedKmh, int DwellSec, JsonElement[][] Weekday, JsonElement[][] Holiday);
+public record FareRule(int Base, double FreeKm, int PerKm, int Max, double Electronic, double Respect);
+public record LockerKinds(string Hours, string Pay, string[] L, string[] M);
+public record Deal(int Shop, string Content, DateTime Start, DateTime End);
+public record RailLine(Dictionary<string, string> At);
 public record Maintenance(int Weekday, string From, string To, string Message);
 public record Emergency(string Status, string Url);
 
@@ -24,6 +28,11 @@ public class LineData
     public Maintenance Maintenance;
     public Emergency Emergency;
     public Dictionary<string, string> Config, Pages;
+    public string[][] Facilities, Shops;
+    public LockerKinds Locker;
+    public FareRule Fare;
+    public Deal[] Deals;
+    public Dictionary<string, RailLine> Rail;
 
     static readonly CultureInfo CI = CultureInfo.InvariantCulture;
     static LineData loaded;
@@ -42,7 +51,7 @@ public class LineData
     /// <summary>Stable id of a record, so the app's read marks survive a restart.</summary>
     public static Guid G(string kind, object id) => new(MD5.HashData(Encoding.UTF8.GetBytes(kind + ":" + id)));
     public static string F(double v) => v.ToString(CI);
-    static int Min(string hhmm) => int.Parse(hhmm[..2]) * 60 + int.Parse(hhmm[3..]);
+    public static int Min(string hhmm) => int.Parse(hhmm[..2]) * 60 + int.Parse(hhmm[3..]);
     public static string Hhmm(int m) => $"{m / 60 % 24:00}:{m % 60:00}";
 
     public static double Meters(double lat1, double lon1, double lat2, double lon2)
@@ -56,6 +65,32 @@ public class LineData
     public double Km(int a, int b) => Math.Abs(km[b] - km[a]);
     /// <summary>Ride time between two stations: running at the line speed plus the stops in between, whole minutes.</summary>
     public int RideMin(int a, int b) => a == b ? 0 : (int)Math.Ceiling(Km(a, b) / Service.SpeedKmh * 60 + (Math.Abs(a - b) - 1) * Service.DwellSec / 60.0);
+
+    /// <summary>Fares between two stations: the base fare covers FreeKm, each started km after it adds PerKm, up to Max; electronic and senior fares are shares of it.</summary>
+    public (int general, int electronic, int respect) Fares(int a, int b)
+    {
+        var f = Fare;
+        int g = Math.Min(f.Max, f.Base + (int)Math.Ceiling(Math.Max(0, Km(a, b) - f.FreeKm)) * f.PerKm);
+        return (g, (int)Math.Round(g * f.Electronic), (int)Math.Round(g * f.Respect));
+    }
+
+    /// <summary>The headway (minutes) of the band in effect at minute m of the day; bands are [start "hh:mm", minutes].</summary>
+    public static double Headway(JsonElement[][] bands, int m) => bands.Last(b => Min(b[0].GetString()) <= m || b == bands[0])[1].GetDouble();
+
+    /// <summary>The peak periods of a day: the spans of the bands with the shortest headway, "hh:mm-hh:mm".</summary>
+    public string PeakSpans(JsonElement[][] bands)
+    {
+        double peak = bands.Min(b => b[1].GetDouble());
+        return string.Join("、", bands.Select((b, k) => (b, k)).Where(x => x.b[1].GetDouble() == peak)
+            .Select(x => x.b[0].GetString() + "-" + (x.k + 1 < bands.Length ? bands[x.k + 1][0].GetString() : Service.Last)));
+    }
+
+    /// <summary>Free lockers of a kind: few are taken at opening and closing, most in mid-afternoon.</summary>
+    public static int FreeLockers(int total, DateTime t)
+    {
+        double load = Math.Sin(Math.PI * Math.Clamp((t.Hour * 60 + t.Minute - 360) / 1080.0, 0, 1));
+        return total - (int)Math.Round(total * 0.9 * load);
+    }
 
     /// <summary>Minutes after the service day's midnight (a day runs until 03:00 of the next date).</summary>
     public static int ServiceMin(DateTime t) => t.Hour < 3 ? t.Hour * 60 + t.Minute + 1440 : t.Hour * 60 + t.Minute;
