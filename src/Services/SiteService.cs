@@ -26,6 +26,14 @@ namespace TorveNex.App.Services
         }
 
         /// <summary>
+        /// 取得全線車站(下拉選單用，依路線順序)
+        /// </summary>
+        public List<Site> GetSiteForDdl()
+        {
+            return ApiClient.Get<List<Site>>("Site", "GetSites");
+        }
+
+        /// <summary>
         /// 取得車站資訊(設施、出入口、置物櫃、首末班車與班距)
         /// </summary>
         public SiteViewModel GetSiteInformation(Guid siteGuid)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
@@ -168,7 +169,7 @@ namespace TorveNex.App.ViewModels
         /// </summary>
         public void LoadSite()
         {
-            // TODO(issue 3): SiteCollection from SiteService
+            SiteCollection = new ObservableCollection<Site>(new SiteService().GetSiteForDdl() ?? new List<Site>());
         }
 
         /// <summary>
