@@ -16,13 +16,22 @@ namespace TorveNex.App.Tests
     {
         public StationTests() => AppFixture.Start();
 
-        /// <summary>Starts the app and opens 捷運車站 as the menu does.</summary>
-        static App OpenStations()
+        /// <summary>Starts the app and taps 捷運車站 in the side menu (with the web API at api from then on, if given).</summary>
+        static App StartAndTapStations(string api = null)
         {
             var app = StartApp();
             Loaded(app);
             Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
-            Phone.Invoke(() => Nav(app).PushAsync(new StationNetworkPage()));
+            Assert.True(Screen.Tap("OpenMenu"));
+            Until(() => Popups().LastOrDefault() is MenuPopupPage);
+            AppConfig.ApiUrl = api ?? AppConfig.ApiUrl;
+            Assert.True(Screen.Tap("捷運車站"));
+            return app;
+        }
+
+        static App OpenStations()
+        {
+            var app = StartAndTapStations();
             Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0);
             return app;
         }
@@ -154,15 +163,12 @@ namespace TorveNex.App.Tests
         [Fact]
         public void StationListWithoutTheBackendSaysTheConnectionFailed()
         {
-            var app = StartApp();
-            Loaded(app);
-            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
             var url = AppConfig.ApiUrl;
-            AppConfig.ApiUrl = "http://127.0.0.1:9/";
             try
             {
-                Phone.Invoke(() => Nav(app).PushAsync(new StationNetworkPage()));
+                var app = StartAndTapStations("http://127.0.0.1:9/");
                 Until(() => LastAlert()?.Message == "連線異常，請檢查網路連線");
+                Assert.Empty(((StationNetworkViewModel)Top(app).BindingContext).SiteCollection);
             }
             finally
             {
