@@ -163,6 +163,7 @@ namespace TorveNex.App.ViewModels
             {
                 NewFunctionMenu("Bulletin", "公告訊息", "最新公告", "H_ICON2.png", () => new BulletinPage(new List<Event>())),
                 NewFunctionMenu("Information", "活動訊息", "優惠好康、宣傳活動", "H_ICON2.png", () => new InformationPage(new List<Event>())),
+                NewFunctionMenu("StationNetwork", "捷運車站", "票價車程、車站介紹、轉乘導引、景點商家", "H_ICON3.png", () => new StationNetworkPage()),
                 NewFunctionMenu("TransferGuide", "轉乘導引", "公車、自行車、台鐵、高鐵、停車場", "H_ICON3.png", () =>
                 {
                     // 轉乘導引以最近車站開啟，站點清單尚未載入時先載入
@@ -213,7 +214,7 @@ namespace TorveNex.App.ViewModels
         /// </summary>
         public void LoadSite()
         {
-            SiteCollection = new ObservableCollection<Site>(new SiteService().GetSites());
+            SiteCollection = new ObservableCollection<Site>(new SiteService().GetSiteForDdl() ?? new List<Site>());
         }
 
         /// <summary>

@@ -108,7 +108,18 @@ namespace TorveNex.App.Tests
         public void StationBusStopsShowTheirDistanceAndOpenTheRoutesAtOneStop()
         {
             var app = StartApp();
-            var vm = Push<TransferQuideBusViewModel>(app, () => new TransferQuideBusPage(CivicCenter()));
+            Loaded(app);
+            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
+            Tap("OpenMenu");
+            Until(() => Popups().LastOrDefault() is MenuPopupPage);
+            Tap("捷運車站");
+            Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0);
+            Tap("市政中心");
+            Until(() => Top(app) is StationNetworkDetailPage && !Popups().Any());
+            Tap("轉乘導引");
+            Tap("公車轉乘資訊");
+            Until(() => Top(app) is TransferQuideBusPage && !Popups().Any());
+            var vm = (TransferQuideBusViewModel)Top(app).BindingContext;
 
             Assert.Equal(new[] { "市府大道 距離約61公尺", "市政中心轉運站 距離約82公尺" }, Rows(Top(app)));
 
