@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using TorveNex.App.Models.Member;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -6,6 +8,14 @@ namespace TorveNex.App.Views
 {
     public partial class MemberTicketCardPage : ContentPage
     {
+        /// <summary>
+        /// 我的票卡(票卡清單與搭乘紀錄由票卡功能補上)
+        /// </summary>
+        public MemberTicketCardPage(string phoneNbr, List<MemberCard> memberCards, string selectedCardNumber)
+        {
+            Title = "我的票卡";
+        }
+
         private sealed partial class ap
         {
             /// <summary>

@@ -176,7 +176,65 @@ public static class BackendServer
             : R(Published().Select(n => new { ID = n.ID.ToString(), n.Title, n.Body, PushTime = n.Time, UrlLink = Abs(n.Url, r), IsRead = Read(phone).Contains(n.ID) })));
         api.MapGet("Member/GetMemberNewsNotReadCount", (string phone) => string.IsNullOrEmpty(phone) ? R(0, "0002", "請輸入手機號碼")
             : R(Published().Count(n => !Read(phone).Contains(n.ID))));
+
+        // ---- members and SMS verify codes (kept in memory); the SMS itself is stood in for by the answer's message
+        var notMember = R(null, "0003", "此手機號碼尚未註冊捷粉。");
+        var badCode = R(null, "0006", "驗證碼錯誤或已逾時，請重新發送驗證碼。");
+        object SendCode(string kind, string phone)
+        {
+            var day = $"{kind}:{phone}:{now():yyyyMMdd}";
+            if (st.Sent.GetValueOrDefault(day) >= 3) return R(null, "0005", "今日驗證碼已發送3次，請明日再試。");
+            st.Sent[day] = st.Sent.GetValueOrDefault(day) + 1;
+            var code = System.Security.Cryptography.RandomNumberGenerator.GetInt32(1000000).ToString("000000");
+            st.Codes[kind + ":" + phone] = (code, now().AddMinutes(10));
+            return R(new { PhoneNum = phone, MemberPassword = new { VerifyCode = code } }, "0000", $"驗證碼已發送，10分鐘內有效。(簡訊：您的捷粉驗證碼為{code})");
+        }
+        bool CodeOk(string kind, MemberReq q) => st.Codes.TryGetValue(kind + ":" + q.PhoneNum, out var c) && c.Code == q.VerifyCode && now() <= c.Until && st.Codes.Remove(kind + ":" + q.PhoneNum);
+        State.Member Find(MemberReq q) => st.Members.GetValueOrDefault(q.PhoneNum ?? "");
+        api.MapPost("Member/GetVerifyCode", (MemberReq q) => { lock (st) return Find(q) != null ? R(null, "0004", "此手機號碼已註冊捷粉。") : SendCode("reg", q.PhoneNum); });
+        api.MapPost("Member/GetForgetPasswordVerifyCode", (MemberReq q) => { lock (st) return Find(q) == null ? notMember : SendCode("forget", q.PhoneNum); });
+        api.MapPost("Member/Register", (MemberReq q) =>
+        {
+            lock (st)
+            {
+                if (Find(q) != null) return R(null, "0004", "此手機號碼已註冊捷粉。");
+                if (!CodeOk("reg", q)) return badCode;
+                st.Members[q.PhoneNum] = new(st.Members.Count + 1, q.PhoneNum, q.Password, false);
+                return R(null, "0000", "註冊成功");
+            }
+        });
+        api.MapPost("Member/Login", (MemberReq q) =>
+        {
+            lock (st)
+            {
+                if (Find(q) is not { } m) return notMember;
+                if (m.Password != q.Password) return R(null, "0001", "手機號碼或密碼錯誤。");
+                return R(new { PhoneNum = m.Phone, MemberPassword = new { MemberId = m.Id, m.Password, m.IsPasswordReset, VerifyCode = "" } }, "0000", "登入成功");
+            }
+        });
+        api.MapPost("Member/ForgotPassword", (MemberReq q) =>
+        {
+            lock (st)
+            {
+                if (Find(q) is not { } m) return notMember;
+                if (!CodeOk("forget", q)) return badCode;
+                st.Members[m.Phone] = m with { Password = q.Password, IsPasswordReset = true };
+                return R(null, "0000", "重設密碼成功");
+            }
+        });
+        api.MapPost("Member/ChangePassword", (MemberReq q) =>
+        {
+            lock (st)
+            {
+                if (Find(q) is not { } m) return notMember;
+                if (m.Password != q.OldPassword) return R(null, "OldPassword Error", "舊密碼錯誤");
+                st.Members[m.Phone] = m with { Password = q.Password, IsPasswordReset = false };
+                return R(null, "0000", "修改密碼成功");
+            }
+        });
+        api.MapPost("Member/Logout", (MemberReq q) => { lock (st) return Find(q) == null ? notMember : R(null, "0000", "登出成功"); });
     }
 
     record TokenReq(string Token, string UUID, bool? IsPush);
+    record MemberReq(string PhoneNum, string Password, string OldPassword, string VerifyCode);
 }

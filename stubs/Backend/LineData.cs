@@ -112,12 +112,17 @@ public class LineData
     static byte[] BE(uint v) => [(byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v];
 }
 
-/// <summary>What users create while the backend runs: device tokens, read marks of member news, the emergency switch.</summary>
+/// <summary>What users create while the backend runs: device tokens, members, verify codes, read marks of member news, the emergency switch.</summary>
 public class State
 {
     public record Token(string UUID, string Value, bool IsPush, DateTime UpdateTime);
     public readonly Dictionary<string, Token> Tokens = new();
     public readonly Dictionary<string, HashSet<int>> NewsRead = new();
+    public record Member(int Id, string Phone, string Password, bool IsPasswordReset);
+    public readonly Dictionary<string, Member> Members = new();
+    /// <summary>Verify codes by kind:phone, and codes sent by kind:phone:day.</summary>
+    public readonly Dictionary<string, (string Code, DateTime Until)> Codes = new();
+    public readonly Dictionary<string, int> Sent = new();
     public Emergency Emergency;
     public State(LineData d) => Emergency = d.Emergency;
 }

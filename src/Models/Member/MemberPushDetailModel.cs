@@ -13,5 +13,6 @@ namespace TorveNex.App.Models.Member
         public DateTime PushTime { get; set; }
         public string ContentHtml { get; set; }
         public string UrlLink { get; set; }
+        public bool IsRead { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TorveNex.App.Models.Member;
 
 namespace TorveNex.App.Services.Member
@@ -8,11 +9,75 @@ namespace TorveNex.App.Services.Member
     public class MemberService
     {
         /// <summary>
+        /// 登入
+        /// </summary>
+        public ApiResult<MemberInfo> Login(string phoneNbr, string password, string token)
+        {
+            return ApiClient.Post<ApiResult<MemberInfo>>("Member", "Login", new { PhoneNum = phoneNbr, Password = password, Token = token });
+        }
+
+        /// <summary>
+        /// 取得註冊簡訊驗證碼
+        /// </summary>
+        public ApiResult<MemberInfo> GetVerifyCode(string phoneNbr)
+        {
+            return ApiClient.Post<ApiResult<MemberInfo>>("Member", "GetVerifyCode", new { PhoneNum = phoneNbr });
+        }
+
+        /// <summary>
+        /// 註冊
+        /// </summary>
+        public ApiResult<MemberInfo> Register(string phoneNbr, string password, string verifyCode, string token)
+        {
+            return ApiClient.Post<ApiResult<MemberInfo>>("Member", "Register", new { PhoneNum = phoneNbr, Password = password, VerifyCode = verifyCode, Token = token });
+        }
+
+        /// <summary>
+        /// 取得忘記密碼簡訊驗證碼
+        /// </summary>
+        public ApiResult<MemberInfo> GetForgetPasswordVerifyCode(string phoneNbr)
+        {
+            return ApiClient.Post<ApiResult<MemberInfo>>("Member", "GetForgetPasswordVerifyCode", new { PhoneNum = phoneNbr });
+        }
+
+        /// <summary>
+        /// 忘記密碼(以驗證碼重設密碼)
+        /// </summary>
+        public ApiResult<MemberInfo> ForgotPassword(string phoneNbr, string newPassword, string verifyCode, string token)
+        {
+            return ApiClient.Post<ApiResult<MemberInfo>>("Member", "ForgotPassword", new { PhoneNum = phoneNbr, Password = newPassword, VerifyCode = verifyCode, Token = token });
+        }
+
+        /// <summary>
+        /// 修改密碼：舊密碼錯誤時Code為"OldPassword Error"
+        /// </summary>
+        public ApiResult<MemberInfo> ChangePassword(string loginPhoneNumber, string oldPassword, string newPassword, string token)
+        {
+            return ApiClient.Post<ApiResult<MemberInfo>>("Member", "ChangePassword", new { PhoneNum = loginPhoneNumber, OldPassword = oldPassword, Password = newPassword, Token = token });
+        }
+
+        /// <summary>
+        /// 登出
+        /// </summary>
+        public ApiResult<MemberInfo> Logout(string phoneNbr, string token)
+        {
+            return ApiClient.Post<ApiResult<MemberInfo>>("Member", "Logout", new { PhoneNum = phoneNbr, Token = token });
+        }
+
+        /// <summary>
         /// 取得未讀捷粉消息數
         /// </summary>
         public int GetMemberNewsNotReadCount(string phoneNbr)
         {
             return ApiClient.Get<ApiResult<int>>("Member", "GetMemberNewsNotReadCount", new { phone = phoneNbr })?.Data ?? 0;
+        }
+
+        /// <summary>
+        /// 取得會員的捷粉消息清單(含是否已讀)，失敗時回傳null
+        /// </summary>
+        public List<MemberPushDetailModel> GetPushNewList(string phoneNbr)
+        {
+            return ApiClient.Get<ApiResult<List<MemberPushDetailModel>>>("Member", "GetPushNewList", new { phone = phoneNbr })?.Data;
         }
 
         /// <summary>
