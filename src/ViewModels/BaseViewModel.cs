@@ -112,9 +112,11 @@ namespace TorveNex.App.ViewModels
         /// <summary>
         /// 會員CommandInterface
         /// </summary>
-        public Command MemberFunctionCommand => _MemberFunctionCommand ??= new Command(() =>
+        public Command MemberFunctionCommand => _MemberFunctionCommand ??= new Command(async () =>
         {
-            // TODO(issue 5): open MemberPage(LoginPhoneNumber) when logged in, else MemberLoginPage()
+            // 已登入開啟捷粉專區，未登入開啟捷粉登入；不看IsBusy，首頁定位中也能開啟
+            var memberDataBase = new MemberDataBaseService().GetMemberLoginInfo();
+            await Application.Current.MainPage.Navigation.PushAsync(memberDataBase != null ? (Page)new MemberPage(memberDataBase.LoginPhoneNumber) : new MemberLoginPage(""));
         });
 
         /// <summary>
