@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
@@ -102,9 +104,14 @@ namespace TorveNex.App.ViewModels
         /// <summary>
         /// 開啟側邊選單CommandInterface
         /// </summary>
-        public ICommand OpenMenuCommand => _OpenMenuCommand ??= new Command(() =>
+        public ICommand OpenMenuCommand => _OpenMenuCommand ??= new Command(async () =>
         {
-            // TODO(menu issue): push MenuPopupPage(new MenuPopupPageViewModel(FunctionMenuCollection))
+            // 側邊選單與本頁共用同一份功能選單，尚未建立時先建立
+            if (FunctionMenuCollection == null)
+            {
+                ExecuteFunctionMenuCommand();
+            }
+            await PopupNavigation.Instance.PushAsync(new MenuPopupPage(FunctionMenuCollection));
         });
 
         private Command _MemberFunctionCommand;
@@ -114,10 +121,18 @@ namespace TorveNex.App.ViewModels
         /// </summary>
         public Command MemberFunctionCommand => _MemberFunctionCommand ??= new Command(async () =>
         {
-            // 已登入開啟捷粉專區，未登入開啟捷粉登入；不看IsBusy，首頁定位中也能開啟
-            var memberDataBase = new MemberDataBaseService().GetMemberLoginInfo();
-            await Application.Current.MainPage.Navigation.PushAsync(memberDataBase != null ? (Page)new MemberPage(memberDataBase.LoginPhoneNumber) : new MemberLoginPage(""));
+            // 不看IsBusy，首頁定位中也能開啟
+            await Application.Current.MainPage.Navigation.PushAsync(MemberFunctionPage());
         });
+
+        /// <summary>
+        /// 捷粉專區：已登入為捷粉專區頁，未登入為捷粉登入頁
+        /// </summary>
+        protected Page MemberFunctionPage()
+        {
+            var memberDataBase = new MemberDataBaseService().GetMemberLoginInfo();
+            return memberDataBase != null ? (Page)new MemberPage(memberDataBase.LoginPhoneNumber) : new MemberLoginPage("");
+        }
 
         /// <summary>
         /// 顯示錯誤訊息
@@ -150,11 +165,44 @@ namespace TorveNex.App.ViewModels
         }
 
         /// <summary>
-        /// 建立功能選單(各功能的選單項目由其issue加入)
+        /// 建立功能選單：只由選單開啟的頁面各一個項目，依序顯示
         /// </summary>
         public void ExecuteFunctionMenuCommand()
         {
-            FunctionMenuCollection = new ObservableCollection<FunctionMenu>();
+            FunctionMenuCollection = new ObservableCollection<FunctionMenu>
+            {
+                NewFunctionMenu("Bulletin", "公告訊息", "最新公告", "H_ICON2.png", () => new BulletinPage(new List<Event>())),
+                NewFunctionMenu("Information", "活動訊息", "優惠好康、宣傳活動", "H_ICON2.png", () => new InformationPage(new List<Event>())),
+                NewFunctionMenu("AppointmentAssistance", "預約協助", "無障礙服務預約", "H_ICON4.png", () => new AppointmentAssistancePage()),
+                NewFunctionMenu("AppointmentInquiry", "預約查詢", "預約紀錄、取消預約", "H_ICON4.png", () => new AppointmentInquiryPage()),
+                NewFunctionMenu("DelayCertificate", "誤點證明", "列車延誤證明", "H_ICON4.png", () => new DelayCertificatePage()),
+                NewFunctionMenu("Member", "捷粉專區", "票卡登錄、捷粉消息、遺失物協尋", "login.png", MemberFunctionPage),
+                NewFunctionMenu("SystemSetting", "設定", "選單推播、字型大小、版權宣告", "H_ICON6.png", () => new SystemSettingPage()),
+            };
+        }
+
+        /// <summary>
+        /// 功能選單項目：是否顯示於首頁(IsCheck)讀自系統設定的FunctionCode項目(選單設定頁寫入)，
+        /// 點擊時開啟頁面，該頁已在最上層時不重複開啟
+        /// </summary>
+        protected FunctionMenu NewFunctionMenu<TPage>(string functionCode, string title, string description, string iconSource, Func<TPage> createPage) where TPage : Page
+        {
+            return new FunctionMenu
+            {
+                FunctionCode = functionCode,
+                Title = title,
+                Description = description,
+                IconSource = iconSource,
+                IsCheck = GetMenuSystemSettingBool(SystemConfigService[functionCode]),
+                TapCommand = new Command(async () =>
+                {
+                    var navigation = Application.Current.MainPage.Navigation;
+                    if (navigation.NavigationStack.Count == 0 || navigation.NavigationStack.Last().GetType() != typeof(TPage))
+                    {
+                        await navigation.PushAsync(createPage());
+                    }
+                })
+            };
         }
 
         /// <summary>

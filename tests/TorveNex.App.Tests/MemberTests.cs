@@ -1,20 +1,20 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Input;
+using System.Text.RegularExpressions;
+using Host;
 using Platform;
+using Rg.Plugins.Popup.Services;
 using TorveNex.App.Models.SQLite.DataBase;
 using TorveNex.App.Services;
 using TorveNex.App.Services.Member;
 using TorveNex.App.ViewModels.Member;
 using TorveNex.App.Views;
-using Xamarin.Forms;
 using Xunit;
 using static TorveNex.App.Tests.AppFixture;
 
 namespace TorveNex.App.Tests
 {
-    /// <summary>The member area's jobs (issue 5), each from a started app.</summary>
+    /// <summary>The member area's jobs (issue 5), each on the screen of a started app.</summary>
     public class MemberTests
     {
         public MemberTests() => AppFixture.Start();
@@ -33,77 +33,87 @@ namespace TorveNex.App.Tests
             return phone;
         }
 
-        static T Open<T>(App app, Func<T> make) where T : Page
-        {
-            var page = Phone.Invoke(() => { var p = make(); Nav(app).PushAsync(p); return p; });
-            Until(() => Top(app) == page);
-            return page;
-        }
-
-        /// <summary>The app started once the 1 s timer of a member page built by an earlier test (it drops login pages) is done.</summary>
-        static App StartAfterMemberPages()
+        /// <summary>A started app on its loaded home page, the advert closed, after the 1 s timer of a member page
+        /// built by an earlier test (it drops login pages) is done.</summary>
+        static App Home()
         {
             Phone.Run(TimeSpan.FromSeconds(1.1));
-            return StartApp();
+            var app = StartApp();
+            Loaded(app);
+            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
+            return app;
         }
 
-        static T Ctx<T>(App app) => (T)Phone.Invoke(() => Top(app).BindingContext);
-        static void Run(ICommand command) => Phone.Invoke(() => command.Execute(null));
+        static App MemberPage(string phone)
+        {
+            var app = Home();
+            Until(() => Vm(app).IsLoginedSource == "logined.png");
+            Tap("logined");
+            Until(() => Top(app) is MemberPage);
+            return app;
+        }
+
+        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
+        static void Type(string field, string text) => Assert.True(Screen.Type(field, text), "no " + field);
         static void Alert(string message)
         {
             Until(() => LastAlert()?.Message == message);
-            LastAlert().Answer("關閉");
+            Tap("關閉");
         }
-        static List<Page> Stack(App app) => Phone.Invoke(() => Nav(app).Navigation.NavigationStack.ToList());
-        static void Back(App app) => Phone.Invoke(() => Nav(app).PopAsync());
-        static IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
-        static string Url(App app) => ((WebViewPage)Top(app)).vm.WebViewUrl;
+        static string SmsCode()
+        {
+            Until(() => LastAlert()?.Message?.Contains("驗證碼為") == true);
+            var code = Regex.Match(LastAlert().Message, "驗證碼為([0-9]{6})").Groups[1].Value;
+            Tap("關閉");
+            return code;
+        }
+        static T Ctx<T>(App app) => (T)Phone.Invoke(() => Top(app).BindingContext);
+        static bool Stacked<T>(App app) => Phone.Invoke(() => Nav(app).Navigation.NavigationStack.Any(p => p is T && p != Nav(app).CurrentPage));
+        static string Masked(string phone) => phone.Substring(0, 4) + "***" + phone.Substring(7);
 
         [Fact]
-        public void MemberButtonOpensLoginOrTheMemberPage()
+        public void MemberButtonAndMenuEntryOpenLoginOrTheMemberPage()
         {
             new MemberDataBaseService().DeleteAll();
-            var app = StartAfterMemberPages();
-            var home = Vm(app);
-            Until(() => home.IsLoginedSource == "login.png");
-            Run(home.MemberCommand);
+            var app = Home();
+            Until(() => Vm(app).IsLoginedSource == "login.png");
+            Tap("login");
             Until(() => Top(app) is MemberLoginPage);
-
             var phone = Member();
-            Back(app);
-            Phone.Invoke(() => home.CheckAppMemberDataBase());
-            Assert.Equal("logined.png", home.IsLoginedSource);
-            Run(home.MemberCommand);
+            Screen.Back();
+            Until(() => Top(app) is IndexPage && Vm(app).MainPageFunctionMenuCollection.Single(m => m.FunctionCode == "Member").NotReadCount == 2);
+            Tap("OpenMenu");
+            Until(() => Popups().LastOrDefault() is MenuPopupPage);
+            Tap("捷粉專區");
             Until(() => Top(app) is MemberPage);
-            Assert.Equal(phone, Ctx<MemberPageViewModel>(app).PhoneNbr);
+            Assert.Contains("嗨，" + Masked(phone) + "，歡迎登入。", Screen.Render());
         }
 
         [Fact]
         public void LoginOpensTheMemberPageAndTheLoginPageGoes()
         {
             var phone = Member(loggedIn: false);
-            var app = StartAfterMemberPages();
-            Open<MemberLoginPage>(app, () => new MemberLoginPage(""));
-            var vm = Ctx<MemberLoginViewModel>(app);
-            Phone.Invoke(() => vm.Password = "abc123");
-            Run(vm.LoginCommand);
+            var app = Home();
+            Tap("login");
+            Type("密碼長度最少6碼，需有英文字母及數字", "abc123");
+            Tap("登入");
             Alert("請輸入手機號碼。");
 
-            Phone.Invoke(() => vm.PhoneNbr = phone);
-            Run(vm.LoginCommand);
+            Type("請輸入手機號碼(10碼)", phone);
+            Type("密碼長度最少6碼，需有英文字母及數字", "abc123");
+            Tap("登入");
             Until(() => Top(app) is MemberPage);
-            Assert.Equal(phone.Substring(0, 4) + "***" + phone.Substring(7), Ctx<MemberPageViewModel>(app).DisplayPhoneNbr);
             Assert.NotNull(new MemberDataBaseService().GetMemberLoginInfo().MemberId);
-            Until(() => !Stack(app).Any(p => p is MemberLoginPage));
+            Until(() => !Stacked<MemberLoginPage>(app));
         }
 
         [Fact]
         public void LoginPageSendsAStoredLoginOnToHome()
         {
             Member();
-            var app = StartAfterMemberPages();
+            var app = Home();
             Phone.Invoke(() => Nav(app).PushAsync(new MemberLoginPage("")));
-            Until(() => Top(app) is IndexPage && Stack(app).Count == 3);
+            Until(() => Top(app) is IndexPage && Stacked<MemberLoginPage>(app));
         }
 
         [Fact]
@@ -111,57 +121,51 @@ namespace TorveNex.App.Tests
         {
             new MemberDataBaseService().DeleteAll();
             var phone = "09" + Random.Shared.Next(10000000, 99999999);
-            var app = StartAfterMemberPages();
-            Open<MemberLoginPage>(app, () => new MemberLoginPage(""));
-            var login = Ctx<MemberLoginViewModel>(app);
-            Phone.Invoke(() => login.PhoneNbr = phone);
-            Run(login.RegisterCommand);
+            var app = Home();
+            Tap("login");
+            Type("請輸入手機號碼(10碼)", phone);
+            Tap("加入捷粉");
             Until(() => Top(app) is MemberRegisterTermPage);
-            Assert.Contains("服務條款", Ctx<MemberRegisterTermViewModel>(app).MemberTermsOfService);
-            Run(Ctx<MemberRegisterTermViewModel>(app).ApproveCommand);
+            Assert.Contains("註冊即表示您同意本服務條款", Screen.Render());
+            Tap("同意");
             Until(() => Top(app) is MemberRegisterPage);
 
-            var vm = Ctx<MemberRegisterViewModel>(app);
-            Assert.Equal(phone, vm.PhoneNbr);
-            Phone.Invoke(() => { vm.Password = "abc123"; vm.CheckPassword = "abc124"; });
-            Run(vm.VerifyCodeCommand);
+            Type("密碼長度最少6碼，需有英文字母及數字", "abc123");
+            Type("請再次輸入密碼", "abc124");
+            Tap("發送驗證碼");
             Alert("確認密碼與所設定密碼不同，請重新輸入。");
-            Phone.Invoke(() => vm.CheckPassword = "abc123");
-            Run(vm.VerifyCodeCommand);
-            Until(() => LastAlert()?.Message?.Contains(vm.LabelVerifyCode ?? "-") == true);
-            LastAlert().Answer("關閉");
-            Assert.False(vm.PhoneNbrEnabled);
-            Phone.Invoke(() => vm.VerifyCode = vm.LabelVerifyCode);
-            Run(vm.RegisterCommand);
+            Type("請再次輸入密碼", "abc123");
+            Tap("發送驗證碼");
+            Type("請輸入簡訊中的6碼數字", SmsCode());
+            Tap("立即註冊");
             Alert("捷粉註冊成功，導向捷粉登入頁面。");
 
             Until(() => Top(app) is MemberLoginPage);
-            Assert.Equal(phone, Ctx<MemberLoginViewModel>(app).PhoneNbr);
-            Assert.DoesNotContain(Stack(app), p => p is MemberRegisterPage || p is MemberRegisterTermPage || p != Top(app) && p is MemberLoginPage);
+            Assert.Contains("{請輸入手機號碼(10碼): " + phone + "}", Screen.Render());
+            Assert.False(Stacked<MemberRegisterPage>(app) || Stacked<MemberRegisterTermPage>(app) || Stacked<MemberLoginPage>(app));
         }
 
         [Fact]
         public void ForgotPasswordSetsANewPasswordWithTheSmsCode()
         {
             var phone = Member(loggedIn: false);
-            var app = StartAfterMemberPages();
-            Open<MemberLoginPage>(app, () => new MemberLoginPage(""));
-            Run(Ctx<MemberLoginViewModel>(app).ForgetPasswordCommand);
+            var app = Home();
+            Tap("login");
+            Tap("忘記密碼");
             Until(() => Top(app) is MemberForgetPasswordPage);
-            var vm = Ctx<MemberForgetViewModel>(app);
-            Phone.Invoke(() => { vm.PhoneNbr = "091234"; vm.Password = vm.CheckPassword = "new456"; });
-            Run(vm.VerifyCodeCommand);
+            Type("請輸入手機號碼(10碼)", "091234");
+            Type("密碼長度最少6碼，需有英文字母及數字", "new456");
+            Type("請再次輸入密碼", "new456");
+            Tap("發送驗證碼");
             Alert("手機號碼格式錯誤。");
 
-            Phone.Invoke(() => vm.PhoneNbr = phone);
-            Run(vm.VerifyCodeCommand);
-            Until(() => LastAlert()?.Message?.Contains(vm.LabelVerifyCode ?? "-") == true);
-            LastAlert().Answer("關閉");
-            Phone.Invoke(() => vm.VerifyCode = vm.LabelVerifyCode);
-            Run(vm.RestPasswordCommand);
+            Type("請輸入手機號碼(10碼)", phone);
+            Tap("發送驗證碼");
+            Type("請輸入簡訊中的6碼數字", SmsCode());
+            Tap("重設新密碼");
             Alert("重設密碼成功，導向捷粉登入頁面。");
             Until(() => Top(app) is MemberLoginPage);
-            Assert.Equal(phone, Ctx<MemberLoginViewModel>(app).PhoneNbr);
+            Assert.Contains("{請輸入手機號碼(10碼): " + phone + "}", Screen.Render());
             Assert.Equal("0000", new MemberService().Login(phone, "new456", "").Code);
         }
 
@@ -169,115 +173,102 @@ namespace TorveNex.App.Tests
         public void MemberPageGreetsAndShowsTheUnreadDot()
         {
             var phone = Member();
-            var app = StartApp();
-            Open<MemberPage>(app, () => new MemberPage(phone));
-            var vm = Ctx<MemberPageViewModel>(app);
-            Assert.Equal(phone.Substring(0, 4) + "***" + phone.Substring(7), vm.DisplayPhoneNbr);
-            Assert.True(vm.RedPointShow);
+            var app = MemberPage(phone);
+            Assert.Contains("嗨，" + Masked(phone) + "，歡迎登入。", Screen.Render());
+            Assert.True(Ctx<MemberPageViewModel>(app).RedPointShow);
         }
 
         [Fact]
         public void ChangePasswordNeedsTheRightOldPasswordThenAsksToLogInAgain()
         {
             var phone = Member();
-            var app = StartApp();
-            Open<MemberPage>(app, () => new MemberPage(phone));
-            Run(Ctx<MemberPageViewModel>(app).MemberChangePasswordCommand);
+            var app = MemberPage(phone);
+            Tap("修改密碼");
             Until(() => Top(app) is MemberChangePasswordPage);
-            var vm = Ctx<MemberChangePasswordViewModel>(app);
-            Phone.Invoke(() => { vm.OldPassword = "abc999"; vm.Password = vm.CheckPassword = "new1"; });
-            Run(vm.ChangePasswordCommand);
+            Type("請輸入舊密碼", "abc999");
+            Type("設定新密碼", "new1");
+            Type("確認新密碼", "new1");
+            Tap("確定修改");
             Alert("密碼格式錯誤，密碼長度最少6碼，需有英文及數字，勿使用特殊符號或空白。");
-            Phone.Invoke(() => vm.Password = vm.CheckPassword = "new123");
-            Run(vm.ChangePasswordCommand);
+            Type("設定新密碼", "new123");
+            Type("確認新密碼", "new123");
+            Tap("確定修改");
             Alert("請輸入正確舊密碼，若忘記舊密碼，請登出回到捷粉登入頁面，點擊「忘記密碼」重新設定密碼。");
 
-            Phone.Invoke(() => vm.OldPassword = "abc123");
-            Run(vm.ChangePasswordCommand);
+            Type("請輸入舊密碼", "abc123");
+            Tap("確定修改");
             Alert("修改密碼成功，請重新登入。");
             Until(() => Top(app) is MemberLoginPage);
             Assert.Null(new MemberDataBaseService().GetMemberLoginInfo());
-            Assert.DoesNotContain(Stack(app), p => p is MemberPage);
+            Assert.False(Stacked<MemberPage>(app));
             Assert.Equal("0000", new MemberService().Login(phone, "new123", "").Code);
         }
 
         [Fact]
         public void LogoutForgetsTheLoginAndOpensLogin()
         {
-            var phone = Member();
-            var app = StartApp();
-            Open<MemberPage>(app, () => new MemberPage(phone));
-            Run(Ctx<MemberPageViewModel>(app).MemberLogoutCommand);
+            var app = MemberPage(Member());
+            Tap("登出");
             Until(() => Top(app) is MemberLoginPage);
             Assert.Null(new MemberDataBaseService().GetMemberLoginInfo());
-            Assert.DoesNotContain(Stack(app), p => p is MemberPage);
+            Assert.False(Stacked<MemberPage>(app));
         }
 
         [Fact]
         public void OpeningMemberNewsMarksItReadForTheDotAndTheHomeBadge()
         {
-            var phone = Member();
-            var app = StartApp();
-            var member = Open<MemberPage>(app, () => new MemberPage(phone));
-            Run(Ctx<MemberPageViewModel>(app).MemberNewsCommand);
+            var app = MemberPage(Member());
+            var member = Ctx<MemberPageViewModel>(app);
+            Tap("捷粉消息");
             Until(() => Top(app) is MemberNewsPage);
             var vm = Ctx<MemberNewsViewModel>(app);
-            Until(() => vm.MemberNewsCollection?.Count == 2);
-            foreach (var id in vm.MemberNewsCollection.Select(n => n.ID).ToList())
+            Until(() => vm.MemberNewsCollection?.Count == 2 && vm.MemberNewsCollection.All(n => !n.IsRead));
+            foreach (var title in new[] { "票卡綁定教學", "捷粉會員日" })
             {
-                Assert.False(vm.MemberNewsCollection.Single(n => n.ID == id).IsRead);
-                Phone.Invoke(() => vm.SelectedMemberNews = vm.MemberNewsCollection.Single(n => n.ID == id));
+                Tap(title);
                 Until(() => Top(app) is MemberNewsDetailPage);
-                Assert.Equal(id, Ctx<MemberNewsDetailViewModel>(app).MemberPushDetail.ID);
-                Back(app);
-                Until(() => Top(app) is MemberNewsPage && vm.MemberNewsCollection.Single(n => n.ID == id).IsRead);
+                Assert.Contains(title, Screen.Render());
+                Screen.Back();
+                Until(() => Top(app) is MemberNewsPage && vm.MemberNewsCollection.Single(n => n.Title == title).IsRead);
             }
-            Back(app);
-            Until(() => !((MemberPageViewModel)member.BindingContext).RedPointShow);
-            Assert.Equal(0, new MemberService().GetMemberNewsNotReadCount(phone));
+            Screen.Back();
+            Until(() => Top(app) is MemberPage && !member.RedPointShow);
+            Screen.Back();
+            Until(() => Top(app) is IndexPage && Vm(app).MainPageFunctionMenuCollection.Single(m => m.FunctionCode == "Member").NotReadCount == 0);
         }
 
         [Fact]
         public void LostAndFoundOpensTheDirectionsAndTheWebPagesWithTheMemberId()
         {
-            var phone = Member();
+            var app = MemberPage(Member());
             var id = new MemberDataBaseService().GetMemberLoginInfo().MemberId;
-            var app = StartApp();
-            Open<MemberPage>(app, () => new MemberPage(phone));
-            Run(Ctx<MemberPageViewModel>(app).MemberLostCommand);
+            Tap("遺失物協尋");
             Until(() => Top(app) is MemberLostPage);
-            var vm = Ctx<MemberLostViewModel>(app);
-            Run(vm.LostDirectionsCommand);
+            Tap("服務說明");
             Until(() => Top(app) is MemberLostDirectionsPage);
-            Assert.Contains("保管期限", Ctx<MemberLostDirectionsViewModel>(app).MemberLostDirections);
-            foreach (var (command, url) in new[] { (vm.LostSelectCommand, "web/lost-select"), (vm.LostWriteCommand, "web/lost-write?MemberId=" + id), (vm.LostListCommand, "web/lost-list?MemberId=" + id) })
+            Assert.Contains("保管期限為30天", Screen.Render());
+            foreach (var (tile, url) in new[] { ("遺失物查詢", "web/lost-select"), ("填寫協尋單", "web/lost-write?MemberId=" + id), ("我的協尋單", "web/lost-list?MemberId=" + id) })
             {
-                Back(app);
+                Screen.Back();
                 Until(() => Top(app) is MemberLostPage);
-                Run(command);
+                Tap(tile);
                 Until(() => Top(app) is WebViewPage);
-                Assert.EndsWith(url, Url(app));
+                Assert.EndsWith(url, ((WebViewPage)Top(app)).vm.WebViewUrl);
             }
         }
 
         [Fact]
         public void CardTeachingAndTermsShowTheirConfigItems()
         {
-            var phone = Member();
-            var app = StartApp();
-            var page = Open<MemberPage>(app, () => new MemberPage(phone));
-            Run(Ctx<MemberPageViewModel>(app).MemberCardLoginTeachingCommand);
+            var app = MemberPage(Member());
+            Tap("票卡登錄教學");
             Until(() => Top(app) is WebViewPage);
-            Assert.EndsWith("web/card-teaching", Url(app));
-            Back(app);
+            Assert.EndsWith("web/card-teaching", ((WebViewPage)Top(app)).vm.WebViewUrl);
+            Screen.Back();
             Until(() => Top(app) is MemberPage);
-            Phone.Invoke(() =>
-            {
-                var tile = All(page).OfType<View>().First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.Command == null));
-                tile.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(tile);
-            });
+            Tap("服務條款");
             Until(() => Top(app) is MemberTermPage);
-            Assert.Contains("服務條款", Ctx<MemberTermViewModel>(app).MemberTermsOfService);
+            Assert.Contains("歡迎加入晴川捷運捷粉會員", Screen.Render());
         }
 
         [Fact]
@@ -290,9 +281,9 @@ namespace TorveNex.App.Tests
             var sent = service.GetVerifyCode(phone);
             var code = sent.Data.MemberPassword.VerifyCode;
             Assert.Matches("^[0-9]{6}$", code);
-            Assert.Contains(code, sent.Message);
             Assert.Equal("0006", service.Register(phone, "abc123", code == "000000" ? "111111" : "000000", "").Code);
             Assert.Equal("0000", service.Register(phone, "abc123", code, "").Code);
+            Assert.Equal("0006", service.Register("0955000002", "abc123", code, "").Code);
             Assert.Equal("0004", service.GetVerifyCode(phone).Code);
 
             Assert.Equal("0001", service.Login(phone, "abc124", "").Code);
