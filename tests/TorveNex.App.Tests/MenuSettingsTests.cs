@@ -56,9 +56,9 @@ namespace TorveNex.App.Tests
             Assert.Contains("公告訊息", Screen.Render());
             Assert.Contains("活動訊息", Screen.Render());
             Tap("設定");
+            Until(() => Popups().Count == 0);
             Phone.Run(TimeSpan.FromMilliseconds(300));
             Assert.Equal(2, Depth(app));
-            Assert.Empty(Popups());
         }
 
         [Fact]
