@@ -15,6 +15,7 @@ namespace TorveNex.App.Cores
         public const string CarouselDefaultImage = "CarouselDefaultImage";
         public const string Youbike1 = "Youbike1";
         public const string Youbike2 = "Youbike2";
+        public const string ParkingUrl = "ParkingUrl";
         public const string LostDirections = "LostDirections";
         public const string LostSelectUrl = "LostSelectUrl";
         public const string LostWriteUrl = "LostWriteUrl";

@@ -176,6 +176,38 @@ public static class BackendServer
             : R(Published().Select(n => new { ID = n.ID.ToString(), n.Title, n.Body, PushTime = n.Time, UrlLink = Abs(n.Url, r), IsRead = Read(phone).Contains(n.ID) })));
         api.MapGet("Member/GetMemberNewsNotReadCount", (string phone) => string.IsNullOrEmpty(phone) ? R(0, "0002", "請輸入手機號碼")
             : R(Published().Count(n => !Read(phone).Contains(n.ID))));
+
+        // ---- transfers: bike docks and car parks within 1 km of a point, places free by the clock; taxi apps
+        api.MapGet("PtxBikeSite/GetBikeSite", (string lat, string lon) => LineData.Near(d.Bikes, lat, lon, 2).Select(x =>
+        {
+            var (b, m) = x;
+            string id = b[0].GetString(), ver = b[5].GetString();
+            int cap = b[4].GetInt32(), rent = LineData.Taken(id, cap, now()), electric = ver == "1.0" ? 0 : rent / 3;
+            return new
+            {
+                ID = int.Parse(id[1..]), StationUID = "QCB" + id, StationID = id, AuthorityID = "QCB", StationNameTW = b[1].GetString(),
+                PositionLat = LineData.F(b[2].GetDouble()), PositionLon = LineData.F(b[3].GetDouble()), StationAddressTW = "晴川市" + b[6].GetString(),
+                BikesCapacity = cap.ToString(), SrcUpdateTime = now(), UpdateTime = now(), DisView = LineData.DisView(m), Dis = (int)Math.Round(m),
+                AvailableRentBikes = rent, AvailableReturnBikes = cap - rent, StationVersion = ver, GeneralBikes = rent - electric, ElectricBikes = electric,
+            };
+        }));
+        api.MapGet("Parking/GetParking", (string lat, string lon) => LineData.Near(d.Parking, lat, lon, 3).Select(x =>
+        {
+            var (p, m) = x;
+            string id = p[0].GetString();
+            int car = p[5].GetInt32(), motor = p[6].GetInt32();
+            return new
+            {
+                No = int.Parse(id[1..]), ParkID = id, Name = p[1].GetString(), Address = "晴川市" + p[2].GetString(), Lat = LineData.F(p[3].GetDouble()), Lon = LineData.F(p[4].GetDouble()),
+                CarGrid = car.ToString(), MotorGrid = motor.ToString(), emptyCarGrid = (car - LineData.Taken(id + "car", car, now())).ToString(),
+                emptyMotorGrid = (motor - LineData.Taken(id + "motor", motor, now())).ToString(), UpdateTimeGrid = now().ToString("yyyy/MM/dd HH:mm:ss"), DisView = LineData.DisView(m), Dis = (int)Math.Round(m),
+            };
+        }));
+        api.MapGet("Taxi/GetTaxi", (HttpRequest r) => d.Taxi.Select((t, i) => new
+        {
+            ID = i + 1, Guid = LineData.G("taxi", i + 1), TAXIName = t[0], TAXIAppName = t[1], TAXIiconFileName = $"taxi{i + 1}.png", TAXIiconFileActualPath = Base(r) + $"img/taxi{i + 1}.png",
+            TAXIDeepLink = $"https://taxi{i + 1}.example.invalid/app", Active = true, IsEnabled = true, IsDeleted = false,
+        }));
     }
 
     record TokenReq(string Token, string UUID, bool? IsPush);

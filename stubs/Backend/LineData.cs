@@ -24,6 +24,9 @@ public class LineData
     public Maintenance Maintenance;
     public Emergency Emergency;
     public Dictionary<string, string> Config, Pages;
+    /// <summary>Bike docks [id, name, lat, lon, capacity, version, address], car parks [id, name, address, lat, lon, cars, motorcycles], taxi apps [name, app name].</summary>
+    public JsonElement[][] Bikes, Parking;
+    public string[][] Taxi;
 
     static readonly CultureInfo CI = CultureInfo.InvariantCulture;
     static LineData loaded;
@@ -76,6 +79,17 @@ public class LineData
     }
 
     public static string DisView(double m) => m < 1000 ? $"{m:0}公尺" : $"{(m / 1000).ToString("0.0", CI)}公里";
+
+    /// <summary>Rows whose coordinates (columns la, la+1) lie within 1 km of a point, nearest first, with the distance in metres; none without a point.</summary>
+    public static IEnumerable<(JsonElement[] r, double m)> Near(JsonElement[][] rows, string lat, string lon, int la) =>
+        double.TryParse(lat, CI, out var a) && double.TryParse(lon, CI, out var o) ? rows.Select(r => (r, m: Meters(a, o, r[la].GetDouble(), r[la + 1].GetDouble()))).Where(x => x.m <= 1000).OrderBy(x => x.m) : [];
+
+    /// <summary>How many of cap places (bikes docked, cars parked) are taken at t: a daily wave peaking at an hour set by the id, and a smaller one within the hour.</summary>
+    public static int Taken(string id, int cap, DateTime t)
+    {
+        int k = id.Sum(c => c) % 24;
+        return (int)Math.Round(cap * (0.5 + 0.4 * Math.Cos((t.TimeOfDay.TotalHours - k) * Math.PI / 12) + 0.08 * Math.Sin((t.Minute + k) * Math.PI / 30)));
+    }
 
     public static bool Active(Ev e, DateTime now) => e.Start <= now && now < e.End.AddDays(1);
 
