@@ -1,6 +1,6 @@
 using System;
-using System.Collections.ObjectModel;
 using System.Linq;
+using Host;
 using Platform;
 using TorveNex.App.Common;
 using TorveNex.App.Cores;
@@ -10,105 +10,111 @@ using TorveNex.App.ViewModels;
 using TorveNex.App.Views;
 using Xamarin.Forms;
 using Xunit;
+using static TorveNex.App.Tests.AppFixture;
 
 namespace TorveNex.App.Tests
 {
+    /// <summary>Bikes, parking and taxis (issue 10): the pages opened as the transfer menu and the station page open them.</summary>
     public class BikeParkingTaxiTests
     {
-        public BikeParkingTaxiTests()
+        public BikeParkingTaxiTests() => AppFixture.Start();
+
+        /// <summary>The app started at 市政中心 (110), home loaded, the advert closed.</summary>
+        static App Home()
         {
-            AppFixture.Start();
-            Phone.Invoke(() =>
-            {
-                if (Application.Current == null) Application.Current = new Application { MainPage = new NavigationPage(new ContentPage()) };
-                new SystemConfigService().LoadBackendData();
-            });
+            var app = StartApp();
+            Loaded(app);
+            if (Popups().LastOrDefault() is AdvertisePage) Screen.Back();
+            Until(() => Popups().Count == 0);
+            return app;
         }
 
-        static ObservableCollection<Site> Sites() => new ObservableCollection<Site>(new SiteService().GetSites());
+        /// <summary>The nearest station as the transfer menu hands it over.</summary>
+        static SiteViewModel Nearest()
+        {
+            var c = new SystemConfigService();
+            return new SiteViewModel { SiteLine = c[Strings.AdjacentStationLine], SiteCode = c[Strings.AdjacentSiteCode], SiteName = c[Strings.AdjacentSiteName], PositionLon = c[Strings.AdjacentLongitude], PositionLat = c[Strings.AdjacentLatitude] };
+        }
 
-        /// <summary>The station as the transfer menu and the station page hand it over.</summary>
+        /// <summary>A station as the station page hands it over.</summary>
         static SiteViewModel Station(string code)
         {
-            var s = Sites().First(x => x.SiteCode == code);
+            var s = new SiteService().GetSites().First(x => x.SiteCode == code);
             return new SiteViewModel { SiteCode = s.SiteCode, SiteName = s.SiteName, SiteLine = s.SiteLine, ProjSiteCode = s.ProjSiteCode, PositionLat = s.PositionLat, PositionLon = s.PositionLon };
         }
 
-        static T Show<T>(Func<T> make) where T : Page => Phone.Invoke(() =>
+        static T Open<T>(App app, Func<T> make) where T : Page
         {
-            var page = make();
-            Application.Current.MainPage.Navigation.PushAsync(page);
+            var page = Phone.Invoke(make);
+            Phone.Invoke(() => Nav(app).PushAsync(page));
+            Until(() => Top(app) == page);
             return page;
-        });
+        }
 
-        static string Alert()
+        static void Tapped(string text, string opened)
         {
-            Assert.True(Phone.RunUntil(() => Phone.PendingAlerts.Count > 0, TimeSpan.FromSeconds(5)));
-            var alert = Phone.PendingAlerts.Last();
-            alert.Answer("關閉");
-            return alert.Message;
+            Assert.True(Screen.Tap(text));
+            Assert.Equal(opened, Phone.Opened.Last());
         }
 
         [Fact]
-        public void BikePageListsDocksNearTheStationAndFollowsThePicker()
+        public void BikePageListsDocksNearTheNearestStationAndFollowsThePicker()
         {
-            var page = Show(() => new BikePage(Station("103"), Sites()));
-            var vm = (BikeViewModel)page.BindingContext;
-            Assert.Equal(new[] { "嵐山機廠站", "松濤站" }, vm.PtxBikeSiteCollection.Select(b => b.StationNameTW));
+            var app = Home();
+            Open(app, () => new BikePage(Nearest(), Vm(app).SiteCollection));
+            Assert.Contains("<市政中心>", Screen.Render());
+            Assert.Contains("市政中心站  距捷運: 60公尺", Screen.Render());
 
-            Phone.Invoke(() => page.FindByName<Picker>("picker").SelectedIndex = vm.SiteCollection.IndexOf(vm.SiteCollection.First(s => s.SiteCode == "110")));
-            Assert.Equal("市政中心站", vm.PtxBikeSiteCollection[0].StationNameTW);
-            Phone.Invoke(() => vm.MapCommand.Execute(vm.PtxBikeSiteCollection[0]));
-            Assert.StartsWith("geo:24.1763,120.628?q=", Phone.Opened.Last());
-            Phone.Invoke(() => vm.OpenBikeUrlCommand.Execute(null));
-            Assert.EndsWith("/web/bike1", Phone.Opened.Last());
+            Assert.True(Screen.Pick("市政中心", "青苑"));
+            Assert.Contains("嵐山機廠站  距捷運: 843公尺", Screen.Render());
+            Assert.Contains("松濤站  距捷運: 867公尺", Screen.Render());
+            Tapped("導航", "geo:24.1978,120.698?q=" + Uri.EscapeDataString("嵐山機廠站"));
+            Tapped("官網", AppConfig.ApiUrl + "web/bike1");
         }
 
         [Fact]
         public void StationPageBikeListsDocksNearThatStation()
         {
-            var vm = (TransferQuideBikeViewModel)Show(() => new TransferQuideBikePage(Station("117"))).BindingContext;
-            var dock = Assert.Single(vm.PtxBikeSiteCollection);
-            Assert.Equal("晴川車站前", dock.StationNameTW);
-            Assert.Equal(dock.AvailableRentBikes, dock.GeneralBikes + dock.ElectricBikes);
-            Phone.Invoke(() => vm.MapCommand.Execute(dock));
-            Assert.StartsWith("geo:24.122,120.6053?q=", Phone.Opened.Last());
+            var app = Home();
+            Open(app, () => new TransferQuideBikePage(Station("117")));
+            var screen = Screen.Render();
+            Assert.Contains("L15晴川車站", screen);
+            Assert.Contains("晴川車站前  距捷運: 61公尺", screen);
+            Tapped("導航", "geo:24.122,120.6053?q=" + Uri.EscapeDataString("晴川車站前"));
         }
 
         [Fact]
         public void ParkingListsLotsNearThePickedStationOrTheStationPagesOne()
         {
-            var page = Show(() => new TransferGuideParkingPage(Station("119"), Sites()));
-            var vm = (TransferGuideParkingViewModel)page.BindingContext;
-            var lot = Assert.Single(vm.ParkingModelCollection);
-            Assert.Equal("高鐵晴川停車場", lot.Name);
+            var app = Home();
+            Open(app, () => new TransferGuideParkingPage(Nearest(), Vm(app).SiteCollection));
+            Assert.Contains("市府大道地下停車場", Screen.Render());
+            Assert.True(Screen.Pick("市政中心", "高鐵晴川"));
+            Assert.Contains("高鐵晴川停車場", Screen.Render());
+            var lot = ((TransferGuideParkingViewModel)Top(app).BindingContext).ParkingModelCollection.Single();
             Assert.InRange(int.Parse(lot.emptyCarGrid), 0, int.Parse(lot.CarGrid));
-            Phone.Invoke(() => page.FindByName<Picker>("picker").SelectedIndex = vm.SiteCollection.IndexOf(vm.SiteCollection.First(s => s.SiteCode == "110")));
-            Assert.Equal("市府大道地下停車場", vm.ParkingModelCollection[0].Name);
-            Phone.Invoke(() => vm.MapCommand.Execute(vm.ParkingModelCollection[0]));
-            Assert.StartsWith("geo:24.1755,120.6275?q=", Phone.Opened.Last());
-            Phone.Invoke(() => vm.OpenParkingUrlCommand.Execute(null));
-            Assert.EndsWith("/web/parking", Phone.Opened.Last());
+            Tapped("導航", "geo:24.1025,120.6048?q=" + Uri.EscapeDataString("高鐵晴川停車場"));
+            Tapped("停車場官網", AppConfig.ApiUrl + "web/parking");
 
-            var fromStation = (TransferGuideParkingViewModel)Show(() => new TransferGuideParkingPage(Station("112"))).BindingContext;
-            Assert.Equal("南湖", Assert.Single(fromStation.SiteCollection).SiteName);
-            Assert.Equal("南湖路平面停車場", fromStation.ParkingModelCollection[0].Name);
+            Open(app, () => new TransferGuideParkingPage(Station("112")));
+            Assert.Contains("<南湖>", Screen.Render());
+            Assert.Contains("南湖路平面停車場", Screen.Render());
         }
 
         [Fact]
         public void TaxiPageListsAppsAndOpensTheTappedOne()
         {
-            var vm = (TransferQuideTaxiViewModel)Show(() => new TransferQuideTaxiPage(null)).BindingContext;
-            Assert.Equal(new[] { "晴川叫車", "雲台Taxi", "青嵐Go" }, vm.TaxiCollection.Select(t => t.TAXIAppName));
-            Assert.False(vm.TaxiMessageIsShow);
-            Phone.Invoke(() => vm.SelectedTaxiCommand.Execute(vm.TaxiCollection[1]));
-            Assert.Equal("https://taxi2.example.invalid/app", Phone.Opened.Last());
+            var app = Home();
+            Open(app, () => new TransferQuideTaxiPage(null));
+            Assert.Contains("- 青嵐Go", Screen.Render());
+            Tapped("雲台Taxi", "https://taxi2.example.invalid/app");
         }
 
         [Fact]
         public void MendsPullToRefreshEndsAndTaxiIconsLoad()
         {
-            var bike = Show(() => new BikePage(Station("110"), Sites()));
+            var app = Home();
+            var bike = Open(app, () => new BikePage(Nearest(), Vm(app).SiteCollection));
             var vm = (BikeViewModel)bike.BindingContext;
             var list = bike.FindByName<ListView>("PtxBikeSiteList");
             vm.UpdateTime = default;
@@ -117,10 +123,10 @@ namespace TorveNex.App.Tests
             Assert.False(vm.IsBusy);
             Assert.False(list.IsRefreshing);
 
-            var taxi = Show(() => new TransferQuideTaxiPage(Station("110")));
+            var taxi = Open(app, () => new TransferQuideTaxiPage(Station("110")));
             var row = (ViewCell)Phone.Invoke(() => ((ITemplatedItemsView<Cell>)taxi.FindByName<ListView>("TaxiList")).TemplatedItems[0]);
             var icon = ((Grid)((Frame)row.View).Content).Children.OfType<Image>().Single();
-            Assert.EndsWith("/img/taxi1.png", ((UriImageSource)icon.Source).Uri.AbsoluteUri);
+            Assert.Equal(AppConfig.ApiUrl + "img/taxi1.png", ((UriImageSource)icon.Source).Uri.AbsoluteUri);
         }
 
         [Fact]
@@ -141,30 +147,30 @@ namespace TorveNex.App.Tests
                 BackendServer.Clock = saved;
             }
 
-            var none = (TransferQuideBikeViewModel)Show(() => new TransferQuideBikePage(Station("114"))).BindingContext;
-            Assert.Empty(none.PtxBikeSiteCollection);
-            Assert.True(none.NoBike);
+            var app = Home();
+            Open(app, () => new TransferQuideBikePage(Station("114")));
+            Assert.Contains("附近無自行車站點", Screen.Render());
+            Assert.DoesNotContain("導航", Screen.Render());
         }
 
         [Fact]
-        public void WithoutStationCoordinatesTheLastLocationIsUsed()
+        public void WithoutStationCoordinatesThePhonesLastLocationIsUsed()
         {
-            var settings = new SystemConfigService();
-            settings[Strings.CurrentLocationLatitude] = "24.1217";
-            settings[Strings.CurrentLocationLongitude] = "120.6048";
-            var vm = (TransferQuideBikeViewModel)Show(() => new TransferQuideBikePage(new SiteViewModel { SiteName = "晴川車站" })).BindingContext;
-            Assert.Equal("晴川車站前", vm.PtxBikeSiteCollection.Single().StationNameTW);
+            var app = Home();
+            Open(app, () => new TransferQuideBikePage(new SiteViewModel { SiteName = "青苑" }));
+            Assert.Contains("市政中心站  距捷運: 107公尺", Screen.Render());
         }
 
         [Fact]
         public void OfflineOrAFailedCallShowsTheConnectionError()
         {
-            Phone.SetOnline(false);
+            var app = Home();
             try
             {
-                var vm = (TransferQuideTaxiViewModel)Show(() => new TransferQuideTaxiPage(null)).BindingContext;
-                Assert.Equal("連線異常，請檢查網路連線", Alert());
-                Assert.Null(vm.TaxiCollection);
+                Phone.SetOnline(false);
+                Open(app, () => new TransferQuideTaxiPage(null));
+                Until(() => LastAlert()?.Message == "連線異常，請檢查網路連線");
+                Assert.Null(((TransferQuideTaxiViewModel)Top(app).BindingContext).TaxiCollection);
             }
             finally
             {
@@ -175,9 +181,12 @@ namespace TorveNex.App.Tests
             AppConfig.ApiUrl = "http://127.0.0.1:1/";
             try
             {
-                var vm = (TransferGuideParkingViewModel)Show(() => new TransferGuideParkingPage(station)).BindingContext;
-                Assert.Equal("連線異常，請檢查網路連線", Alert());
-                Assert.True(vm.NoParking);
+                LastAlert().Answer("關閉");
+                Open(app, () => new TransferGuideParkingPage(station));
+                Until(() => LastAlert()?.Message == "連線異常，請檢查網路連線");
+                LastAlert().Answer("關閉");
+                Until(() => Popups().Count == 0, 10);
+                Assert.Contains("附近無停車場", Screen.Render());
             }
             finally
             {
