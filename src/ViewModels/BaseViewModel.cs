@@ -163,6 +163,7 @@ namespace TorveNex.App.ViewModels
             {
                 NewFunctionMenu("Bulletin", "公告訊息", "最新公告", "H_ICON2.png", () => new BulletinPage(new List<Event>())),
                 NewFunctionMenu("Information", "活動訊息", "優惠好康、宣傳活動", "H_ICON2.png", () => new InformationPage(new List<Event>())),
+                NewFunctionMenu("StationNetwork", "捷運車站", "票價車程、車站介紹、轉乘導引、景點商家", "H_ICON3.png", () => new StationNetworkPage()),
                 NewFunctionMenu("AppointmentAssistance", "預約協助", "無障礙服務預約", "H_ICON4.png", () => new AppointmentAssistancePage()),
                 NewFunctionMenu("AppointmentInquiry", "預約查詢", "預約紀錄、取消預約", "H_ICON4.png", () => new AppointmentInquiryPage()),
                 NewFunctionMenu("DelayCertificate", "誤點證明", "列車延誤證明", "H_ICON4.png", () => new DelayCertificatePage()),
@@ -207,7 +208,7 @@ namespace TorveNex.App.ViewModels
         /// </summary>
         public void LoadSite()
         {
-            SiteCollection = new ObservableCollection<Site>(new SiteService().GetSites());
+            SiteCollection = new ObservableCollection<Site>(new SiteService().GetSiteForDdl() ?? new List<Site>());
         }
 
         /// <summary>

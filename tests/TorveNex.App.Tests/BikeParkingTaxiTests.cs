@@ -43,6 +43,22 @@ namespace TorveNex.App.Tests
             return new SiteViewModel { SiteCode = s.SiteCode, SiteName = s.SiteName, SiteLine = s.SiteLine, ProjSiteCode = s.ProjSiteCode, PositionLat = s.PositionLat, PositionLon = s.PositionLon };
         }
 
+        /// <summary>Side menu, 捷運車站, the station showing name, its 轉乘導引 tab, then the card showing card.</summary>
+        static Page FromStationPage(App app, string station, string card)
+        {
+            Assert.True(Screen.Tap("OpenMenu"));
+            Until(() => Popups().LastOrDefault() is MenuPopupPage);
+            Assert.True(Screen.Tap("捷運車站"));
+            Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0);
+            Assert.True(Screen.Tap(station));
+            Until(() => Top(app) is StationNetworkDetailPage && Popups().Count == 0);
+            Assert.True(Screen.Tap("轉乘導引"));
+            Until(() => Popups().Count == 0);
+            Assert.True(Screen.Tap(card));
+            Until(() => !(Top(app) is StationNetworkDetailPage) && Popups().Count == 0);
+            return Top(app);
+        }
+
         static T Open<T>(App app, Func<T> make) where T : Page
         {
             var page = Phone.Invoke(make);
@@ -69,18 +85,18 @@ namespace TorveNex.App.Tests
             Assert.Contains("嵐山機廠站  距捷運: 843公尺", Screen.Render());
             Assert.Contains("松濤站  距捷運: 867公尺", Screen.Render());
             Tapped("導航", "geo:24.1978,120.698?q=" + Uri.EscapeDataString("嵐山機廠站"));
-            Tapped("官網", AppConfig.ApiUrl + "web/bike1");
         }
 
         [Fact]
         public void StationPageBikeListsDocksNearThatStation()
         {
             var app = Home();
-            Open(app, () => new TransferQuideBikePage(Station("117")));
+            Assert.IsType<TransferQuideBikePage>(FromStationPage(app, "晴川車站", "公共自行車轉乘資訊"));
             var screen = Screen.Render();
             Assert.Contains("L15晴川車站", screen);
             Assert.Contains("晴川車站前  距捷運: 61公尺", screen);
             Tapped("導航", "geo:24.122,120.6053?q=" + Uri.EscapeDataString("晴川車站前"));
+            Tapped("官網", AppConfig.ApiUrl + "web/bike1");
         }
 
         [Fact]
@@ -96,7 +112,8 @@ namespace TorveNex.App.Tests
             Tapped("導航", "geo:24.1025,120.6048?q=" + Uri.EscapeDataString("高鐵晴川停車場"));
             Tapped("停車場官網", AppConfig.ApiUrl + "web/parking");
 
-            Open(app, () => new TransferGuideParkingPage(Station("112")));
+            Screen.Back();
+            Assert.IsType<TransferGuideParkingPage>(FromStationPage(app, "南湖", "停車場服務資訊"));
             Assert.Contains("<南湖>", Screen.Render());
             Assert.Contains("南湖路平面停車場", Screen.Render());
         }
@@ -105,7 +122,7 @@ namespace TorveNex.App.Tests
         public void TaxiPageListsAppsAndOpensTheTappedOne()
         {
             var app = Home();
-            Open(app, () => new TransferQuideTaxiPage(null));
+            Assert.IsType<TransferQuideTaxiPage>(FromStationPage(app, "市政中心", "計程車服務資訊"));
             Assert.Contains("- 青嵐Go", Screen.Render());
             Tapped("雲台Taxi", "https://taxi2.example.invalid/app");
         }
@@ -123,7 +140,7 @@ namespace TorveNex.App.Tests
             Assert.False(vm.IsBusy);
             Assert.False(list.IsRefreshing);
 
-            var taxi = Open(app, () => new TransferQuideTaxiPage(Station("110")));
+            var taxi = Open(app, () => new TransferQuideTaxiPage(null));
             var row = (ViewCell)Phone.Invoke(() => ((ITemplatedItemsView<Cell>)taxi.FindByName<ListView>("TaxiList")).TemplatedItems[0]);
             var icon = ((Grid)((Frame)row.View).Content).Children.OfType<Image>().Single();
             Assert.Equal(AppConfig.ApiUrl + "img/taxi1.png", ((UriImageSource)icon.Source).Uri.AbsoluteUri);
@@ -148,7 +165,7 @@ namespace TorveNex.App.Tests
             }
 
             var app = Home();
-            Open(app, () => new TransferQuideBikePage(Station("114")));
+            FromStationPage(app, "蘭亭", "公共自行車轉乘資訊");
             Assert.Contains("附近無自行車站點", Screen.Render());
             Assert.DoesNotContain("導航", Screen.Render());
         }
