@@ -779,8 +779,7 @@ namespace TorveNex.App.ViewModels
             }
             IsBusy = true;
             await ShowLoading();
-            // TODO(issue 10): TransferQuideBikePage 進入建置後取消註解
-            //Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideBikePage(site));
+            Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideBikePage(site));
             // IsBusy is cleared before the loading indicator is hidden here. In the parking
             // command the order is reversed.
             IsBusy = false;
@@ -851,12 +850,11 @@ namespace TorveNex.App.ViewModels
 
             await ShowLoading();
 
-            // TODO(issue 10): TransferGuideParkingPage 進入建置後取消下列註解
-            //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
-            //    Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideParkingPage))
-            //{
-            //    Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideParkingPage(site));
-            //}
+            if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
+                Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideParkingPage))
+            {
+                Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideParkingPage(site));
+            }
 
             await HideLoading();
 
@@ -879,12 +877,11 @@ namespace TorveNex.App.ViewModels
             }
             IsBusy = true;
 
-            // TODO(issue 10): TransferQuideTaxiPage 進入建置後取消下列註解
-            //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
-            //    Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTaxiPage))
-            //{
-            //    Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTaxiPage(site));
-            //}
+            if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
+                Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTaxiPage))
+            {
+                Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTaxiPage(site));
+            }
             IsBusy = false;
         }
 
