@@ -23,6 +23,7 @@ namespace TorveNex.App.Cores
         public const string MemberFansProjectUrl = "MemberFansProjectUrl";
         public const string MemberCardLoginTeachingUrl = "MemberCardLoginTeachingUrl";
         public const string MemberCardNumberExampleUrl = "MemberCardNumberExampleUrl";
+        public const string MemberTicketCardTerms = "MemberTicketCardTerms";
 
         /// <summary>
         /// App版本(整數)

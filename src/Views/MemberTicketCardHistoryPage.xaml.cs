@@ -1,13 +1,36 @@
 using System;
+using System.Collections.Generic;
 using Rg.Plugins.Popup.Services;
+using TorveNex.App.Models.Member;
+using TorveNex.App.ViewModels.Member;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace TorveNex.App.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MemberTicketCardHistoryPage : ContentPage
     {
+        public MemberTicketCardHistoryPage(List<MemberCard> memberCards, MemberCard memberCard)
+        {
+            InitializeComponent();
+            BindingContext = new MemberTicketCardHistoryViewModel(memberCards, memberCard);
+            // XAML 的兩個列範本只重複表頭，改用程式建立的列範本
+            MemberRidePathList.ItemTemplate = CreateRideRecordTemplate();
+            MemberRefunList.ItemTemplate = new DataTemplate(() => new al().LoadDataTemplate());
+        }
+
+        private async void TapGestureRecognizer_ShowCo2Alert(object sender, EventArgs e)
+        {
+            await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("減碳量", "減碳量為搭乘捷運取代自行開車所減少的二氧化碳排放量(KgCO2e)，依每趟搭乘里程計算。", "關閉");
+        }
+
+        private async void TapGestureRecognizer_ShowAlert(object sender, EventArgs e)
+        {
+            await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("搭乘紀錄", "搭乘紀錄非即時資料，約於搭乘後1至3日更新。", "關閉");
+        }
+
         private DataTemplate CreateRideRecordTemplate()
         {
             // The factory runs once per row the list creates, so each cell gets its own grid,

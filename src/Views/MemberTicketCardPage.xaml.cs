@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TorveNex.App.Models.Member;
+using TorveNex.App.ViewModels.Member;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -8,12 +9,87 @@ namespace TorveNex.App.Views
 {
     public partial class MemberTicketCardPage : ContentPage
     {
+        private Renderer.CustmerListView MemberRidePathList;
+
         /// <summary>
-        /// 我的票卡(票卡清單與搭乘紀錄由票卡功能補上)
+        /// 我的票卡：選取的票卡(依內碼或外碼)與其本月搭乘紀錄
         /// </summary>
         public MemberTicketCardPage(string phoneNbr, List<MemberCard> memberCards, string selectedCardNumber)
         {
+            InitializeComponent();
+            BindingContext = new MemberTicketCardViewModel(phoneNbr, memberCards, selectedCardNumber);
+            MemberRidePathList.ItemTemplate = new DataTemplate(() => new ap().LoadDataTemplate());
+        }
+
+        /// <summary>
+        /// 建立畫面：標題列、票卡選擇、功能按鈕、搭乘紀錄表頭與清單
+        /// </summary>
+        private void InitializeComponent()
+        {
             Title = "我的票卡";
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(this, true);
+
+            var titleView = new FlexLayout { AlignItems = FlexAlignItems.Center };
+            var titleLabel = new Label { Text = "我的票卡", TextColor = Color.FromHex("#004876"), HorizontalTextAlignment = TextAlignment.Center };
+            titleLabel.SetDynamicResource(Label.FontSizeProperty, "FS-16");
+            FlexLayout.SetGrow(titleLabel, 1);
+            titleView.Children.Add(titleLabel);
+            var menuBars = new StackLayout();
+            for (int i = 0; i < 3; i++)
+            {
+                menuBars.Children.Add(new BoxView { HeightRequest = 2, WidthRequest = 25, BackgroundColor = Color.FromHex("#309CDB") });
+            }
+            var menu = new Frame { Padding = new Thickness(15, 0), HasShadow = false, BackgroundColor = Color.Transparent, Content = menuBars };
+            var openMenu = new TapGestureRecognizer();
+            openMenu.SetBinding(TapGestureRecognizer.CommandProperty, "OpenMenuCommand");
+            menu.GestureRecognizers.Add(openMenu);
+            titleView.Children.Add(menu);
+            NavigationPage.SetTitleView(this, titleView);
+
+            var cardPicker = new Picker { Title = "選擇票卡", BackgroundColor = Color.White, HorizontalTextAlignment = TextAlignment.Center, ItemDisplayBinding = new Binding("CardName") };
+            cardPicker.SetDynamicResource(Picker.FontSizeProperty, "FS-15");
+            cardPicker.SetBinding(Picker.ItemsSourceProperty, "MemberCardCollection");
+            cardPicker.SetBinding(Picker.SelectedItemProperty, "SelectedMemberCard");
+
+            var cardNumberLabel = new Label { TextColor = Color.White, HorizontalTextAlignment = TextAlignment.Center };
+            cardNumberLabel.SetBinding(Label.TextProperty, "SelectedMemberCard.CardNvm");
+
+            var buttons = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Center };
+            foreach (var (text, command) in new[] { ("新增票卡", "AddCardCommand"), ("搭乘紀錄", "HistoryCommand"), ("編輯票卡", "EditCommand") })
+            {
+                var button = new Button { Text = text, TextColor = Color.FromHex("#309CDB"), BackgroundColor = Color.White, CornerRadius = 20 };
+                button.SetBinding(Button.CommandProperty, command);
+                buttons.Children.Add(button);
+            }
+
+            var header = new Grid { Margin = new Thickness(0, 10, 0, 5) };
+            foreach (var (text, width) in new[] { ("日期", 2d), ("起訖車站", 3.5d), ("金額", 1d), ("減碳量", 1.3d) })
+            {
+                header.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(width, GridUnitType.Star) });
+                var headerLabel = new Label { Text = text, FontAttributes = FontAttributes.Bold, BackgroundColor = Color.FromHex("#FECD71"), HorizontalTextAlignment = TextAlignment.Center, Padding = new Thickness(0, 5) };
+                headerLabel.SetDynamicResource(Label.FontSizeProperty, "FS-15");
+                header.Children.Add(headerLabel, header.ColumnDefinitions.Count - 1, 0);
+            }
+
+            MemberRidePathList = new Renderer.CustmerListView
+            {
+                HasUnevenRows = true,
+                BackgroundColor = Color.Transparent,
+                SeparatorVisibility = SeparatorVisibility.None,
+                SelectionMode = ListViewSelectionMode.None,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            MemberRidePathList.SetBinding(ListView.ItemsSourceProperty, "MemberRidePathCollection");
+
+            Content = new StackLayout
+            {
+                Spacing = 0,
+                Children =
+                {
+                    new StackLayout { BackgroundColor = Color.FromHex("#309CDB"), Padding = new Thickness(10), Children = { cardPicker, cardNumberLabel, buttons } },
+                    new StackLayout { BackgroundColor = Color.FromHex("#EDEBE9"), Padding = new Thickness(10), Spacing = 0, VerticalOptions = LayoutOptions.FillAndExpand, Children = { header, MemberRidePathList } }
+                }
+            };
         }
 
         private sealed partial class ap

@@ -310,6 +310,69 @@ public static class BackendServer
         });
         api.MapPost("Member/Logout", (MemberReq q) => { lock (st) return Find(q) == null ? notMember : R(null, "0000", "登出成功"); });
 
+        // ---- member ticket cards (kept in memory); rides and refunds computed from the card's chip number, the month and the line's fares
+        object Cards(string phone) => R(new { PhoneNum = phone, MemberCards = st.Cards.Where(c => c.Phone == phone).OrderBy(c => c.Id)
+            .Select(c => new { c.Id, PhoneNum = c.Phone, CardTypeId = c.Type, CardName = c.Name, CardNvm = c.Nvm, CardDes = c.Des, IconFileName = $"card-{c.Type}.png" }).ToList() });
+        State.Card Owned(string phone, int id) => st.Cards.FirstOrDefault(c => c.Id == id && c.Phone == phone);
+        var noCard = R(null, "0011", "查無此票卡。");
+        var badName = R(null, "0010", "票卡名稱太長，請輸入20字內票卡名稱。");
+        api.MapGet("Member/GetMemberCardType", () => R(d.Card.Types.Select(t => new { CardTypeId = t[0], CardTypeName = t[1] })));
+        api.MapGet("Member/GetMemberCards", (string phone) => { lock (st) return st.Members.ContainsKey(phone ?? "") ? Cards(phone) : notMember; });
+        api.MapPost("Member/SaveTicketCard", (CardReq q) =>
+        {
+            lock (st)
+            {
+                if (!st.Members.ContainsKey(q.PhoneNum ?? "")) return notMember;
+                if (!d.Card.Types.Any(t => t[0] == q.CardTypeId)) return R(null, "0007", "請選擇票卡種類。");
+                if (string.IsNullOrEmpty(q.CardName) || q.CardName.Length > 20) return badName;
+                string nvm = q.CardNvm, des = q.CardDes, number = string.IsNullOrEmpty(nvm) ? des : nvm;
+                if (string.IsNullOrEmpty(number) || !number.All(char.IsAsciiDigit)) return R(null, "0008", "卡號格式錯誤，請輸入數字卡號。");
+                nvm = string.IsNullOrEmpty(nvm) ? LineData.OtherNumber(des, false) : nvm;
+                des = string.IsNullOrEmpty(des) ? LineData.OtherNumber(nvm, true) : des;
+                if (st.Cards.Any(c => c.Nvm == nvm || c.Des == des)) return R(null, "0009", "此票卡已被登錄。");
+                st.Cards.Add(new(st.Cards.Count == 0 ? 1 : st.Cards.Max(c => c.Id) + 1, q.PhoneNum, q.CardTypeId, q.CardName, nvm, des));
+                return Cards(q.PhoneNum);
+            }
+        });
+        api.MapPost("Member/EditCard", (CardReq q) =>
+        {
+            lock (st)
+            {
+                if (Owned(q.PhoneNum, q.Id) is not { } c) return noCard;
+                if (string.IsNullOrEmpty(q.CardName) || q.CardName.Length > 20) return badName;
+                st.Cards[st.Cards.IndexOf(c)] = c with { Name = q.CardName };
+                return Cards(q.PhoneNum);
+            }
+        });
+        api.MapPost("Member/DeleteCard", (CardReq q) => { lock (st) return st.Cards.Remove(Owned(q.PhoneNum, q.Id)) ? Cards(q.PhoneNum) : noCard; });
+        api.MapGet("Member/GetRidePath", (string phone, int id, int year, int month) =>
+        {
+            State.Card c;
+            lock (st) c = Owned(phone, id);
+            if (c == null || month < 1 || month > 12) return noCard;
+            var rides = d.Rides(c.Des, year, month, now());
+            return R(new
+            {
+                RidePaths = rides.Select(x => new { RideTime = x.Time, RideStartSiteName = d.Stations[x.From].Name, RideEndSiteName = d.Stations[x.To].Name, RideCost = x.Cost, CarbonReduction = x.Co2 }),
+                MonthCarbonReduction = Math.Round(rides.Sum(x => x.Co2), 2),
+                YearCarbonReduction = Math.Round(Enumerable.Range(1, month).Sum(m => d.Rides(c.Des, year, m, now()).Sum(x => x.Co2)), 2),
+            });
+        });
+        // a month's refund: the share of its fares of the highest tier its ride count reaches, paid on RefundDay of the next month; the six months before this one
+        api.MapGet("Member/GetRefun", (string phone, int id) =>
+        {
+            State.Card c;
+            lock (st) c = Owned(phone, id);
+            if (c == null) return noCard;
+            return R(Enumerable.Range(1, 6).Select(k => now().AddMonths(-k)).Select(t =>
+            {
+                var rides = d.Rides(c.Des, t.Year, t.Month, now());
+                int cost = rides.Sum(x => x.Cost), refund = (int)Math.Round(cost * d.Card.Refund.Where(r => rides.Count >= r[0]).Select(r => r[1]).DefaultIfEmpty(0).Max());
+                return new { t.Year, t.Month, AccumRide = rides.Count, AccumRideCost = cost, ExpectedRefun = refund,
+                    ReceiveDate = refund > 0 ? new DateTime(t.Year, t.Month, d.Card.RefundDay).AddMonths(1).ToString("yyyy/MM/dd") : "" };
+            }));
+        });
+
         // ---- assistance bookings (kept in memory per device)
         object Reserve(State.Booking b)
         {
@@ -359,4 +422,5 @@ public static class BackendServer
     record CancelReq(Guid Guid, string DeviceId);
     record TokenReq(string Token, string UUID, bool? IsPush);
     record MemberReq(string PhoneNum, string Password, string OldPassword, string VerifyCode);
+    record CardReq(int Id, string PhoneNum, string CardTypeId, string CardName, string CardNvm, string CardDes);
 }

@@ -16,6 +16,7 @@ public record Deal(int Shop, string Content, DateTime Start, DateTime End);
 public record RailLine(Dictionary<string, string> At);
 public record Maintenance(int Weekday, string From, string To, string Message);
 public record Emergency(string Status, string Url);
+public record CardRules(string[][] Types, double Co2PerKm, double[][] Refund, int RefundDay);
 
 /// <summary>The line's data (data.json beside the assembly, read once) and the answers computed from it.</summary>
 public class LineData
@@ -33,6 +34,7 @@ public class LineData
     public string[][] Facilities, Shops;
     public LockerKinds Locker;
     public FareRule Fare;
+    public CardRules Card;
     public Deal[] Deals;
     public Dictionary<string, RailLine> Rail;
 
@@ -74,6 +76,28 @@ public class LineData
         var f = Fare;
         int g = Math.Min(f.Max, f.Base + (int)Math.Ceiling(Math.Max(0, Km(a, b) - f.FreeKm)) * f.PerKm);
         return (g, (int)Math.Round(g * f.Electronic), (int)Math.Round(g * f.Respect));
+    }
+
+    /// <summary>A card's rides in a month up to now: 4-23 trips drawn from the card number and the month (the same on every call), at the electronic fare, each with the CO2 a car would have spent more over its km.</summary>
+    public List<(DateTime Time, int From, int To, int Cost, double Co2)> Rides(string card, int year, int month, DateTime now)
+    {
+        var rng = new Random(BitConverter.ToInt32(MD5.HashData(Encoding.UTF8.GetBytes($"{card}:{year}{month:00}"))));
+        var list = new List<(DateTime, int, int, int, double)>();
+        int n = Stations.Length;
+        for (int k = rng.Next(4, 24); k > 0; k--)
+        {
+            var t = new DateTime(year, month, rng.Next(1, DateTime.DaysInMonth(year, month) + 1), rng.Next(6, 23), rng.Next(60), 0);
+            int a = rng.Next(n), b = (a + rng.Next(1, n)) % n;
+            if (t <= now) list.Add((t, a, b, Fares(a, b).electronic, Math.Round(Km(a, b) * Card.Co2PerKm, 2)));
+        }
+        return list.OrderByDescending(r => r.Item1).ToList();
+    }
+
+    /// <summary>The other number of a card registered by one number only: the chip number (a 4-byte id, decimal) of a printed number, or a 16-digit printed number of a chip number.</summary>
+    public static string OtherNumber(string number, bool printed)
+    {
+        ulong h = BitConverter.ToUInt64(MD5.HashData(Encoding.UTF8.GetBytes(number)));
+        return printed ? (h % 4294967296).ToString() : (h % 10000000000000000).ToString("D16");
     }
 
     /// <summary>The headway (minutes) of the band in effect at minute m of the day; bands are [start "hh:mm", minutes].</summary>
@@ -149,7 +173,7 @@ public class LineData
     static byte[] BE(uint v) => [(byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v];
 }
 
-/// <summary>What users create while the backend runs: device tokens, members, verify codes, read marks of member news, the emergency switch, assistance bookings.</summary>
+/// <summary>What users create while the backend runs: device tokens, members, verify codes, ticket cards, read marks of member news, the emergency switch, assistance bookings.</summary>
 public class State
 {
     public record Token(string UUID, string Value, bool IsPush, DateTime UpdateTime);
@@ -161,6 +185,9 @@ public class State
     public readonly Dictionary<string, (string Code, DateTime Until)> Codes = new();
     public readonly Dictionary<string, int> Sent = new();
     public Emergency Emergency;
+    /// <summary>A member's ticket card: Nvm the printed number, Des the chip number.</summary>
+    public record Card(int Id, string Phone, string Type, string Name, string Nvm, string Des);
+    public readonly List<Card> Cards = new();
 
     /// <summary>An assistance booking of one device; Cancelled is when the device cancelled it.</summary>
     public class Booking { public int ID; public Guid Guid; public DateTime ServiceDateTime, CreateTime; public DateTime? Cancelled; public string Start, End, UserName, UserMobile, DeviceId; }

@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Host;
 using Platform;
 using Rg.Plugins.Popup.Services;
 using TorveNex.App.Common;
 using TorveNex.App.Models.SQLite.DataBase;
 using TorveNex.App.Services;
+using TorveNex.App.Services.Member;
 using TorveNex.App.ViewModels;
 using TorveNex.App.Views;
 using Xamarin.Essentials;
@@ -71,5 +73,49 @@ namespace TorveNex.App.Tests
         public static void Loaded(App app) => Until(() => Vm(app).EventCollection.Count > 1 && Vm(app).AdjacentStationName != "定位中" && !Vm(app).IsBusy);
         public static List<Rg.Plugins.Popup.Pages.PopupPage> Popups() => Phone.Invoke(() => PopupNavigation.PopupStack.ToList());
         public static Alert LastAlert() => Phone.PendingAlerts.LastOrDefault();
+
+        /// <summary>A member registered at the Backend; logged in on the phone as the login job stores it, unless not asked.</summary>
+        public static string Member(bool loggedIn = true)
+        {
+            var phone = "09" + Random.Shared.Next(10000000, 99999999);
+            var service = new MemberService();
+            Assert.Equal("0000", service.Register(phone, "abc123", service.GetVerifyCode(phone).Data.MemberPassword.VerifyCode, "").Code);
+            var members = new MemberDataBaseService();
+            members.DeleteAll();
+            if (loggedIn)
+                members.SaveMemberLoginInfoAsync(new MemberDataBase { Id = phone, CreateTime = DateTime.Now, LoginPhoneNumber = phone,
+                    MemberId = service.Login(phone, "abc123", "").Data.MemberPassword.MemberId }).Wait();
+            return phone;
+        }
+
+        /// <summary>A started app on its loaded home page, the advert closed, after the 1 s timer of a member page
+        /// built by an earlier test (it drops login pages) is done.</summary>
+        public static App Home()
+        {
+            Phone.Run(TimeSpan.FromSeconds(1.1));
+            var app = StartApp();
+            Loaded(app);
+            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
+            return app;
+        }
+
+        public static App MemberPage(string phone)
+        {
+            var app = Home();
+            Until(() => Vm(app).IsLoginedSource == "logined.png");
+            Tap("logined");
+            Until(() => Top(app) is MemberPage);
+            return app;
+        }
+
+        public static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
+        public static void Type(string field, string text) => Assert.True(Screen.Type(field, text), "no " + field);
+        public static void Alert(string message)
+        {
+            Until(() => LastAlert()?.Message == message);
+            Tap("關閉");
+        }
+        public static T Ctx<T>(App app) => (T)Phone.Invoke(() => Top(app).BindingContext);
+        public static bool Stacked<T>(App app) => Phone.Invoke(() => Nav(app).Navigation.NavigationStack.Any(p => p is T && p != Nav(app).CurrentPage));
     }
 }

@@ -19,47 +19,6 @@ namespace TorveNex.App.Tests
     {
         public MemberTests() => AppFixture.Start();
 
-        /// <summary>A member registered at the Backend; logged in on the phone as the login job stores it, unless not asked.</summary>
-        static string Member(bool loggedIn = true)
-        {
-            var phone = "09" + Random.Shared.Next(10000000, 99999999);
-            var service = new MemberService();
-            Assert.Equal("0000", service.Register(phone, "abc123", service.GetVerifyCode(phone).Data.MemberPassword.VerifyCode, "").Code);
-            var members = new MemberDataBaseService();
-            members.DeleteAll();
-            if (loggedIn)
-                members.SaveMemberLoginInfoAsync(new MemberDataBase { Id = phone, CreateTime = DateTime.Now, LoginPhoneNumber = phone,
-                    MemberId = service.Login(phone, "abc123", "").Data.MemberPassword.MemberId }).Wait();
-            return phone;
-        }
-
-        /// <summary>A started app on its loaded home page, the advert closed, after the 1 s timer of a member page
-        /// built by an earlier test (it drops login pages) is done.</summary>
-        static App Home()
-        {
-            Phone.Run(TimeSpan.FromSeconds(1.1));
-            var app = StartApp();
-            Loaded(app);
-            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
-            return app;
-        }
-
-        static App MemberPage(string phone)
-        {
-            var app = Home();
-            Until(() => Vm(app).IsLoginedSource == "logined.png");
-            Tap("logined");
-            Until(() => Top(app) is MemberPage);
-            return app;
-        }
-
-        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
-        static void Type(string field, string text) => Assert.True(Screen.Type(field, text), "no " + field);
-        static void Alert(string message)
-        {
-            Until(() => LastAlert()?.Message == message);
-            Tap("關閉");
-        }
         static string SmsCode()
         {
             Until(() => LastAlert()?.Message?.Contains("驗證碼為") == true);
@@ -67,8 +26,6 @@ namespace TorveNex.App.Tests
             Tap("關閉");
             return code;
         }
-        static T Ctx<T>(App app) => (T)Phone.Invoke(() => Top(app).BindingContext);
-        static bool Stacked<T>(App app) => Phone.Invoke(() => Nav(app).Navigation.NavigationStack.Any(p => p is T && p != Nav(app).CurrentPage));
         static string Masked(string phone) => phone.Substring(0, 4) + "***" + phone.Substring(7);
 
         [Fact]

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace TorveNex.App.Models.Member
 {
     /// <summary>
@@ -7,5 +9,6 @@ namespace TorveNex.App.Models.Member
     {
         public string PhoneNum { get; set; }
         public MemberPassword MemberPassword { get; set; }
+        public List<MemberCard> MemberCards { get; set; }
     }
 }

@@ -88,5 +88,61 @@ namespace TorveNex.App.Services.Member
             var phone = new MemberDataBaseService().GetMemberLoginInfo()?.LoginPhoneNumber ?? "";
             return ApiClient.Get<ApiResult<MemberPushDetailModel>>("Member", "GetPushNew", new { id, phone })?.Data ?? new MemberPushDetailModel();
         }
+
+        /// <summary>
+        /// 取得票卡種類，失敗時回傳null
+        /// </summary>
+        public List<MemberCardType> GetMemberCardType()
+        {
+            return ApiClient.Get<ApiResult<List<MemberCardType>>>("Member", "GetMemberCardType")?.Data;
+        }
+
+        /// <summary>
+        /// 取得會員的票卡，失敗時回傳null
+        /// </summary>
+        public List<MemberCard> GetMemberCards(string phoneNbr)
+        {
+            return ApiClient.Get<ApiResult<MemberInfo>>("Member", "GetMemberCards", new { phone = phoneNbr })?.Data?.MemberCards;
+        }
+
+        /// <summary>
+        /// 登錄票卡(卡號或感應內碼)，成功時Data.MemberCards為會員的票卡
+        /// </summary>
+        public ApiResult<MemberInfo> SaveTicketCard(string phoneNbr, string cardTypeId, string cardName, string cardInsideNbr, string cardOutsideNbr)
+        {
+            return ApiClient.Post<ApiResult<MemberInfo>>("Member", "SaveTicketCard", new { PhoneNum = phoneNbr, CardTypeId = cardTypeId, CardName = cardName, CardDes = cardInsideNbr, CardNvm = cardOutsideNbr });
+        }
+
+        /// <summary>
+        /// 修改票卡名稱，成功時Data.MemberCards為會員的票卡
+        /// </summary>
+        public ApiResult<MemberInfo> EditCard(MemberCard card, string newCardName)
+        {
+            return ApiClient.Post<ApiResult<MemberInfo>>("Member", "EditCard", new { card.Id, card.PhoneNum, CardName = newCardName });
+        }
+
+        /// <summary>
+        /// 解除登錄票卡，成功時Data.MemberCards為會員其餘的票卡
+        /// </summary>
+        public ApiResult<MemberInfo> DeleteCard(MemberCard card)
+        {
+            return ApiClient.Post<ApiResult<MemberInfo>>("Member", "DeleteCard", new { card.Id, card.PhoneNum });
+        }
+
+        /// <summary>
+        /// 取得票卡某月的搭乘紀錄，失敗時回傳null
+        /// </summary>
+        public MemberRideRecord GetRidePath(MemberCard card, int year, int month)
+        {
+            return ApiClient.Get<ApiResult<MemberRideRecord>>("Member", "GetRidePath", new { phone = card.PhoneNum, id = card.Id, year, month })?.Data;
+        }
+
+        /// <summary>
+        /// 取得票卡的回饋紀錄，失敗時回傳null
+        /// </summary>
+        public List<MemberRefun> GetRefun(MemberCard card)
+        {
+            return ApiClient.Get<ApiResult<List<MemberRefun>>>("Member", "GetRefun", new { phone = card.PhoneNum, id = card.Id })?.Data;
+        }
     }
 }

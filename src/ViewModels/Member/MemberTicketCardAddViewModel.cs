@@ -543,7 +543,7 @@ namespace TorveNex.App.ViewModels.Member
                 var tagId = tagInfo.SerialNumber;
                 // The serial read above is overwritten. The identifier bytes are reversed before
                 // they are turned into hex, so { 0x01, 0x02 } becomes "0201", which is 513.
-                tagId = Plugin.NFC.NFCUtils.ByteArrayToHexString(tagInfo.Identifier.Reverse().ToArray(), null);
+                tagId = Plugin.NFC.NFCUtils.ByteArrayToHexString(Enumerable.Reverse(tagInfo.Identifier).ToArray(), null);
 
                 // The value is parsed as Int64, so this allows up to 8 identifier bytes, unlike
                 // the Int32 parse in the other two handlers.

@@ -48,7 +48,7 @@ namespace TorveNex.App.ViewModels.Member
         }
 
         /// <summary>
-        /// MemberCardList is passed on to the card-list page after the rename. The single-argument
+        /// MemberCardList keeps the cards the page was opened with. The single-argument
         /// constructor leaves it null.
         /// </summary>
         public MemberTicketCardEditViewModel(List<MemberCard> memberCardList, MemberCard memberCard)
@@ -110,11 +110,10 @@ namespace TorveNex.App.ViewModels.Member
 
                         if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(MemberTicketCardPage))
                         {
-                            // The list shown is the MemberCardList given to the constructor, not
-                            // result.Data.MemberCards. If the edited CardNvm is missing from the
-                            // result, FirstOrDefault gives null, and the exception that follows is
-                            // swallowed by the catch below.
-                            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new MemberTicketCardPage(MemberCard.PhoneNum, MemberCardList, result.Data.MemberCards.Where(x => x.CardNvm == MemberCard.CardNvm).FirstOrDefault().CardNvm));
+                            // The list shown is result.Data.MemberCards, which carries the new name.
+                            // If the edited CardNvm is missing from the result, FirstOrDefault gives
+                            // null, and the exception that follows is swallowed by the catch below.
+                            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new MemberTicketCardPage(MemberCard.PhoneNum, result.Data.MemberCards, result.Data.MemberCards.Where(x => x.CardNvm == MemberCard.CardNvm).FirstOrDefault().CardNvm));
                         }
 
                         if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count != 0)
