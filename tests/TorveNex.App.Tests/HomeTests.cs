@@ -347,8 +347,9 @@ namespace TorveNex.App.Tests
             Until(() => Top(app) is NewsDetailPage);
             Assert.Equal(events - 1, Count(vm, "GetInformationNotReadCount"));
 
-            Assert.Equal(0, Count(vm, "GetMemberPushNotReadCount")); // nobody logged in
             var members = new MemberDataBaseService();
+            members.DeleteAll();
+            Assert.Equal(0, Count(vm, "GetMemberPushNotReadCount")); // nobody logged in
             var phone = "09" + DateTime.UtcNow.Ticks % 100000000;
             await members.SaveMemberLoginInfoAsync(new MemberDataBase { Id = phone, LoginPhoneNumber = phone, CreateTime = DateTime.Now });
             try
