@@ -127,7 +127,7 @@ public static class BackendServer
             {
                 ID = k + 1, Guid = LineData.G("store", k), SiteID = LineData.G("site", s.Code), StoreName = c[1], StoreDesc = c[2], StoreOpenDesc = c[3],
                 StorePhone = $"(04) 2{300 + i * 11:000}-{1000 + k * 257:0000}", StoreAddress = $"{s.Addr}（{s.Exits[0]}出口）", GpsLatitude = LineData.F(s.Lat), GpsLongitude = LineData.F(s.Lon),
-                OperatorName = c[1], Active = true, StoreLogoFileActualPath = Base(r) + $"img/store-{k + 1}.png",
+                OperatorName = c[1], StartDate = DateTime.Parse(c[4]), EndDate = DateTime.Parse(c[5]), Active = true, StoreLogoFileActualPath = Base(r) + $"img/store-{k + 1}.png",
             };
         }
         api.MapGet("SiteStore/GetSiteStore", (Guid siteGuid, HttpRequest r) =>
@@ -144,6 +144,76 @@ public static class BackendServer
         });
         api.MapGet("Site/GetSiteForDdl", (HttpRequest r) => d.Stations.Select((_, i) => SiteVm(i, r)));
         api.MapGet("Site/GetLocationInformation", (double lat, double lon) => Location(lat, lon) is { } l ? Results.Ok(l) : Results.NotFound());
+
+        // ---- guide maps: the whole line's, and a station's with its shops
+        api.MapGet("AccompanyMelletoConfig/GetAccompanyMelletoPicture", (HttpRequest r) =>
+            new { ConfigItem = "AccompanyMelletoPicture", ConfigValue = "guide-map.png", FileActualPath = Base(r) + "img/guide-map.png", SiteStoreList = Array.Empty<object>() });
+        api.MapGet("AccompanyMelletoConfig/GetAccompanyMelletoConfig", (string siteCode, HttpRequest r) => d.Index(siteCode) < 0 ? Results.NotFound()
+            : Results.Ok(new { ConfigItem = "AccompanyMelleto" + siteCode, ConfigValue = $"guide-{siteCode}.png", FileActualPath = Base(r) + $"img/guide-{siteCode}.png",
+                SiteStoreList = d.Shops.Select((c, k) => (c, k)).Where(x => x.c[0] == siteCode).Select(x => Store(x.k, r)) }));
+
+        // ---- arrival times: trains run from both terminals by the timetable (first and last train, headways), reach each station after its ride time
+        string Toward(string to) => d.Stations[d.Stations.Length - 1 - d.From(to)].Name;
+        string Platform(string to) => to == "HSR" ? "第1月台" : "第2月台";
+        api.MapGet("ArrivalTime/GetStationTime", (string siteCode) =>
+        {
+            int i = d.Index(siteCode);
+            if (i < 0) return Results.NotFound();
+            var (day, hsr, bms) = d.Coming(i, now());
+            string T(List<(int trip, int dep, int min)> l, int k) => k < l.Count ? LineData.Hhmm(l[k].min) : "";
+            int N(List<(int trip, int dep, int min)> l, int k) => k < l.Count ? l[k].trip : 0;
+            var memo = new List<string> { LineData.Holiday(day) ? "假日時刻" : "平日時刻" };
+            if (day > now().AddHours(-3).Date) memo.Add("今日營運已結束，以下為明日首班車");
+            foreach (var (to, l) in new[] { ("HSR", hsr), ("BMS", bms) })
+                if (l.Count == 0) memo.Add(i == d.Stations.Length - 1 - d.From(to) ? "本站為終點站" : $"往{Toward(to)}末班車已過");
+            return Results.Ok(new
+            {
+                SiteCode = siteCode, ToHSRNextTime = T(hsr, 0), ToHSRSecondTime = T(hsr, 1), ToBMSNextTime = T(bms, 0), ToBMSSecondTime = T(bms, 1),
+                Memo = string.Join("；", memo), ThatDate = day.ToString("yyyy-MM-dd"),
+                ToHSRNextTripNumber = N(hsr, 0), ToHSRSecondTripNumber = N(hsr, 1), ToBMSNextTripNumber = N(bms, 0), ToBMSSecondTripNumber = N(bms, 1),
+            });
+        });
+        // the coming hour at each platform, from the next train
+        api.MapGet("ArrivalTime/GetStationSchedule", (string siteCode) =>
+        {
+            int i = d.Index(siteCode);
+            if (i < 0) return Results.NotFound();
+            var (_, hsr, bms) = d.Coming(i, now());
+            int start = hsr.Concat(bms).Select(x => x.min).DefaultIfEmpty().Min();
+            return Results.Ok(new[] { ("HSR", hsr), ("BMS", bms) }.SelectMany(x => x.Item2.Where(t => t.min < start + 60).Select(t => new
+            {
+                SiteCode = siteCode, PlatForm = $"{Platform(x.Item1)} 往{Toward(x.Item1)}",
+                ArrivalTime = i == d.From(x.Item1) ? "--" : LineData.Hhmm(t.min), LeaveTime = LineData.Hhmm(t.dep + d.LeaveMin(d.From(x.Item1), i)),
+            })));
+        });
+        // one train from a station on: its stops, the fares from that station and the time it reaches each
+        api.MapGet("ArrivalTime/GetTrainDetail", (string siteCode, DateTime thatDate, int tripNumber, string to) =>
+        {
+            int i = d.Index(siteCode), from = d.From(to), end = d.Stations.Length - 1 - from;
+            var deps = d.Departures(thatDate);
+            if (i < 0 || to is not ("HSR" or "BMS") || tripNumber < 1 || tripNumber > deps.Count) return Results.NotFound();
+            return Results.Ok(Enumerable.Range(0, Math.Abs(end - i) + 1).Select(k => i + k * Math.Sign(end - i)).Select(j =>
+            {
+                var (g, el, re) = j == i ? (0, 0, 0) : d.Fares(i, j);
+                return new
+                {
+                    StopSiteCode = d.Stations[j].Code, StopSiteName = d.Stations[j].Name, Platform = Platform(to),
+                    GeneralFare = g.ToString(), ElectronicFare = el.ToString(), RespectFare = re.ToString(), ArrivalTime = LineData.Hhmm(deps[tripNumber - 1] + d.RideMin(from, j)),
+                };
+            }));
+        });
+        // each favourite trip (slot n of a direction): the next two trains at its start and when they reach its end
+        api.MapPost("ArrivalTime/GetMyFavoriteArrivalTime", (Dictionary<string, string> p) =>
+        {
+            object Zone(string to, int n)
+            {
+                int a = d.Index(p.GetValueOrDefault($"{to}_Start_SiteCode{n}")), b = d.Index(p.GetValueOrDefault($"{to}_End_SiteCode{n}"));
+                var l = a < 0 || b < 0 ? new() : to == "HSR" ? d.Coming(a, now()).hsr : d.Coming(a, now()).bms;
+                string At(int k, int j) => k < l.Count ? LineData.Hhmm(l[k].dep + d.RideMin(d.From(to), j)) : "";
+                return new { NextArrivalTimeStart = At(0, a), NextArrivalTimeEnd = At(0, b), SecondArrivalTimeStart = At(1, a), SecondArrivalTimeEnd = At(1, b) };
+            }
+            return new[] { "BMS", "HSR" }.SelectMany(to => new[] { 1, 2, 3 }.Select(n => (to, n))).ToDictionary(x => $"{x.to}_ZoneModel_{x.n}", x => Zone(x.to, x.n));
+        });
 
         // ---- operating status: running in service hours, else closed
         object Status(string site)

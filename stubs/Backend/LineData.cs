@@ -68,6 +68,39 @@ public class LineData
     /// <summary>Ride time between two stations: running at the line speed plus the stops in between, whole minutes.</summary>
     public int RideMin(int a, int b) => a == b ? 0 : (int)Math.Ceiling(Km(a, b) / Service.SpeedKmh * 60 + (Math.Abs(a - b) - 1) * Service.DwellSec / 60.0);
 
+    /// <summary>Ride time from a station until a train leaves another: as RideMin, with the stop there too.</summary>
+    public int LeaveMin(int a, int b) => a == b ? 0 : (int)Math.Ceiling(Km(a, b) / Service.SpeedKmh * 60 + Math.Abs(a - b) * Service.DwellSec / 60.0);
+
+    /// <summary>Whether a service day runs the holiday timetable (weekends).</summary>
+    public static bool Holiday(DateTime day) => day.DayOfWeek is DayOfWeek.Saturday or DayOfWeek.Sunday;
+
+    /// <summary>A service day's departures from either terminal, minutes after its midnight: the first train, then one each headway in effect, up to the last.</summary>
+    public List<int> Departures(DateTime day)
+    {
+        var bands = Holiday(day) ? Service.Holiday : Service.Weekday;
+        var list = new List<int>();
+        for (int t = Min(Service.First); t <= Min(Service.Last); t += (int)Headway(bands, t)) list.Add(t);
+        return list;
+    }
+
+    /// <summary>The terminal a direction's trains start from: "HSR" runs from the first station towards the last, "BMS" back.</summary>
+    public int From(string to) => to == "HSR" ? 0 : Stations.Length - 1;
+
+    /// <summary>The trains of a direction that leave station i on a service day: trip number (1 = the day's first), departure from the terminal, minute it reaches i; none where the direction ends.</summary>
+    public IEnumerable<(int trip, int dep, int min)> Passing(DateTime day, int i, string to) =>
+        i == Stations.Length - 1 - From(to) ? [] : Departures(day).Select((t, k) => (k + 1, t, t + RideMin(From(to), i)));
+
+    /// <summary>The trains still to reach station i each way: the current service day's while any is left, else the next day's from its first; with that day.</summary>
+    public (DateTime day, List<(int trip, int dep, int min)> hsr, List<(int trip, int dep, int min)> bms) Coming(int i, DateTime now)
+    {
+        var day = now.AddHours(-3).Date;
+        var hsr = Passing(day, i, "HSR").Where(x => x.min >= ServiceMin(now)).ToList();
+        var bms = Passing(day, i, "BMS").Where(x => x.min >= ServiceMin(now)).ToList();
+        if (hsr.Count + bms.Count > 0) return (day, hsr, bms);
+        day = day.AddDays(1);
+        return (day, Passing(day, i, "HSR").ToList(), Passing(day, i, "BMS").ToList());
+    }
+
     /// <summary>Fares between two stations: the base fare covers FreeKm, each started km after it adds PerKm, up to Max; electronic and senior fares are shares of it.</summary>
     public (int general, int electronic, int respect) Fares(int a, int b)
     {
