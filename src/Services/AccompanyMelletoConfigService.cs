@@ -14,5 +14,21 @@ namespace TorveNex.App.Services
         {
             return ApiClient.Get<AccompanyMelletoConfigViewModel>("AccompanyMelletoConfig", "GetCarouselIndexPicture");
         }
+
+        /// <summary>
+        /// 取得捷伴台中遊全線地圖
+        /// </summary>
+        public AccompanyMelletoConfigViewModel GetAccompanyMelletoPicture()
+        {
+            return ApiClient.Get<AccompanyMelletoConfigViewModel>("AccompanyMelletoConfig", "GetAccompanyMelletoPicture");
+        }
+
+        /// <summary>
+        /// 取得車站的捷伴地圖與站內商家
+        /// </summary>
+        public AccompanyMelletoConfigViewModel GetAccompanyMelletoConfig(string siteCode)
+        {
+            return ApiClient.Get<AccompanyMelletoConfigViewModel>("AccompanyMelletoConfig", "GetAccompanyMelletoConfig", new { siteCode });
+        }
     }
 }

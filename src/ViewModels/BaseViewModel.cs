@@ -70,7 +70,7 @@ namespace TorveNex.App.ViewModels
         /// <summary>
         /// 站點清單
         /// </summary>
-        public ObservableCollection<Site> SiteCollection { get; set; }
+        public ObservableCollection<Site> SiteCollection { get; set; } = new ObservableCollection<Site>();
 
         private ObservableCollection<FunctionMenu> _FunctionMenuCollection;
 
@@ -167,6 +167,9 @@ namespace TorveNex.App.ViewModels
                 NewFunctionMenu("AppointmentAssistance", "預約協助", "無障礙服務預約", "H_ICON4.png", () => new AppointmentAssistancePage()),
                 NewFunctionMenu("AppointmentInquiry", "預約查詢", "預約紀錄、取消預約", "H_ICON4.png", () => new AppointmentInquiryPage()),
                 NewFunctionMenu("DelayCertificate", "誤點證明", "列車延誤證明", "H_ICON4.png", () => new DelayCertificatePage()),
+                NewFunctionMenu("AccompanyMelleto", "捷伴台中遊", "綠線吃喝玩樂攻略、特色商家介紹", "H_ICON5.png", () => new GuideMapPage()),
+                NewFunctionMenu("ArrivalTime", "列車到站", "各站下一班車、時刻表", "H_ICON3.png", () => new ArrivalTimePage(CurrentLocation, SiteCollection)),
+                NewFunctionMenu("MyFavorite", "我的最愛", "常用起訖站的下一班車", "H_ICON3.png", () => new MyFavoritePage()),
                 NewFunctionMenu("SystemSetting", "設定", "選單推播、字型大小、版權宣告", "H_ICON6.png", () => new SystemSettingPage()),
             };
         }

@@ -712,6 +712,46 @@ namespace TorveNex.App.ViewModels.MyFavorite
                 systemConfigService["MyFav_BMS_End_SiteCode2"] = "";
             }
 
+            var MyFav_BMS_Start_SiteCode3 = systemConfigService["MyFav_BMS_Start_SiteCode3"];
+            var MyFav_BMS_End_SiteCode3 = systemConfigService["MyFav_BMS_End_SiteCode3"];
+
+            if (!string.IsNullOrEmpty(MyFav_BMS_Start_SiteCode3) && !string.IsNullOrEmpty(MyFav_BMS_End_SiteCode3))
+            {
+                #region 處理5
+                var startSite = SiteCollection.Where(x => x.SiteCode == MyFav_BMS_Start_SiteCode3).FirstOrDefault();
+                if (startSite != null)
+                {
+                    List<Site> BMS_EndSiteTemp = SiteCollection.Where(x => x.SiteSn < startSite.SiteSn).ToList();
+                    var endSite = BMS_EndSiteTemp.Where(x => x.SiteCode == MyFav_BMS_End_SiteCode3).FirstOrDefault();
+
+                    if (BMS_EndSiteTemp.Count == 0 || endSite == null)
+                    {
+                        //重置config all
+                        systemConfigService["MyFav_BMS_Start_SiteCode3"] = "";
+                        systemConfigService["MyFav_BMS_End_SiteCode3"] = "";
+                    }
+                    else
+                    {
+                        //set appconfig
+                        MyFav_BMS_Start_Site3 = startSite;
+                        BMS_End_Site_Collection_3 = new ObservableCollection<Site>(BMS_EndSiteTemp.OrderByDescending(x => x.SiteSn).ToList());
+                        MyFav_BMS_End_Site3 = endSite;
+                    }
+                }
+                else
+                {
+                    //重置config all
+                    systemConfigService["MyFav_BMS_Start_SiteCode3"] = "";
+                    systemConfigService["MyFav_BMS_End_SiteCode3"] = "";
+                }
+                #endregion
+            }
+            else
+            {
+                systemConfigService["MyFav_BMS_Start_SiteCode3"] = "";
+                systemConfigService["MyFav_BMS_End_SiteCode3"] = "";
+            }
+
 
             #region 高鐵
             var MyFav_HSR_Start_SiteCode1 = systemConfigService["MyFav_HSR_Start_SiteCode1"];
@@ -797,6 +837,46 @@ namespace TorveNex.App.ViewModels.MyFavorite
             {
                 systemConfigService["MyFav_HSR_Start_SiteCode2"] = "";
                 systemConfigService["MyFav_HSR_End_SiteCode2"] = "";
+            }
+
+            var MyFav_HSR_Start_SiteCode3 = systemConfigService["MyFav_HSR_Start_SiteCode3"];
+            var MyFav_HSR_End_SiteCode3 = systemConfigService["MyFav_HSR_End_SiteCode3"];
+
+            if (!string.IsNullOrEmpty(MyFav_HSR_Start_SiteCode3) && !string.IsNullOrEmpty(MyFav_HSR_End_SiteCode3))
+            {
+                #region 處理6
+                var startSite = SiteCollection.Where(x => x.SiteCode == MyFav_HSR_Start_SiteCode3).FirstOrDefault();
+                if (startSite != null)
+                {
+                    List<Site> HSR_EndSiteTemp = SiteCollection.Where(x => x.SiteSn > startSite.SiteSn).ToList();
+                    var endSite = HSR_EndSiteTemp.Where(x => x.SiteCode == MyFav_HSR_End_SiteCode3).FirstOrDefault();
+
+                    if (HSR_EndSiteTemp.Count == 0 || endSite == null)
+                    {
+                        //重置config all
+                        systemConfigService["MyFav_HSR_Start_SiteCode3"] = "";
+                        systemConfigService["MyFav_HSR_End_SiteCode3"] = "";
+                    }
+                    else
+                    {
+                        //set appconfig
+                        MyFav_HSR_Start_Site3 = startSite;
+                        HSR_End_Site_Collection_3 = new ObservableCollection<Site>(HSR_EndSiteTemp.OrderBy(x => x.SiteSn).ToList());
+                        MyFav_HSR_End_Site3 = endSite;
+                    }
+                }
+                else
+                {
+                    //重置config all
+                    systemConfigService["MyFav_HSR_Start_SiteCode3"] = "";
+                    systemConfigService["MyFav_HSR_End_SiteCode3"] = "";
+                }
+                #endregion
+            }
+            else
+            {
+                systemConfigService["MyFav_HSR_Start_SiteCode3"] = "";
+                systemConfigService["MyFav_HSR_End_SiteCode3"] = "";
             }
 
             #endregion
