@@ -29,13 +29,14 @@ namespace TorveNex.App.Tests
 
         static void At(string time) => BackendServer.Clock = () => DateTime.Parse(time);
 
-        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
+        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text + "\n" + Screen.Render());
 
         /// <summary>A started app on its loaded home page (GPS by 市政中心), the entry opened from the side menu.</summary>
         static (App app, TViewModel vm) Open<TPage, TViewModel>(string entry)
         {
             var app = StartApp();
             Loaded(app);
+            Phone.RunUntil(() => Popups().Any(p => p is AdvertisePage), TimeSpan.FromSeconds(2)); // the advert, if any, comes a second after the start
             Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
             Tap("OpenMenu");
             Until(() => Popups().LastOrDefault() is MenuPopupPage);
@@ -95,7 +96,7 @@ namespace TorveNex.App.Tests
         {
             var (_, vm) = Open<MyFavoritePage, MyFavoriteViewModel>("我的最愛");
             foreach (var (picker, item) in new[] { ("往高鐵起站3", "松濤"), ("往高鐵迄站3", "南湖"), ("往機廠起站3", "雲台"), ("往機廠迄站3", "書院") })
-                Assert.True(Screen.Pick(picker, item), picker);
+                Assert.True(Screen.Pick(picker, item), picker + "\n" + Screen.Render());
             Until(() => vm.MyFavoriteResultModel?.BMS_ZoneModel_3.NextArrivalTimeEnd is { Length: > 0 });
             var trip = vm.MyFavoriteResultModel.HSR_ZoneModel_3;
             Assert.InRange(T(trip.NextArrivalTimeStart), T("08:00"), T("08:05"));
