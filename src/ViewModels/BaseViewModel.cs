@@ -119,10 +119,20 @@ namespace TorveNex.App.ViewModels
         /// <summary>
         /// 會員CommandInterface
         /// </summary>
-        public Command MemberFunctionCommand => _MemberFunctionCommand ??= new Command(() =>
+        public Command MemberFunctionCommand => _MemberFunctionCommand ??= new Command(async () =>
         {
-            // TODO(issue 5): open MemberPage(LoginPhoneNumber) when logged in, else MemberLoginPage()
+            // 不看IsBusy，首頁定位中也能開啟
+            await Application.Current.MainPage.Navigation.PushAsync(MemberFunctionPage());
         });
+
+        /// <summary>
+        /// 捷粉專區：已登入為捷粉專區頁，未登入為捷粉登入頁
+        /// </summary>
+        protected Page MemberFunctionPage()
+        {
+            var memberDataBase = new MemberDataBaseService().GetMemberLoginInfo();
+            return memberDataBase != null ? (Page)new MemberPage(memberDataBase.LoginPhoneNumber) : new MemberLoginPage("");
+        }
 
         /// <summary>
         /// 顯示錯誤訊息
@@ -170,6 +180,7 @@ namespace TorveNex.App.ViewModels
                 NewFunctionMenu("AccompanyMelleto", "捷伴台中遊", "綠線吃喝玩樂攻略、特色商家介紹", "H_ICON5.png", () => new GuideMapPage()),
                 NewFunctionMenu("ArrivalTime", "列車到站", "各站下一班車、時刻表", "H_ICON3.png", () => new ArrivalTimePage(CurrentLocation, SiteCollection)),
                 NewFunctionMenu("MyFavorite", "我的最愛", "常用起訖站的下一班車", "H_ICON3.png", () => new MyFavoritePage()),
+                NewFunctionMenu("Member", "捷粉專區", "票卡登錄、捷粉消息、遺失物協尋", "login.png", MemberFunctionPage),
                 NewFunctionMenu("SystemSetting", "設定", "選單推播、字型大小、版權宣告", "H_ICON6.png", () => new SystemSettingPage()),
             };
         }

@@ -323,6 +323,126 @@ public static class BackendServer
         api.MapGet("Member/GetMemberNewsNotReadCount", (string phone) => string.IsNullOrEmpty(phone) ? R(0, "0002", "請輸入手機號碼")
             : R(Published().Count(n => !Read(phone).Contains(n.ID))));
 
+        // ---- members and SMS verify codes (kept in memory); the SMS itself is stood in for by the answer's message
+        var notMember = R(null, "0003", "此手機號碼尚未註冊捷粉。");
+        var badCode = R(null, "0006", "驗證碼錯誤或已逾時，請重新發送驗證碼。");
+        object SendCode(string kind, string phone)
+        {
+            var day = $"{kind}:{phone}:{now():yyyyMMdd}";
+            if (st.Sent.GetValueOrDefault(day) >= 3) return R(null, "0005", "今日驗證碼已發送3次，請明日再試。");
+            st.Sent[day] = st.Sent.GetValueOrDefault(day) + 1;
+            var code = System.Security.Cryptography.RandomNumberGenerator.GetInt32(1000000).ToString("000000");
+            st.Codes[kind + ":" + phone] = (code, now().AddMinutes(10));
+            return R(new { PhoneNum = phone, MemberPassword = new { VerifyCode = code } }, "0000", $"驗證碼已發送，10分鐘內有效。(簡訊：您的捷粉驗證碼為{code})");
+        }
+        bool CodeOk(string kind, MemberReq q) => st.Codes.TryGetValue(kind + ":" + q.PhoneNum, out var c) && c.Code == q.VerifyCode && now() <= c.Until && st.Codes.Remove(kind + ":" + q.PhoneNum);
+        State.Member Find(MemberReq q) => st.Members.GetValueOrDefault(q.PhoneNum ?? "");
+        api.MapPost("Member/GetVerifyCode", (MemberReq q) => { lock (st) return Find(q) != null ? R(null, "0004", "此手機號碼已註冊捷粉。") : SendCode("reg", q.PhoneNum); });
+        api.MapPost("Member/GetForgetPasswordVerifyCode", (MemberReq q) => { lock (st) return Find(q) == null ? notMember : SendCode("forget", q.PhoneNum); });
+        api.MapPost("Member/Register", (MemberReq q) =>
+        {
+            lock (st)
+            {
+                if (Find(q) != null) return R(null, "0004", "此手機號碼已註冊捷粉。");
+                if (!CodeOk("reg", q)) return badCode;
+                st.Members[q.PhoneNum] = new(st.Members.Count + 1, q.PhoneNum, q.Password, false);
+                return R(null, "0000", "註冊成功");
+            }
+        });
+        api.MapPost("Member/Login", (MemberReq q) =>
+        {
+            lock (st)
+            {
+                if (Find(q) is not { } m) return notMember;
+                if (m.Password != q.Password) return R(null, "0001", "手機號碼或密碼錯誤。");
+                return R(new { PhoneNum = m.Phone, MemberPassword = new { MemberId = m.Id, m.Password, m.IsPasswordReset, VerifyCode = "" } }, "0000", "登入成功");
+            }
+        });
+        api.MapPost("Member/ForgotPassword", (MemberReq q) =>
+        {
+            lock (st)
+            {
+                if (Find(q) is not { } m) return notMember;
+                if (!CodeOk("forget", q)) return badCode;
+                st.Members[m.Phone] = m with { Password = q.Password, IsPasswordReset = true };
+                return R(null, "0000", "重設密碼成功");
+            }
+        });
+        api.MapPost("Member/ChangePassword", (MemberReq q) =>
+        {
+            lock (st)
+            {
+                if (Find(q) is not { } m) return notMember;
+                if (m.Password != q.OldPassword) return R(null, "OldPassword Error", "舊密碼錯誤");
+                st.Members[m.Phone] = m with { Password = q.Password, IsPasswordReset = false };
+                return R(null, "0000", "修改密碼成功");
+            }
+        });
+        api.MapPost("Member/Logout", (MemberReq q) => { lock (st) return Find(q) == null ? notMember : R(null, "0000", "登出成功"); });
+
+        // ---- member ticket cards (kept in memory); rides and refunds computed from the card's chip number, the month and the line's fares
+        object Cards(string phone) => R(new { PhoneNum = phone, MemberCards = st.Cards.Where(c => c.Phone == phone).OrderBy(c => c.Id)
+            .Select(c => new { c.Id, PhoneNum = c.Phone, CardTypeId = c.Type, CardName = c.Name, CardNvm = c.Nvm, CardDes = c.Des, IconFileName = $"card-{c.Type}.png" }).ToList() });
+        State.Card Owned(string phone, int id) => st.Cards.FirstOrDefault(c => c.Id == id && c.Phone == phone);
+        var noCard = R(null, "0011", "查無此票卡。");
+        var badName = R(null, "0010", "票卡名稱太長，請輸入20字內票卡名稱。");
+        api.MapGet("Member/GetMemberCardType", () => R(d.Card.Types.Select(t => new { CardTypeId = t[0], CardTypeName = t[1] })));
+        api.MapGet("Member/GetMemberCards", (string phone) => { lock (st) return st.Members.ContainsKey(phone ?? "") ? Cards(phone) : notMember; });
+        api.MapPost("Member/SaveTicketCard", (CardReq q) =>
+        {
+            lock (st)
+            {
+                if (!st.Members.ContainsKey(q.PhoneNum ?? "")) return notMember;
+                if (!d.Card.Types.Any(t => t[0] == q.CardTypeId)) return R(null, "0007", "請選擇票卡種類。");
+                if (string.IsNullOrEmpty(q.CardName) || q.CardName.Length > 20) return badName;
+                string nvm = q.CardNvm, des = q.CardDes, number = string.IsNullOrEmpty(nvm) ? des : nvm;
+                if (string.IsNullOrEmpty(number) || !number.All(char.IsAsciiDigit)) return R(null, "0008", "卡號格式錯誤，請輸入數字卡號。");
+                nvm = string.IsNullOrEmpty(nvm) ? LineData.OtherNumber(des, false) : nvm;
+                des = string.IsNullOrEmpty(des) ? LineData.OtherNumber(nvm, true) : des;
+                if (st.Cards.Any(c => c.Nvm == nvm || c.Des == des)) return R(null, "0009", "此票卡已被登錄。");
+                st.Cards.Add(new(st.Cards.Count == 0 ? 1 : st.Cards.Max(c => c.Id) + 1, q.PhoneNum, q.CardTypeId, q.CardName, nvm, des));
+                return Cards(q.PhoneNum);
+            }
+        });
+        api.MapPost("Member/EditCard", (CardReq q) =>
+        {
+            lock (st)
+            {
+                if (Owned(q.PhoneNum, q.Id) is not { } c) return noCard;
+                if (string.IsNullOrEmpty(q.CardName) || q.CardName.Length > 20) return badName;
+                st.Cards[st.Cards.IndexOf(c)] = c with { Name = q.CardName };
+                return Cards(q.PhoneNum);
+            }
+        });
+        api.MapPost("Member/DeleteCard", (CardReq q) => { lock (st) return st.Cards.Remove(Owned(q.PhoneNum, q.Id)) ? Cards(q.PhoneNum) : noCard; });
+        api.MapGet("Member/GetRidePath", (string phone, int id, int year, int month) =>
+        {
+            State.Card c;
+            lock (st) c = Owned(phone, id);
+            if (c == null || month < 1 || month > 12) return noCard;
+            var rides = d.Rides(c.Des, year, month, now());
+            return R(new
+            {
+                RidePaths = rides.Select(x => new { RideTime = x.Time, RideStartSiteName = d.Stations[x.From].Name, RideEndSiteName = d.Stations[x.To].Name, RideCost = x.Cost, CarbonReduction = x.Co2 }),
+                MonthCarbonReduction = Math.Round(rides.Sum(x => x.Co2), 2),
+                YearCarbonReduction = Math.Round(Enumerable.Range(1, month).Sum(m => d.Rides(c.Des, year, m, now()).Sum(x => x.Co2)), 2),
+            });
+        });
+        // a month's refund: the share of its fares of the highest tier its ride count reaches, paid on RefundDay of the next month; the six months before this one
+        api.MapGet("Member/GetRefun", (string phone, int id) =>
+        {
+            State.Card c;
+            lock (st) c = Owned(phone, id);
+            if (c == null) return noCard;
+            return R(Enumerable.Range(1, 6).Select(k => now().AddMonths(-k)).Select(t =>
+            {
+                var rides = d.Rides(c.Des, t.Year, t.Month, now());
+                int cost = rides.Sum(x => x.Cost), refund = (int)Math.Round(cost * d.Card.Refund.Where(r => rides.Count >= r[0]).Select(r => r[1]).DefaultIfEmpty(0).Max());
+                return new { t.Year, t.Month, AccumRide = rides.Count, AccumRideCost = cost, ExpectedRefun = refund,
+                    ReceiveDate = refund > 0 ? new DateTime(t.Year, t.Month, d.Card.RefundDay).AddMonths(1).ToString("yyyy/MM/dd") : "" };
+            }));
+        });
+
         // ---- assistance bookings (kept in memory per device)
         object Reserve(State.Booking b)
         {
@@ -366,9 +486,43 @@ public static class BackendServer
                 return R(Reserve(b), "0000", "預約已取消");
             }
         });
+
+        // ---- transfers: bike docks and car parks within 1 km of a point, places free by the clock; taxi apps
+        api.MapGet("PtxBikeSite/GetBikeSite", (string lat, string lon) => LineData.Near(d.Bikes, lat, lon, 2).Select(x =>
+        {
+            var (b, m) = x;
+            string id = b[0].GetString(), ver = b[5].GetString();
+            int cap = b[4].GetInt32(), rent = LineData.Taken(id, cap, now()), electric = ver == "1.0" ? 0 : rent / 3;
+            return new
+            {
+                ID = int.Parse(id[1..]), StationUID = "QCB" + id, StationID = id, AuthorityID = "QCB", StationNameTW = b[1].GetString(),
+                PositionLat = LineData.F(b[2].GetDouble()), PositionLon = LineData.F(b[3].GetDouble()), StationAddressTW = "晴川市" + b[6].GetString(),
+                BikesCapacity = cap.ToString(), SrcUpdateTime = now(), UpdateTime = now(), DisView = LineData.DisView(m), Dis = (int)Math.Round(m),
+                AvailableRentBikes = rent, AvailableReturnBikes = cap - rent, StationVersion = ver, GeneralBikes = rent - electric, ElectricBikes = electric,
+            };
+        }));
+        api.MapGet("Parking/GetParking", (string lat, string lon) => LineData.Near(d.Parking, lat, lon, 3).Select(x =>
+        {
+            var (p, m) = x;
+            string id = p[0].GetString();
+            int car = p[5].GetInt32(), motor = p[6].GetInt32();
+            return new
+            {
+                No = int.Parse(id[1..]), ParkID = id, Name = p[1].GetString(), Address = "晴川市" + p[2].GetString(), Lat = LineData.F(p[3].GetDouble()), Lon = LineData.F(p[4].GetDouble()),
+                CarGrid = car.ToString(), MotorGrid = motor.ToString(), emptyCarGrid = (car - LineData.Taken(id + "car", car, now())).ToString(),
+                emptyMotorGrid = (motor - LineData.Taken(id + "motor", motor, now())).ToString(), UpdateTimeGrid = now().ToString("yyyy/MM/dd HH:mm:ss"), DisView = LineData.DisView(m), Dis = (int)Math.Round(m),
+            };
+        }));
+        api.MapGet("Taxi/GetTaxi", (HttpRequest r) => d.Taxi.Select((t, i) => new
+        {
+            ID = i + 1, Guid = LineData.G("taxi", i + 1), TAXIName = t[0], TAXIAppName = t[1], TAXIiconFileName = $"taxi{i + 1}.png", TAXIiconFileActualPath = Base(r) + $"img/taxi{i + 1}.png",
+            TAXIDeepLink = $"https://taxi{i + 1}.example.invalid/app", Active = true, IsEnabled = true, IsDeleted = false,
+        }));
     }
 
     record ReserveReq(DateTime ServiceDateTime, string StartSitesid, string EndSitesid, string UserName, string UserMobile, string DeviceId);
     record CancelReq(Guid Guid, string DeviceId);
     record TokenReq(string Token, string UUID, bool? IsPush);
+    record MemberReq(string PhoneNum, string Password, string OldPassword, string VerifyCode);
+    record CardReq(int Id, string PhoneNum, string CardTypeId, string CardName, string CardNvm, string CardDes);
 }
