@@ -88,15 +88,25 @@ namespace TorveNex.App.Tests
             return phone;
         }
 
-        /// <summary>A started app on its loaded home page, the advert closed, after the 1 s timer of a member page
-        /// built by an earlier test (it drops login pages) is done.</summary>
+        /// <summary>A started app on its loaded home page, the advert (if any, it comes a second after the start) closed,
+        /// after the 1 s timer of a member page built by an earlier test (it drops login pages) is done.</summary>
         public static App Home()
         {
             Phone.Run(TimeSpan.FromSeconds(1.1));
             var app = StartApp();
             Loaded(app);
+            Phone.RunUntil(() => Popups().Any(p => p is AdvertisePage), TimeSpan.FromSeconds(2));
             Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
+            Until(() => Popups().Count == 0);
             return app;
+        }
+
+        /// <summary>Opens an entry of the side menu.</summary>
+        public static void Menu(string entry)
+        {
+            Tap("OpenMenu");
+            Until(() => Popups().LastOrDefault() is MenuPopupPage);
+            Tap(entry);
         }
 
         public static App MemberPage(string phone)
@@ -108,7 +118,7 @@ namespace TorveNex.App.Tests
             return app;
         }
 
-        public static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
+        public static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text + "\n" + Screen.Render());
         public static void Type(string field, string text) => Assert.True(Screen.Type(field, text), "no " + field);
         public static void Alert(string message)
         {

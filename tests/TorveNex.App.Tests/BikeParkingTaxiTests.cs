@@ -20,15 +20,6 @@ namespace TorveNex.App.Tests
         public BikeParkingTaxiTests() => AppFixture.Start();
 
         /// <summary>The app started at 市政中心 (110), home loaded, the advert closed.</summary>
-        static App Home()
-        {
-            var app = StartApp();
-            Loaded(app);
-            if (Popups().LastOrDefault() is AdvertisePage) Screen.Back();
-            Until(() => Popups().Count == 0);
-            return app;
-        }
-
         /// <summary>The nearest station as the transfer menu hands it over.</summary>
         static SiteViewModel Nearest()
         {

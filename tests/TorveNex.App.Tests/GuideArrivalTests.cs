@@ -29,18 +29,11 @@ namespace TorveNex.App.Tests
 
         static void At(string time) => BackendServer.Clock = () => DateTime.Parse(time);
 
-        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text + "\n" + Screen.Render());
-
         /// <summary>A started app on its loaded home page (GPS by 市政中心), the entry opened from the side menu.</summary>
         static (App app, TViewModel vm) Open<TPage, TViewModel>(string entry)
         {
-            var app = StartApp();
-            Loaded(app);
-            Phone.RunUntil(() => Popups().Any(p => p is AdvertisePage), TimeSpan.FromSeconds(2)); // the advert, if any, comes a second after the start
-            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
-            Tap("OpenMenu");
-            Until(() => Popups().LastOrDefault() is MenuPopupPage);
-            Tap(entry);
+            var app = Home();
+            Menu(entry);
             Until(() => Top(app) is TPage && Popups().Count == 0);
             return (app, Phone.Invoke(() => (TViewModel)Top(app).BindingContext));
         }

@@ -25,23 +25,6 @@ namespace TorveNex.App.Tests
         public MenuSettingsTests() => AppFixture.Start();
 
         /// <summary>A started app on its loaded home page, the advert closed.</summary>
-        static App Home()
-        {
-            var app = StartApp();
-            Loaded(app);
-            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
-            return app;
-        }
-
-        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
-
-        static void Menu(string entry)
-        {
-            Tap("OpenMenu");
-            Until(() => Popups().LastOrDefault() is MenuPopupPage);
-            Tap(entry);
-        }
-
         static int Depth(App app) => Phone.Invoke(() => Nav(app).Navigation.NavigationStack.Count);
 
         [Fact]

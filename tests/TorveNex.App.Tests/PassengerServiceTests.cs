@@ -31,18 +31,12 @@ namespace TorveNex.App.Tests
         /// <summary>A started app on its loaded home page with this test's device uuid, the entry opened from the side menu.</summary>
         App Open<TPage>(string entry)
         {
-            var app = StartApp();
-            Loaded(app);
-            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
+            var app = Home();
             new SystemConfigService()["UUID"] = uuid;
-            Tap("OpenMenu");
-            Until(() => Popups().LastOrDefault() is MenuPopupPage);
-            Tap(entry);
+            Menu(entry);
             Until(() => Top(app) is TPage);
             return app;
         }
-
-        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
 
         static string Answer()
         {

@@ -19,13 +19,11 @@ namespace TorveNex.App.Tests
         /// <summary>Starts the app and taps 捷運車站 in the side menu (with the web API at api from then on, if given).</summary>
         static App StartAndTapStations(string api = null)
         {
-            var app = StartApp();
-            Loaded(app);
-            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
-            Assert.True(Screen.Tap("OpenMenu"));
+            var app = Home();
+            Tap("OpenMenu");
             Until(() => Popups().LastOrDefault() is MenuPopupPage);
             AppConfig.ApiUrl = api ?? AppConfig.ApiUrl;
-            Assert.True(Screen.Tap("捷運車站"));
+            Tap("捷運車站");
             return app;
         }
 
