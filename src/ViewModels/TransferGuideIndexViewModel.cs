@@ -188,8 +188,7 @@ namespace TorveNex.App.ViewModels
                 if (PopupNavigation.PopupStack.Count > 0 && PopupNavigation.PopupStack.Last().GetType() == typeof(Views.MenuPopupPage)) await PopupNavigation.Instance.PopAsync(true);
 
                 await ShowLoading();
-                // TODO(issue 10): BikePage 進入建置後取消下列兩處註解
-                //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.BikePage))
+                if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.BikePage))
                 {
                     var siteViewModel = new SiteViewModel()
                     {
@@ -199,7 +198,7 @@ namespace TorveNex.App.ViewModels
                         PositionLon = SystemConfigService[Strings.AdjacentLongitude],
                         PositionLat = SystemConfigService[Strings.AdjacentLatitude]
                     };
-                    //await Application.Current.MainPage.Navigation.PushAsync(new Views.BikePage(siteViewModel, SiteCollection));
+                    await Application.Current.MainPage.Navigation.PushAsync(new Views.BikePage(siteViewModel, SiteCollection));
                 }
                 await HideLoading();
             }
@@ -226,8 +225,7 @@ namespace TorveNex.App.ViewModels
 
                 await ShowLoading();
                 // Same duplicate-page check as the bus guide, using the parking page type.
-                // TODO(issue 10): TransferGuideParkingPage 進入建置後取消下列兩處註解
-                //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideParkingPage))
+                if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideParkingPage))
                 {
                     var siteViewModel = new SiteViewModel()
                     {
@@ -237,7 +235,7 @@ namespace TorveNex.App.ViewModels
                         PositionLon = SystemConfigService[Strings.AdjacentLongitude],
                         PositionLat = SystemConfigService[Strings.AdjacentLatitude]
                     };
-                    //await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideParkingPage(siteViewModel, SiteCollection));
+                    await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideParkingPage(siteViewModel, SiteCollection));
                 }
                 await HideLoading();
             }
@@ -264,12 +262,11 @@ namespace TorveNex.App.ViewModels
 
                 await ShowLoading();
                 // Same duplicate-page check as the bus guide, using the taxi page type as named.
-                // TODO(issue 10): TransferQuideTaxiPage 進入建置後取消下列兩處註解
-                //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTaxiPage))
+                if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTaxiPage))
                 {
                     // The taxi guide gets null instead of a station and the site collection,
                     // unlike the other four guides.
-                    //await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTaxiPage(null));
+                    await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTaxiPage(null));
                 }
                 await HideLoading();
             }

@@ -128,7 +128,7 @@ public static class BackendServer
             {
                 ID = k + 1, Guid = LineData.G("store", k), SiteID = LineData.G("site", s.Code), StoreName = c[1], StoreDesc = c[2], StoreOpenDesc = c[3],
                 StorePhone = $"(04) 2{300 + i * 11:000}-{1000 + k * 257:0000}", StoreAddress = $"{s.Addr}（{s.Exits[0]}出口）", GpsLatitude = LineData.F(s.Lat), GpsLongitude = LineData.F(s.Lon),
-                OperatorName = c[1], Active = true, StoreLogoFileActualPath = Base(r) + $"img/store-{k + 1}.png",
+                OperatorName = c[1], StartDate = DateTime.Parse(c[4]), EndDate = DateTime.Parse(c[5]), Active = true, StoreLogoFileActualPath = Base(r) + $"img/store-{k + 1}.png",
             };
         }
         api.MapGet("SiteStore/GetSiteStore", (Guid siteGuid, HttpRequest r) =>
@@ -145,6 +145,76 @@ public static class BackendServer
         });
         api.MapGet("Site/GetSiteForDdl", (HttpRequest r) => d.Stations.Select((_, i) => SiteVm(i, r)));
         api.MapGet("Site/GetLocationInformation", (double lat, double lon) => Location(lat, lon) is { } l ? Results.Ok(l) : Results.NotFound());
+
+        // ---- guide maps: the whole line's, and a station's with its shops
+        api.MapGet("AccompanyMelletoConfig/GetAccompanyMelletoPicture", (HttpRequest r) =>
+            new { ConfigItem = "AccompanyMelletoPicture", ConfigValue = "guide-map.png", FileActualPath = Base(r) + "img/guide-map.png", SiteStoreList = Array.Empty<object>() });
+        api.MapGet("AccompanyMelletoConfig/GetAccompanyMelletoConfig", (string siteCode, HttpRequest r) => d.Index(siteCode) < 0 ? Results.NotFound()
+            : Results.Ok(new { ConfigItem = "AccompanyMelleto" + siteCode, ConfigValue = $"guide-{siteCode}.png", FileActualPath = Base(r) + $"img/guide-{siteCode}.png",
+                SiteStoreList = d.Shops.Select((c, k) => (c, k)).Where(x => x.c[0] == siteCode).Select(x => Store(x.k, r)) }));
+
+        // ---- arrival times: trains run from both terminals by the timetable (first and last train, headways), reach each station after its ride time
+        string Toward(string to) => d.Stations[d.Stations.Length - 1 - d.From(to)].Name;
+        string Platform(string to) => to == "HSR" ? "第1月台" : "第2月台";
+        api.MapGet("ArrivalTime/GetStationTime", (string siteCode) =>
+        {
+            int i = d.Index(siteCode);
+            if (i < 0) return Results.NotFound();
+            var (day, hsr, bms) = d.Coming(i, now());
+            string T(List<(int trip, int dep, int min)> l, int k) => k < l.Count ? LineData.Hhmm(l[k].min) : "";
+            int N(List<(int trip, int dep, int min)> l, int k) => k < l.Count ? l[k].trip : 0;
+            var memo = new List<string> { LineData.Holiday(day) ? "假日時刻" : "平日時刻" };
+            if (day > now().AddHours(-3).Date) memo.Add("今日營運已結束，以下為明日首班車");
+            foreach (var (to, l) in new[] { ("HSR", hsr), ("BMS", bms) })
+                if (l.Count == 0) memo.Add(i == d.Stations.Length - 1 - d.From(to) ? "本站為終點站" : $"往{Toward(to)}末班車已過");
+            return Results.Ok(new
+            {
+                SiteCode = siteCode, ToHSRNextTime = T(hsr, 0), ToHSRSecondTime = T(hsr, 1), ToBMSNextTime = T(bms, 0), ToBMSSecondTime = T(bms, 1),
+                Memo = string.Join("；", memo), ThatDate = day.ToString("yyyy-MM-dd"),
+                ToHSRNextTripNumber = N(hsr, 0), ToHSRSecondTripNumber = N(hsr, 1), ToBMSNextTripNumber = N(bms, 0), ToBMSSecondTripNumber = N(bms, 1),
+            });
+        });
+        // the coming hour at each platform, from the next train
+        api.MapGet("ArrivalTime/GetStationSchedule", (string siteCode) =>
+        {
+            int i = d.Index(siteCode);
+            if (i < 0) return Results.NotFound();
+            var (_, hsr, bms) = d.Coming(i, now());
+            int start = hsr.Concat(bms).Select(x => x.min).DefaultIfEmpty().Min();
+            return Results.Ok(new[] { ("HSR", hsr), ("BMS", bms) }.SelectMany(x => x.Item2.Where(t => t.min < start + 60).Select(t => new
+            {
+                SiteCode = siteCode, PlatForm = $"{Platform(x.Item1)} 往{Toward(x.Item1)}",
+                ArrivalTime = i == d.From(x.Item1) ? "--" : LineData.Hhmm(t.min), LeaveTime = LineData.Hhmm(t.dep + d.LeaveMin(d.From(x.Item1), i)),
+            })));
+        });
+        // one train from a station on: its stops, the fares from that station and the time it reaches each
+        api.MapGet("ArrivalTime/GetTrainDetail", (string siteCode, DateTime thatDate, int tripNumber, string to) =>
+        {
+            int i = d.Index(siteCode), from = d.From(to), end = d.Stations.Length - 1 - from;
+            var deps = d.Departures(thatDate);
+            if (i < 0 || to is not ("HSR" or "BMS") || tripNumber < 1 || tripNumber > deps.Count) return Results.NotFound();
+            return Results.Ok(Enumerable.Range(0, Math.Abs(end - i) + 1).Select(k => i + k * Math.Sign(end - i)).Select(j =>
+            {
+                var (g, el, re) = j == i ? (0, 0, 0) : d.Fares(i, j);
+                return new
+                {
+                    StopSiteCode = d.Stations[j].Code, StopSiteName = d.Stations[j].Name, Platform = Platform(to),
+                    GeneralFare = g.ToString(), ElectronicFare = el.ToString(), RespectFare = re.ToString(), ArrivalTime = LineData.Hhmm(deps[tripNumber - 1] + d.RideMin(from, j)),
+                };
+            }));
+        });
+        // each favourite trip (slot n of a direction): the next two trains at its start and when they reach its end
+        api.MapPost("ArrivalTime/GetMyFavoriteArrivalTime", (Dictionary<string, string> p) =>
+        {
+            object Zone(string to, int n)
+            {
+                int a = d.Index(p.GetValueOrDefault($"{to}_Start_SiteCode{n}")), b = d.Index(p.GetValueOrDefault($"{to}_End_SiteCode{n}"));
+                var l = a < 0 || b < 0 ? new() : to == "HSR" ? d.Coming(a, now()).hsr : d.Coming(a, now()).bms;
+                string At(int k, int j) => k < l.Count ? LineData.Hhmm(l[k].dep + d.RideMin(d.From(to), j)) : "";
+                return new { NextArrivalTimeStart = At(0, a), NextArrivalTimeEnd = At(0, b), SecondArrivalTimeStart = At(1, a), SecondArrivalTimeEnd = At(1, b) };
+            }
+            return new[] { "BMS", "HSR" }.SelectMany(to => new[] { 1, 2, 3 }.Select(n => (to, n))).ToDictionary(x => $"{x.to}_ZoneModel_{x.n}", x => Zone(x.to, x.n));
+        });
 
         // ---- operating status: running in service hours, else closed
         object Status(string site)
@@ -311,6 +381,69 @@ public static class BackendServer
         });
         api.MapPost("Member/Logout", (MemberReq q) => { lock (st) return Find(q) == null ? notMember : R(null, "0000", "登出成功"); });
 
+        // ---- member ticket cards (kept in memory); rides and refunds computed from the card's chip number, the month and the line's fares
+        object Cards(string phone) => R(new { PhoneNum = phone, MemberCards = st.Cards.Where(c => c.Phone == phone).OrderBy(c => c.Id)
+            .Select(c => new { c.Id, PhoneNum = c.Phone, CardTypeId = c.Type, CardName = c.Name, CardNvm = c.Nvm, CardDes = c.Des, IconFileName = $"card-{c.Type}.png" }).ToList() });
+        State.Card Owned(string phone, int id) => st.Cards.FirstOrDefault(c => c.Id == id && c.Phone == phone);
+        var noCard = R(null, "0011", "查無此票卡。");
+        var badName = R(null, "0010", "票卡名稱太長，請輸入20字內票卡名稱。");
+        api.MapGet("Member/GetMemberCardType", () => R(d.Card.Types.Select(t => new { CardTypeId = t[0], CardTypeName = t[1] })));
+        api.MapGet("Member/GetMemberCards", (string phone) => { lock (st) return st.Members.ContainsKey(phone ?? "") ? Cards(phone) : notMember; });
+        api.MapPost("Member/SaveTicketCard", (CardReq q) =>
+        {
+            lock (st)
+            {
+                if (!st.Members.ContainsKey(q.PhoneNum ?? "")) return notMember;
+                if (!d.Card.Types.Any(t => t[0] == q.CardTypeId)) return R(null, "0007", "請選擇票卡種類。");
+                if (string.IsNullOrEmpty(q.CardName) || q.CardName.Length > 20) return badName;
+                string nvm = q.CardNvm, des = q.CardDes, number = string.IsNullOrEmpty(nvm) ? des : nvm;
+                if (string.IsNullOrEmpty(number) || !number.All(char.IsAsciiDigit)) return R(null, "0008", "卡號格式錯誤，請輸入數字卡號。");
+                nvm = string.IsNullOrEmpty(nvm) ? LineData.OtherNumber(des, false) : nvm;
+                des = string.IsNullOrEmpty(des) ? LineData.OtherNumber(nvm, true) : des;
+                if (st.Cards.Any(c => c.Nvm == nvm || c.Des == des)) return R(null, "0009", "此票卡已被登錄。");
+                st.Cards.Add(new(st.Cards.Count == 0 ? 1 : st.Cards.Max(c => c.Id) + 1, q.PhoneNum, q.CardTypeId, q.CardName, nvm, des));
+                return Cards(q.PhoneNum);
+            }
+        });
+        api.MapPost("Member/EditCard", (CardReq q) =>
+        {
+            lock (st)
+            {
+                if (Owned(q.PhoneNum, q.Id) is not { } c) return noCard;
+                if (string.IsNullOrEmpty(q.CardName) || q.CardName.Length > 20) return badName;
+                st.Cards[st.Cards.IndexOf(c)] = c with { Name = q.CardName };
+                return Cards(q.PhoneNum);
+            }
+        });
+        api.MapPost("Member/DeleteCard", (CardReq q) => { lock (st) return st.Cards.Remove(Owned(q.PhoneNum, q.Id)) ? Cards(q.PhoneNum) : noCard; });
+        api.MapGet("Member/GetRidePath", (string phone, int id, int year, int month) =>
+        {
+            State.Card c;
+            lock (st) c = Owned(phone, id);
+            if (c == null || month < 1 || month > 12) return noCard;
+            var rides = d.Rides(c.Des, year, month, now());
+            return R(new
+            {
+                RidePaths = rides.Select(x => new { RideTime = x.Time, RideStartSiteName = d.Stations[x.From].Name, RideEndSiteName = d.Stations[x.To].Name, RideCost = x.Cost, CarbonReduction = x.Co2 }),
+                MonthCarbonReduction = Math.Round(rides.Sum(x => x.Co2), 2),
+                YearCarbonReduction = Math.Round(Enumerable.Range(1, month).Sum(m => d.Rides(c.Des, year, m, now()).Sum(x => x.Co2)), 2),
+            });
+        });
+        // a month's refund: the share of its fares of the highest tier its ride count reaches, paid on RefundDay of the next month; the six months before this one
+        api.MapGet("Member/GetRefun", (string phone, int id) =>
+        {
+            State.Card c;
+            lock (st) c = Owned(phone, id);
+            if (c == null) return noCard;
+            return R(Enumerable.Range(1, 6).Select(k => now().AddMonths(-k)).Select(t =>
+            {
+                var rides = d.Rides(c.Des, t.Year, t.Month, now());
+                int cost = rides.Sum(x => x.Cost), refund = (int)Math.Round(cost * d.Card.Refund.Where(r => rides.Count >= r[0]).Select(r => r[1]).DefaultIfEmpty(0).Max());
+                return new { t.Year, t.Month, AccumRide = rides.Count, AccumRideCost = cost, ExpectedRefun = refund,
+                    ReceiveDate = refund > 0 ? new DateTime(t.Year, t.Month, d.Card.RefundDay).AddMonths(1).ToString("yyyy/MM/dd") : "" };
+            }));
+        });
+
         // ---- assistance bookings (kept in memory per device)
         object Reserve(State.Booking b)
         {
@@ -354,6 +487,38 @@ public static class BackendServer
                 return R(Reserve(b), "0000", "預約已取消");
             }
         });
+
+        // ---- transfers: bike docks and car parks within 1 km of a point, places free by the clock; taxi apps
+        api.MapGet("PtxBikeSite/GetBikeSite", (string lat, string lon) => LineData.Near(d.Bikes, lat, lon, 2).Select(x =>
+        {
+            var (b, m) = x;
+            string id = b[0].GetString(), ver = b[5].GetString();
+            int cap = b[4].GetInt32(), rent = LineData.Taken(id, cap, now()), electric = ver == "1.0" ? 0 : rent / 3;
+            return new
+            {
+                ID = int.Parse(id[1..]), StationUID = "QCB" + id, StationID = id, AuthorityID = "QCB", StationNameTW = b[1].GetString(),
+                PositionLat = LineData.F(b[2].GetDouble()), PositionLon = LineData.F(b[3].GetDouble()), StationAddressTW = "晴川市" + b[6].GetString(),
+                BikesCapacity = cap.ToString(), SrcUpdateTime = now(), UpdateTime = now(), DisView = LineData.DisView(m), Dis = (int)Math.Round(m),
+                AvailableRentBikes = rent, AvailableReturnBikes = cap - rent, StationVersion = ver, GeneralBikes = rent - electric, ElectricBikes = electric,
+            };
+        }));
+        api.MapGet("Parking/GetParking", (string lat, string lon) => LineData.Near(d.Parking, lat, lon, 3).Select(x =>
+        {
+            var (p, m) = x;
+            string id = p[0].GetString();
+            int car = p[5].GetInt32(), motor = p[6].GetInt32();
+            return new
+            {
+                No = int.Parse(id[1..]), ParkID = id, Name = p[1].GetString(), Address = "晴川市" + p[2].GetString(), Lat = LineData.F(p[3].GetDouble()), Lon = LineData.F(p[4].GetDouble()),
+                CarGrid = car.ToString(), MotorGrid = motor.ToString(), emptyCarGrid = (car - LineData.Taken(id + "car", car, now())).ToString(),
+                emptyMotorGrid = (motor - LineData.Taken(id + "motor", motor, now())).ToString(), UpdateTimeGrid = now().ToString("yyyy/MM/dd HH:mm:ss"), DisView = LineData.DisView(m), Dis = (int)Math.Round(m),
+            };
+        }));
+        api.MapGet("Taxi/GetTaxi", (HttpRequest r) => d.Taxi.Select((t, i) => new
+        {
+            ID = i + 1, Guid = LineData.G("taxi", i + 1), TAXIName = t[0], TAXIAppName = t[1], TAXIiconFileName = $"taxi{i + 1}.png", TAXIiconFileActualPath = Base(r) + $"img/taxi{i + 1}.png",
+            TAXIDeepLink = $"https://taxi{i + 1}.example.invalid/app", Active = true, IsEnabled = true, IsDeleted = false,
+        }));
 
         // ---- buses: stops within 500 m, the routes through them, each stop's next bus by the timetable and the clock
         string StopName(string id) => d.BusStop(id)[1].GetString();
@@ -400,4 +565,5 @@ public static class BackendServer
     record CancelReq(Guid Guid, string DeviceId);
     record TokenReq(string Token, string UUID, bool? IsPush);
     record MemberReq(string PhoneNum, string Password, string OldPassword, string VerifyCode);
+    record CardReq(int Id, string PhoneNum, string CardTypeId, string CardName, string CardNvm, string CardDes);
 }

@@ -16,6 +16,7 @@ public record Deal(int Shop, string Content, DateTime Start, DateTime End);
 public record RailLine(Dictionary<string, string> At);
 public record Maintenance(int Weekday, string From, string To, string Message);
 public record Emergency(string Status, string Url);
+public record CardRules(string[][] Types, double Co2PerKm, double[][] Refund, int RefundDay);
 public record BusRoute(string No, string Unit, string[] Stops, string First, string Last, int Headway, bool Metro);
 
 /// <summary>The line's data (data.json beside the assembly, read once) and the answers computed from it.</summary>
@@ -34,8 +35,12 @@ public class LineData
     public string[][] Facilities, Shops;
     public LockerKinds Locker;
     public FareRule Fare;
+    public CardRules Card;
     public Deal[] Deals;
     public Dictionary<string, RailLine> Rail;
+    /// <summary>Bike docks [id, name, lat, lon, capacity, version, address], car parks [id, name, address, lat, lon, cars, motorcycles], taxi apps [name, app name].</summary>
+    public JsonElement[][] Bikes, Parking;
+    public string[][] Taxi;
     /// <summary>Bus stops [id, name, lat, lon] and the routes through them.</summary>
     public JsonElement[][] BusStops;
     public BusRoute[] BusRoutes;
@@ -72,12 +77,67 @@ public class LineData
     /// <summary>Ride time between two stations: running at the line speed plus the stops in between, whole minutes.</summary>
     public int RideMin(int a, int b) => a == b ? 0 : (int)Math.Ceiling(Km(a, b) / Service.SpeedKmh * 60 + (Math.Abs(a - b) - 1) * Service.DwellSec / 60.0);
 
+    /// <summary>Ride time from a station until a train leaves another: as RideMin, with the stop there too.</summary>
+    public int LeaveMin(int a, int b) => a == b ? 0 : (int)Math.Ceiling(Km(a, b) / Service.SpeedKmh * 60 + Math.Abs(a - b) * Service.DwellSec / 60.0);
+
+    /// <summary>Whether a service day runs the holiday timetable (weekends).</summary>
+    public static bool Holiday(DateTime day) => day.DayOfWeek is DayOfWeek.Saturday or DayOfWeek.Sunday;
+
+    /// <summary>A service day's departures from either terminal, minutes after its midnight: the first train, then one each headway in effect, up to the last.</summary>
+    public List<int> Departures(DateTime day)
+    {
+        var bands = Holiday(day) ? Service.Holiday : Service.Weekday;
+        var list = new List<int>();
+        for (int t = Min(Service.First); t <= Min(Service.Last); t += (int)Headway(bands, t)) list.Add(t);
+        return list;
+    }
+
+    /// <summary>The terminal a direction's trains start from: "HSR" runs from the first station towards the last, "BMS" back.</summary>
+    public int From(string to) => to == "HSR" ? 0 : Stations.Length - 1;
+
+    /// <summary>The trains of a direction that leave station i on a service day: trip number (1 = the day's first), departure from the terminal, minute it reaches i; none where the direction ends.</summary>
+    public IEnumerable<(int trip, int dep, int min)> Passing(DateTime day, int i, string to) =>
+        i == Stations.Length - 1 - From(to) ? [] : Departures(day).Select((t, k) => (k + 1, t, t + RideMin(From(to), i)));
+
+    /// <summary>The trains still to reach station i each way: the current service day's while any is left, else the next day's from its first; with that day.</summary>
+    public (DateTime day, List<(int trip, int dep, int min)> hsr, List<(int trip, int dep, int min)> bms) Coming(int i, DateTime now)
+    {
+        var day = now.AddHours(-3).Date;
+        var hsr = Passing(day, i, "HSR").Where(x => x.min >= ServiceMin(now)).ToList();
+        var bms = Passing(day, i, "BMS").Where(x => x.min >= ServiceMin(now)).ToList();
+        if (hsr.Count + bms.Count > 0) return (day, hsr, bms);
+        day = day.AddDays(1);
+        return (day, Passing(day, i, "HSR").ToList(), Passing(day, i, "BMS").ToList());
+    }
+
     /// <summary>Fares between two stations: the base fare covers FreeKm, each started km after it adds PerKm, up to Max; electronic and senior fares are shares of it.</summary>
     public (int general, int electronic, int respect) Fares(int a, int b)
     {
         var f = Fare;
         int g = Math.Min(f.Max, f.Base + (int)Math.Ceiling(Math.Max(0, Km(a, b) - f.FreeKm)) * f.PerKm);
         return (g, (int)Math.Round(g * f.Electronic), (int)Math.Round(g * f.Respect));
+    }
+
+    /// <summary>A card's rides in a month up to now: 4-23 trips drawn from the card number and the month (the same on every call), at the electronic fare, each with the CO2 a car would have spent more over its km.</summary>
+    public List<(DateTime Time, int From, int To, int Cost, double Co2)> Rides(string card, int year, int month, DateTime now)
+    {
+        var rng = new Random(BitConverter.ToInt32(MD5.HashData(Encoding.UTF8.GetBytes($"{card}:{year}{month:00}"))));
+        var list = new List<(DateTime, int, int, int, double)>();
+        int n = Stations.Length;
+        for (int k = rng.Next(4, 24); k > 0; k--)
+        {
+            var t = new DateTime(year, month, rng.Next(1, DateTime.DaysInMonth(year, month) + 1), rng.Next(6, 23), rng.Next(60), 0);
+            int a = rng.Next(n), b = (a + rng.Next(1, n)) % n;
+            if (t <= now) list.Add((t, a, b, Fares(a, b).electronic, Math.Round(Km(a, b) * Card.Co2PerKm, 2)));
+        }
+        return list.OrderByDescending(r => r.Item1).ToList();
+    }
+
+    /// <summary>The other number of a card registered by one number only: the chip number (a 4-byte id, decimal) of a printed number, or a 16-digit printed number of a chip number.</summary>
+    public static string OtherNumber(string number, bool printed)
+    {
+        ulong h = BitConverter.ToUInt64(MD5.HashData(Encoding.UTF8.GetBytes(number)));
+        return printed ? (h % 4294967296).ToString() : (h % 10000000000000000).ToString("D16");
     }
 
     /// <summary>The headway (minutes) of the band in effect at minute m of the day; bands are [start "hh:mm", minutes].</summary>
@@ -117,6 +177,17 @@ public class LineData
     }
 
     public static string DisView(double m) => m < 1000 ? $"{m:0}公尺" : $"{(m / 1000).ToString("0.0", CI)}公里";
+
+    /// <summary>Rows whose coordinates (columns la, la+1) lie within 1 km of a point, nearest first, with the distance in metres; none without a point.</summary>
+    public static IEnumerable<(JsonElement[] r, double m)> Near(JsonElement[][] rows, string lat, string lon, int la) =>
+        double.TryParse(lat, CI, out var a) && double.TryParse(lon, CI, out var o) ? rows.Select(r => (r, m: Meters(a, o, r[la].GetDouble(), r[la + 1].GetDouble()))).Where(x => x.m <= 1000).OrderBy(x => x.m) : [];
+
+    /// <summary>How many of cap places (bikes docked, cars parked) are taken at t: a daily wave peaking at an hour set by the id, and a smaller one within the hour.</summary>
+    public static int Taken(string id, int cap, DateTime t)
+    {
+        int k = id.Sum(c => c) % 24;
+        return (int)Math.Round(cap * (0.5 + 0.4 * Math.Cos((t.TimeOfDay.TotalHours - k) * Math.PI / 12) + 0.08 * Math.Sin((t.Minute + k) * Math.PI / 30)));
+    }
 
     public JsonElement[] BusStop(string id) => BusStops.FirstOrDefault(s => s[0].GetString() == id);
 
@@ -180,7 +251,7 @@ public class LineData
     static byte[] BE(uint v) => [(byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v];
 }
 
-/// <summary>What users create while the backend runs: device tokens, members, verify codes, read marks of member news, the emergency switch, assistance bookings.</summary>
+/// <summary>What users create while the backend runs: device tokens, members, verify codes, ticket cards, read marks of member news, the emergency switch, assistance bookings.</summary>
 public class State
 {
     public record Token(string UUID, string Value, bool IsPush, DateTime UpdateTime);
@@ -192,6 +263,9 @@ public class State
     public readonly Dictionary<string, (string Code, DateTime Until)> Codes = new();
     public readonly Dictionary<string, int> Sent = new();
     public Emergency Emergency;
+    /// <summary>A member's ticket card: Nvm the printed number, Des the chip number.</summary>
+    public record Card(int Id, string Phone, string Type, string Name, string Nvm, string Des);
+    public readonly List<Card> Cards = new();
 
     /// <summary>An assistance booking of one device; Cancelled is when the device cancelled it.</summary>
     public class Booking { public int ID; public Guid Guid; public DateTime ServiceDateTime, CreateTime; public DateTime? Cancelled; public string Start, End, UserName, UserMobile, DeviceId; }

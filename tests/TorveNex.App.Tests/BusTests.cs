@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Host;
 using Platform;
-using Rg.Plugins.Popup.Services;
 using TorveNex.App.Models;
 using TorveNex.App.Renderer;
 using TorveNex.App.ViewModels;
@@ -54,23 +53,17 @@ namespace TorveNex.App.Tests
                 .SelectMany(l => ((ITemplatedItemsView<Cell>)l).TemplatedItems.Select(c => Text(((ViewCell)c).View))).ToList();
         });
 
-        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
-
         /// <summary>A started app on its loaded home page (nearest station 市政中心), the transfer guide opened from the side menu.</summary>
         static App TransferGuide()
         {
-            var app = StartApp();
-            Loaded(app);
-            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
-            Tap("OpenMenu");
-            Until(() => Popups().LastOrDefault() is MenuPopupPage);
-            Tap("轉乘導引");
+            var app = Home();
+            Menu("轉乘導引");
             Until(() => Top(app) is TransferGuidIndexPage && !Popups().Any());
             return app;
         }
 
         [Fact]
-        public void TransferMenuOpensTheGuideWhoseMainLineBusCardOpensTheBusGuide()
+        public void TransferMenuOpensTheGuideWhoseMainLineBusAndBikeCardsOpenTheirGuides()
         {
             var app = TransferGuide();
             Tap("幹線公車轉乘資訊");
@@ -78,6 +71,12 @@ namespace TorveNex.App.Tests
             var vm = (TransferGuideBusViewModel)Top(app).BindingContext;
             Assert.Equal("市政中心", vm.SelectedSite.SiteName);
             Assert.Equal(new[] { "35", "300" }, vm.PtxBusInfoCollection.Select(b => b.SubRouteNameTW));
+
+            Screen.Back();
+            Until(() => Top(app) is TransferGuidIndexPage);
+            Tap("公共自行車轉乘資訊");
+            Until(() => Top(app) is BikePage && !Popups().Any());
+            Assert.Equal("市政中心", ((BikeViewModel)Top(app).BindingContext).SelectedSite.SiteName);
         }
 
         [Fact]
@@ -109,12 +108,8 @@ namespace TorveNex.App.Tests
         [Fact]
         public void StationBusStopsShowTheirDistanceAndOpenTheRoutesAtOneStop()
         {
-            var app = StartApp();
-            Loaded(app);
-            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
-            Tap("OpenMenu");
-            Until(() => Popups().LastOrDefault() is MenuPopupPage);
-            Tap("捷運車站");
+            var app = Home();
+            Menu("捷運車站");
             Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0);
             Tap("市政中心");
             Until(() => Top(app) is StationNetworkDetailPage && !Popups().Any());
