@@ -176,6 +176,61 @@ public static class BackendServer
             : R(Published().Select(n => new { ID = n.ID.ToString(), n.Title, n.Body, PushTime = n.Time, UrlLink = Abs(n.Url, r), IsRead = Read(phone).Contains(n.ID) })));
         api.MapGet("Member/GetMemberNewsNotReadCount", (string phone) => string.IsNullOrEmpty(phone) ? R(0, "0002", "請輸入手機號碼")
             : R(Published().Count(n => !Read(phone).Contains(n.ID))));
+
+        // ---- rail transfers: today's trains of the conventional (TRA) and high-speed (THSR) line at a station shared with the metro,
+        // the departures not yet gone in time order, and one train's stops with those it has left
+        int Minute() => now().Hour * 60 + now().Minute;
+        string Day() => now().ToString("yyyy-MM-dd");
+        object Name(RailLine l, int s) => new { Zh_tw = l.Stations[s][1].GetString() };
+        string Id(RailLine l, int s) => l.Stations[s][0].GetString();
+        IEnumerable<(Train t, (int s, int arr, int dep) x)> Departures(RailLine l, string id, int dir)
+        {
+            int i = Array.FindIndex(l.Stations, s => s[0].GetString() == id);
+            return LineData.Trains(l).Where(t => i >= 0 && t.Dir == dir && t.Stops[^1].s != i).Select(t => (t, x: t.Stops.First(x => x.s == i)))
+                .Where(p => p.x.dep >= Minute()).OrderBy(p => p.x.dep);
+        }
+        api.MapGet("PtxTRA/GetTRADailyTimetable", (string stationId, string siteCode) =>
+        {
+            var l = d.Rail["TRA"];
+            string id = string.IsNullOrEmpty(stationId) ? l.At.GetValueOrDefault(siteCode ?? "") : stationId;
+            IEnumerable<object> Rows(int dir) => Departures(l, id, dir).Select(p => new
+            {
+                TrainDate = Day(), StationID = id, StationName = Name(l, p.x.s), TrainNo = p.t.No, Direction = dir.ToString(), TripLine = l.Types[p.t.Type][1].GetString(),
+                TrainTypeID = (p.t.Type + 1).ToString(), TrainTypeCode = (p.t.Type + 1).ToString(), TrainTypeName = new { Zh_tw = l.Types[p.t.Type][0].GetString() },
+                StartingStationID = Id(l, p.t.Stops[0].s), StartingStationName = Name(l, p.t.Stops[0].s), EndingStationID = Id(l, p.t.Stops[^1].s), EndingStationName = Name(l, p.t.Stops[^1].s),
+                ArrivalTime = LineData.Hhmm(p.x.arr), DepartureTime = LineData.Hhmm(p.x.dep), UpdateTime = now(),
+            });
+            return new { TrainToNorth = Rows(1), TrainToSouth = Rows(0) };
+        });
+        api.MapGet("PtxTRA/GetTRATrainStopTimes", (string trainNo, string trainDate) =>
+        {
+            var l = d.Rail["TRA"];
+            int day = string.CompareOrdinal(trainDate, Day());
+            return (LineData.Trains(l).FirstOrDefault(t => t.No == trainNo)?.Stops ?? []).Select((x, j) => new
+            {
+                StopSequence = j + 1, StationID = Id(l, x.s), StationName = Name(l, x.s), ArrivalTime = LineData.Hhmm(x.arr), DepartureTime = LineData.Hhmm(x.dep),
+                IsLeft = day < 0 || day == 0 && Minute() > x.dep,
+            });
+        });
+        api.MapGet("PtxThsr/GetThsrDailyTimetable", (string siteCode, int direction) =>
+        {
+            var l = d.Rail["THSR"];
+            string id = l.At.GetValueOrDefault(siteCode ?? "");
+            return Departures(l, id, direction).Select(p =>
+            {
+                var next = p.t.Stops.SkipWhile(x => x.s != p.x.s).Skip(1).Take(6).ToList();
+                string Stop(int k) => k < next.Count ? l.Stations[next[k].s][1].GetString() : null;
+                string Time(int k) => k < next.Count ? LineData.Hhmm(next[k].arr) : null;
+                return new
+                {
+                    TrainDate = Day(), StationID = id, StationName = Name(l, p.x.s), TrainNo = p.t.No, Direction = direction,
+                    StartingStationID = Id(l, p.t.Stops[0].s), StartingStationName = Name(l, p.t.Stops[0].s), EndingStationID = Id(l, p.t.Stops[^1].s), EndingStationName = Name(l, p.t.Stops[^1].s),
+                    ArrivalTime = LineData.Hhmm(p.x.arr), DepartureTime = LineData.Hhmm(p.x.dep), UpdateTime = now(),
+                    FirstStop = Stop(0), FirstTime = Time(0), SecondStop = Stop(1), SecondTime = Time(1), ThirdStop = Stop(2), ThirdTime = Time(2),
+                    FourthStop = Stop(3), FourthTime = Time(3), FifthStop = Stop(4), FifthTime = Time(4), SixthStop = Stop(5), SixthTime = Time(5),
+                };
+            });
+        });
     }
 
     record TokenReq(string Token, string UUID, bool? IsPush);

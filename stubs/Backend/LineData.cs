@@ -9,6 +9,10 @@ public record Station(string Code, string Name, string En, double Lat, double Lo
 public record Ev(int ID, string Title, string Sub, string Content, DateTime Start, DateTime End, int Sort, bool Banner, string BannerUrl, bool Ad, string AdUrl);
 public record NewsItem(int ID, string Title, string Body, string Html, DateTime Time, string Url);
 public record Service(string First, string Last, double SpeedKmh, int DwellSec);
+/// <summary>A rail line: stations [id, name, km], the metro stations it shares (metro code → station id), train types [name, trip line, first and last departure, headway min, min per km].</summary>
+public record RailLine(Dictionary<string, string> At, JsonElement[][] Stations, JsonElement[][] Types);
+/// <summary>One train of the day: number, type index, direction (0 south from the first station, 1 north from the last), stops [station index, arrival, departure] in minutes of the day.</summary>
+public record Train(string No, int Type, int Dir, (int s, int arr, int dep)[] Stops);
 public record Maintenance(int Weekday, string From, string To, string Message);
 public record Emergency(string Status, string Url);
 
@@ -24,6 +28,7 @@ public class LineData
     public Maintenance Maintenance;
     public Emergency Emergency;
     public Dictionary<string, string> Config, Pages;
+    public Dictionary<string, RailLine> Rail;
 
     static readonly CultureInfo CI = CultureInfo.InvariantCulture;
     static LineData loaded;
@@ -76,6 +81,31 @@ public class LineData
     }
 
     public static string DisView(double m) => m < 1000 ? $"{m:0}公尺" : $"{(m / 1000).ToString("0.0", CI)}公里";
+
+    /// <summary>The day's trains of a rail line: each type leaves both ends every headway from its first to its last departure,
+    /// runs its minutes per km and stands a minute at each stop between; odd numbers run south, even north.</summary>
+    public static List<Train> Trains(RailLine l)
+    {
+        var trains = new List<Train>();
+        int n = l.Stations.Length;
+        for (int t = 0; t < l.Types.Length; t++)
+        {
+            var y = l.Types[t];
+            for (int dir = 0; dir < 2; dir++)
+                for (int k = 0, m0 = Min(y[2].GetString()); m0 <= Min(y[3].GetString()); k++, m0 += y[4].GetInt32())
+                {
+                    var stops = new (int s, int arr, int dep)[n];
+                    for (int j = 0; j < n; j++)
+                    {
+                        int s = dir == 0 ? j : n - 1 - j, o = dir == 0 ? 0 : n - 1;
+                        int arr = m0 + (int)Math.Round(Math.Abs(l.Stations[s][2].GetDouble() - l.Stations[o][2].GetDouble()) * y[5].GetDouble()) + Math.Max(0, j - 1);
+                        stops[j] = (s, arr, j == 0 || j == n - 1 ? arr : arr + 1);
+                    }
+                    trains.Add(new Train($"{t + 1}{2 * k + 1 + dir:000}", t, dir, stops));
+                }
+        }
+        return trains;
+    }
 
     public static bool Active(Ev e, DateTime now) => e.Start <= now && now < e.End.AddDays(1);
 
