@@ -23,6 +23,8 @@ namespace TorveNex.App.Cores
         public const string MemberFansProjectUrl = "MemberFansProjectUrl";
         public const string MemberCardLoginTeachingUrl = "MemberCardLoginTeachingUrl";
         public const string MemberCardNumberExampleUrl = "MemberCardNumberExampleUrl";
+        public const string TRAUrl = "TRAUrl";
+        public const string THSRUrl = "THSRUrl";
 
         /// <summary>
         /// App版本(整數)

@@ -1,0 +1,11 @@
+namespace TorveNex.App.Models.Common
+{
+    /// <summary>
+    /// 中英文名稱
+    /// </summary>
+    public class StopName
+    {
+        public string Zh_tw { get; set; }
+        public string En { get; set; }
+    }
+}

@@ -1,0 +1,172 @@
+using System;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
+using Platform;
+using TorveNex.App.Cores;
+using TorveNex.App.Models;
+using TorveNex.App.Services;
+using TorveNex.App.ViewModels;
+using TorveNex.App.Views;
+using Xamarin.Forms;
+using Xunit;
+using static TorveNex.App.Tests.AppFixture;
+
+namespace TorveNex.App.Tests
+{
+    /// <summary>Rail transfers (issue 11): conventional rail departures and a train's stops, high-speed rail departures.</summary>
+    public class RailTests
+    {
+        public RailTests() => AppFixture.Start();
+
+        /// <summary>The backend's clock at 12:05 today while f runs.</summary>
+        static void AtNoon(Action f)
+        {
+            var clock = BackendServer.Clock;
+            BackendServer.Clock = () => clock().Date.AddHours(12).AddMinutes(5);
+            try { f(); } finally { BackendServer.Clock = clock; }
+        }
+
+        /// <summary>The station the transfer menu hands over: the nearest one, read from the settings at tap time.</summary>
+        static SiteViewModel Adjacent()
+        {
+            var config = new SystemConfigService();
+            return new SiteViewModel
+            {
+                SiteLine = config[Strings.AdjacentStationLine], SiteCode = config[Strings.AdjacentSiteCode], SiteName = config[Strings.AdjacentSiteName],
+                PositionLon = config[Strings.AdjacentLongitude], PositionLat = config[Strings.AdjacentLatitude]
+            };
+        }
+
+        static T Push<T>(App app, Func<T> page) where T : Page => Phone.Invoke(() => { var p = page(); Nav(app).PushAsync(p); return p; });
+        static T Field<T>(object page, string name) => (T)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
+        static SiteViewModel Station(string code, string ptxSiteId = null) => new SiteViewModel { SiteCode = code, SiteName = code, SiteLine = "青嵐線", PtxSiteID = ptxSiteId };
+
+        [Fact]
+        public void GuideTrainPageShowsTheDeparturesOfThePickedStation() => AtNoon(() =>
+        {
+            var app = StartApp();
+            Loaded(app);
+            var page = Push(app, () => new TransferGuideTrainPage(Adjacent(), Vm(app).SiteCollection));
+            var vm = (TransferGuideTrainViewModel)page.BindingContext;
+            Assert.Equal("110", vm.SelectedSite.SiteCode);
+            Assert.True(vm.PtxTRADailyTimetableGoNorthMessageIsShow && vm.PtxTRADailyTimetableGoSouthMessageIsShow);
+
+            Phone.Invoke(() => page.FindByName<Picker>("picker").SelectedItem = vm.SiteList.Single(s => s.SiteName == "晴川車站"));
+
+            Assert.False(vm.PtxTRADailyTimetableGoNorthMessageIsShow);
+            var north = vm.PtxTRADailyTimetableGoNorthCollection;
+            Assert.Equal(new[] { "12:19", "12:49" }, north.Take(2).Select(t => t.DepartureTime));
+            Assert.Equal(north.Select(t => t.DepartureTime).OrderBy(t => t), north.Select(t => t.DepartureTime));
+            Assert.All(north, t => Assert.Equal("北湖", t.EndingStationName.Zh_tw));
+            Assert.All(vm.PtxTRADailyTimetableGoSouthCollection, t => Assert.Equal("南港口", t.EndingStationName.Zh_tw));
+            Assert.Contains(north, t => t.TrainTypeName.Zh_tw == "自強" && t.TripLine == "2");
+            Assert.Equal("(海線)", ((IValueConverter)page.Resources["TrainLineConveter"]).Convert("2", typeof(string), null, null));
+        });
+
+        [Fact]
+        public void StationTrainPageQueriesThePtxSiteIdAndARowOpensTheTrainsStops() => AtNoon(() =>
+        {
+            var app = StartApp();
+            // 119 shares 新晴川 (T2); the page asks for the rail station the station page carries
+            var page = Push(app, () => new TransferQuideTrainPage(Station("119", "T3")));
+            var vm = (TransferQuideTrainViewModel)page.BindingContext;
+            var train = vm.PtxTRADailyTimetableGoSouthCollection.First();
+            Assert.Equal(("T3", "1025", "12:16"), (train.StationID, train.TrainNo, train.DepartureTime));
+
+            Phone.Invoke(() => page.FindByName<ListView>("PtxTRADailyTimetableGoSouthList").SelectedItem = train);
+            Until(() => Top(app) is TransferQuideTrainStopPage);
+            var stops = (TransferQuideTrainStopModel)Top(app).BindingContext;
+            Assert.Equal(new[] { "北湖", "新晴川", "晴川", "雲溪", "南港口" }, stops.StopTimesCollection.Select(s => s.StationName.Zh_tw));
+            Assert.False(stops.TrainLeaving);
+
+            // back: the page clears the selection (the null is not opened); the same row opens again
+            Phone.Invoke(() => Nav(app).PopAsync());
+            Until(() => Top(app) == page);
+            Assert.Null(vm.SelectedDailyTimetable);
+            Phone.Invoke(() => page.FindByName<ListView>("PtxTRADailyTimetableGoSouthList").SelectedItem = train);
+            Until(() => Top(app) is TransferQuideTrainStopPage);
+        });
+
+        [Fact]
+        public void TrainStopsMarkTheQueriedStationAndTheStopsTheTrainHasLeft() => AtNoon(() =>
+        {
+            StartApp();
+            var train = new PtxTRAService().GetTRADailyTimetable(null, "117").TrainToSouth.First();
+            var vm = Phone.Invoke(() => new TransferQuideTrainStopModel(new PtxTRADailyTimetable
+            {
+                TrainNo = train.TrainNo, StationID = "T2", TrainDate = train.TrainDate
+            }));
+            // 12:00 from 北湖 leaves 新晴川 at 12:10: not yet left at 12:05
+            Assert.False(vm.TrainLeaving);
+            Assert.Equal(Color.FromHex("#FFCD69"), vm.StopTimesCollection[1].BoxColor);
+            Assert.Equal(Color.FromHex("#309CDB"), vm.StopTimesCollection[1].LabelColor);
+
+            var early = Phone.Invoke(() => new TransferQuideTrainStopModel(new PtxTRADailyTimetable { TrainNo = "1001", StationID = "T2", TrainDate = train.TrainDate }));
+            Assert.True(early.TrainLeaving);
+            Assert.All(early.StopTimesCollection.Where(s => s.StationID != "T2"), s => Assert.Equal(Color.Gray, s.LabelColor));
+            var yesterday = DateTime.Parse(train.TrainDate).AddDays(-1).ToString("yyyy-MM-dd");
+            Assert.All(new PtxTRAService().GetTRATrainStopTimes(train.TrainNo, yesterday), s => Assert.True(s.IsLeft));
+            Assert.Empty(new PtxTRAService().GetTRATrainStopTimes("9999", train.TrainDate));
+        });
+
+        [Fact]
+        public void GuideHighSpeedRailPageShowsTheNextStopsOfThePickedStation() => AtNoon(() =>
+        {
+            var app = StartApp();
+            Loaded(app);
+            var page = Push(app, () => new TransferGuideHighSpeedRailPage(Adjacent(), Vm(app).SiteCollection));
+            var vm = (TransferGuideHighSpeedRailViewModel)page.BindingContext;
+            Assert.True(vm.PtxThsrDailyTimetableGoNorthMessageIsShow && vm.PtxThsrDailyTimetableGoSouthMessageIsShow);
+
+            Phone.Invoke(() => Field<Picker>(page, "picker").SelectedItem = vm.SiteList.Single(s => s.SiteName == "高鐵晴川"));
+
+            var north = vm.PtxThsrDailyTimetableGoNorthCollection.First();
+            Assert.Equal(("12:08", "中嶺", "12:17", "北城", "12:26", null), (north.DepartureTime, north.FirstStop, north.FirstTime, north.SecondStop, north.SecondTime, north.ThirdStop));
+            var south = vm.PtxThsrDailyTimetableGoSouthCollection.First();
+            Assert.Equal(("12:08", "南原", "海灣"), (south.DepartureTime, south.FirstStop, south.SecondStop));
+            Assert.Equal(Enumerable.Range(0, vm.PtxThsrDailyTimetableGoSouthCollection.Count), vm.PtxThsrDailyTimetableGoSouthCollection.Select(t => t.SouthStopsSort));
+        });
+
+        [Fact]
+        public void StationHighSpeedRailPageHighlightsTheTappedTrain() => AtNoon(() =>
+        {
+            var app = StartApp();
+            var page = Push(app, () => new TransferQuideHighSpeedRailPage(Station("119")));
+            var vm = (TransferQuideHighSpeedRailViewModel)page.BindingContext;
+            var rows = vm.PtxThsrDailyTimetableGoNorthCollection;
+            Assert.Equal(23, rows.Count);
+
+            Phone.Invoke(() => Field<ListView>(page, "PtxThsrDailyTimetableGoNorthList").SelectedItem = rows[1]);
+
+            Assert.Same(rows[1], Field<PtxThsrDailyTimetable>(page, "ptxThsrDailyTimetableCurrentItem"));
+            Assert.Equal(new[] { false, true, false }, rows.Take(3).Select(t => t.IsPtxThsrDailyTimetabletNth));
+            Assert.Equal(new[] { "52c8f2", "222f3e", "304860" }.Select(c => Color.FromHex(c)), new[] { rows[1], rows[2], rows[3] }.Select(t => t.ColorSanme));
+
+            // the tap points the list at the collection itself: a reload still reaches it
+            BackendServer.Clock = () => DateTime.Today.AddHours(20).AddMinutes(5);
+            Phone.Invoke(() => vm.ReloadHighSpeedRailPageCommand.Execute(null));
+            Assert.Equal(7, Phone.Invoke(() => ((IEnumerable)Field<ListView>(page, "PtxThsrDailyTimetableGoNorthList").ItemsSource).Cast<object>().Count()));
+        });
+
+        [Fact]
+        public void StationsWithoutRailShowNoDataAndAFailedCallShowsTheConnectionError()
+        {
+            var app = StartApp();
+            var train = (TransferQuideTrainViewModel)Push(app, () => new TransferQuideTrainPage(Station("110"))).BindingContext;
+            Assert.True(train.PtxTRADailyTimetableGoNorthMessageIsShow && train.PtxTRADailyTimetableGoSouthMessageIsShow);
+
+            Phone.SetOnline(false);
+            try
+            {
+                Push(app, () => new TransferQuideHighSpeedRailPage(Station("119")));
+                Until(() => LastAlert()?.Message == "連線異常，請檢查網路連線");
+            }
+            finally
+            {
+                Phone.SetOnline(true);
+            }
+        }
+    }
+}
