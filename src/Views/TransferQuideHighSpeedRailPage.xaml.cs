@@ -54,7 +54,7 @@ namespace TorveNex.App.Views
         {
             var titleLabel = new Label
             {
-                Text = "高鐵鐵轉乘資訊",
+                Text = "高鐵轉乘資訊",
                 TextColor = Color.FromHex("#004876"),
                 HorizontalTextAlignment = TextAlignment.Center
             };

@@ -3,7 +3,9 @@ using System.Collections;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
+using Host;
 using Platform;
+using Rg.Plugins.Popup.Services;
 using TorveNex.App.Cores;
 using TorveNex.App.Models;
 using TorveNex.App.Services;
@@ -39,6 +41,17 @@ namespace TorveNex.App.Tests
             };
         }
 
+        /// <summary>A started app on its loaded home page (nearest station 市政中心), the advert closed.</summary>
+        static App Home()
+        {
+            var app = StartApp();
+            Loaded(app);
+            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
+            return app;
+        }
+
+        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
+
         static T Push<T>(App app, Func<T> page) where T : Page => Phone.Invoke(() => { var p = page(); Nav(app).PushAsync(p); return p; });
         static T Field<T>(object page, string name) => (T)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
         static SiteViewModel Station(string code, string ptxSiteId = null) => new SiteViewModel { SiteCode = code, SiteName = code, SiteLine = "青嵐線", PtxSiteID = ptxSiteId };
@@ -46,14 +59,13 @@ namespace TorveNex.App.Tests
         [Fact]
         public void GuideTrainPageShowsTheDeparturesOfThePickedStation() => AtNoon(() =>
         {
-            var app = StartApp();
-            Loaded(app);
+            var app = Home();
             var page = Push(app, () => new TransferGuideTrainPage(Adjacent(), Vm(app).SiteCollection));
             var vm = (TransferGuideTrainViewModel)page.BindingContext;
-            Assert.Equal("110", vm.SelectedSite.SiteCode);
+            Assert.Contains("<市政中心>", Screen.Render());
             Assert.True(vm.PtxTRADailyTimetableGoNorthMessageIsShow && vm.PtxTRADailyTimetableGoSouthMessageIsShow);
 
-            Phone.Invoke(() => page.FindByName<Picker>("picker").SelectedItem = vm.SiteList.Single(s => s.SiteName == "晴川車站"));
+            Assert.True(Screen.Pick("市政中心", "晴川車站"));
 
             Assert.False(vm.PtxTRADailyTimetableGoNorthMessageIsShow);
             var north = vm.PtxTRADailyTimetableGoNorthCollection;
@@ -61,21 +73,21 @@ namespace TorveNex.App.Tests
             Assert.Equal(north.Select(t => t.DepartureTime).OrderBy(t => t), north.Select(t => t.DepartureTime));
             Assert.All(north, t => Assert.Equal("北湖", t.EndingStationName.Zh_tw));
             Assert.All(vm.PtxTRADailyTimetableGoSouthCollection, t => Assert.Equal("南港口", t.EndingStationName.Zh_tw));
-            Assert.Contains(north, t => t.TrainTypeName.Zh_tw == "自強" && t.TripLine == "2");
-            Assert.Equal("(海線)", ((IValueConverter)page.Resources["TrainLineConveter"]).Convert("2", typeof(string), null, null));
+            Assert.Contains("2008(海線)", Screen.Render());
         });
 
         [Fact]
         public void StationTrainPageQueriesThePtxSiteIdAndARowOpensTheTrainsStops() => AtNoon(() =>
         {
-            var app = StartApp();
+            var app = Home();
             // 119 shares 新晴川 (T2); the page asks for the rail station the station page carries
             var page = Push(app, () => new TransferQuideTrainPage(Station("119", "T3")));
             var vm = (TransferQuideTrainViewModel)page.BindingContext;
             var train = vm.PtxTRADailyTimetableGoSouthCollection.First();
             Assert.Equal(("T3", "1025", "12:16"), (train.StationID, train.TrainNo, train.DepartureTime));
 
-            Phone.Invoke(() => page.FindByName<ListView>("PtxTRADailyTimetableGoSouthList").SelectedItem = train);
+            Tap("南下");
+            Tap("1025");
             Until(() => Top(app) is TransferQuideTrainStopPage);
             var stops = (TransferQuideTrainStopModel)Top(app).BindingContext;
             Assert.Equal(new[] { "北湖", "新晴川", "晴川", "雲溪", "南港口" }, stops.StopTimesCollection.Select(s => s.StationName.Zh_tw));
@@ -85,7 +97,7 @@ namespace TorveNex.App.Tests
             Phone.Invoke(() => Nav(app).PopAsync());
             Until(() => Top(app) == page);
             Assert.Null(vm.SelectedDailyTimetable);
-            Phone.Invoke(() => page.FindByName<ListView>("PtxTRADailyTimetableGoSouthList").SelectedItem = train);
+            Tap("1025");
             Until(() => Top(app) is TransferQuideTrainStopPage);
         });
 
@@ -114,13 +126,12 @@ namespace TorveNex.App.Tests
         [Fact]
         public void GuideHighSpeedRailPageShowsTheNextStopsOfThePickedStation() => AtNoon(() =>
         {
-            var app = StartApp();
-            Loaded(app);
+            var app = Home();
             var page = Push(app, () => new TransferGuideHighSpeedRailPage(Adjacent(), Vm(app).SiteCollection));
             var vm = (TransferGuideHighSpeedRailViewModel)page.BindingContext;
             Assert.True(vm.PtxThsrDailyTimetableGoNorthMessageIsShow && vm.PtxThsrDailyTimetableGoSouthMessageIsShow);
 
-            Phone.Invoke(() => Field<Picker>(page, "picker").SelectedItem = vm.SiteList.Single(s => s.SiteName == "高鐵晴川"));
+            Assert.True(Screen.Pick("市政中心", "高鐵晴川"));
 
             var north = vm.PtxThsrDailyTimetableGoNorthCollection.First();
             Assert.Equal(("12:08", "中嶺", "12:17", "北城", "12:26", null), (north.DepartureTime, north.FirstStop, north.FirstTime, north.SecondStop, north.SecondTime, north.ThirdStop));
@@ -132,13 +143,13 @@ namespace TorveNex.App.Tests
         [Fact]
         public void StationHighSpeedRailPageHighlightsTheTappedTrain() => AtNoon(() =>
         {
-            var app = StartApp();
+            var app = Home();
             var page = Push(app, () => new TransferQuideHighSpeedRailPage(Station("119")));
             var vm = (TransferQuideHighSpeedRailViewModel)page.BindingContext;
             var rows = vm.PtxThsrDailyTimetableGoNorthCollection;
             Assert.Equal(23, rows.Count);
 
-            Phone.Invoke(() => Field<ListView>(page, "PtxThsrDailyTimetableGoNorthList").SelectedItem = rows[1]);
+            Tap(rows[1].TrainNo);
 
             Assert.Same(rows[1], Field<PtxThsrDailyTimetable>(page, "ptxThsrDailyTimetableCurrentItem"));
             Assert.Equal(new[] { false, true, false }, rows.Take(3).Select(t => t.IsPtxThsrDailyTimetabletNth));
