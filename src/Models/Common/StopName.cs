@@ -1,7 +1,7 @@
 namespace TorveNex.App.Models.Common
 {
     /// <summary>
-    /// 中英文名稱
+    /// 中英文名稱(站牌、路線、車站)
     /// </summary>
     public class StopName
     {
