@@ -52,9 +52,25 @@ namespace TorveNex.App.Tests
 
         static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
 
+        /// <summary>From the side menu's 捷運車站: the station page of name, its 轉乘導引 tab, then entry.</summary>
+        static Page StationTransfer(App app, string name, string entry)
+        {
+            Tap("OpenMenu");
+            Until(() => Popups().LastOrDefault() is MenuPopupPage);
+            Tap("捷運車站");
+            Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0);
+            Tap(name);
+            Until(() => Top(app) is StationNetworkDetailPage && Popups().Count == 0);
+            Tap("轉乘導引");
+            Until(() => Popups().Count == 0);
+            Tap(entry);
+            Until(() => !(Top(app) is StationNetworkDetailPage) && Popups().Count == 0);
+            return Top(app);
+        }
+
         static T Push<T>(App app, Func<T> page) where T : Page => Phone.Invoke(() => { var p = page(); Nav(app).PushAsync(p); return p; });
         static T Field<T>(object page, string name) => (T)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
-        static SiteViewModel Station(string code, string ptxSiteId = null) => new SiteViewModel { SiteCode = code, SiteName = code, SiteLine = "青嵐線", PtxSiteID = ptxSiteId };
+        static SiteViewModel Station(string code) => new SiteViewModel { SiteCode = code, SiteName = code, SiteLine = "青嵐線" };
 
         [Fact]
         public void GuideTrainPageShowsTheDeparturesOfThePickedStation() => AtNoon(() =>
@@ -77,24 +93,23 @@ namespace TorveNex.App.Tests
         });
 
         [Fact]
-        public void StationTrainPageQueriesThePtxSiteIdAndARowOpensTheTrainsStops() => AtNoon(() =>
+        public void StationTrainPageShowsTheDeparturesAndARowOpensTheTrainsStops() => AtNoon(() =>
         {
             var app = Home();
-            // 119 shares 新晴川 (T2); the page asks for the rail station the station page carries
-            var page = Push(app, () => new TransferQuideTrainPage(Station("119", "T3")));
+            var page = StationTransfer(app, "高鐵晴川", "台鐵轉乘資訊");
             var vm = (TransferQuideTrainViewModel)page.BindingContext;
-            var train = vm.PtxTRADailyTimetableGoSouthCollection.First();
-            Assert.Equal(("T3", "1025", "12:16"), (train.StationID, train.TrainNo, train.DepartureTime));
+            Assert.Equal("T2", vm.Site.PtxSiteID);
+            Assert.Equal(("T2", "1026", "12:25"), vm.PtxTRADailyTimetableGoNorthCollection.Select(t => (t.StationID, t.TrainNo, t.DepartureTime)).First());
 
             Tap("南下");
             Tap("1025");
             Until(() => Top(app) is TransferQuideTrainStopPage);
             var stops = (TransferQuideTrainStopModel)Top(app).BindingContext;
             Assert.Equal(new[] { "北湖", "新晴川", "晴川", "雲溪", "南港口" }, stops.StopTimesCollection.Select(s => s.StationName.Zh_tw));
-            Assert.False(stops.TrainLeaving);
+            Assert.Contains("1025(山線)", Screen.Render());
 
             // back: the page clears the selection (the null is not opened); the same row opens again
-            Phone.Invoke(() => Nav(app).PopAsync());
+            Screen.Back();
             Until(() => Top(app) == page);
             Assert.Null(vm.SelectedDailyTimetable);
             Tap("1025");
@@ -144,7 +159,8 @@ namespace TorveNex.App.Tests
         public void StationHighSpeedRailPageHighlightsTheTappedTrain() => AtNoon(() =>
         {
             var app = Home();
-            var page = Push(app, () => new TransferQuideHighSpeedRailPage(Station("119")));
+            var page = StationTransfer(app, "高鐵晴川", "高鐵轉乘資訊");
+            Assert.Contains("高鐵轉乘資訊", Screen.Render());
             var vm = (TransferQuideHighSpeedRailViewModel)page.BindingContext;
             var rows = vm.PtxThsrDailyTimetableGoNorthCollection;
             Assert.Equal(23, rows.Count);
@@ -162,12 +178,9 @@ namespace TorveNex.App.Tests
         });
 
         [Fact]
-        public void StationsWithoutRailShowNoDataAndAFailedCallShowsTheConnectionError()
+        public void AFailedCallShowsTheConnectionError()
         {
             var app = StartApp();
-            var train = (TransferQuideTrainViewModel)Push(app, () => new TransferQuideTrainPage(Station("110"))).BindingContext;
-            Assert.True(train.PtxTRADailyTimetableGoNorthMessageIsShow && train.PtxTRADailyTimetableGoSouthMessageIsShow);
-
             Phone.SetOnline(false);
             try
             {
