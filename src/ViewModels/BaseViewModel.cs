@@ -119,10 +119,20 @@ namespace TorveNex.App.ViewModels
         /// <summary>
         /// 會員CommandInterface
         /// </summary>
-        public Command MemberFunctionCommand => _MemberFunctionCommand ??= new Command(() =>
+        public Command MemberFunctionCommand => _MemberFunctionCommand ??= new Command(async () =>
         {
-            // TODO(issue 5): open MemberPage(LoginPhoneNumber) when logged in, else MemberLoginPage()
+            // 不看IsBusy，首頁定位中也能開啟
+            await Application.Current.MainPage.Navigation.PushAsync(MemberFunctionPage());
         });
+
+        /// <summary>
+        /// 捷粉專區：已登入為捷粉專區頁，未登入為捷粉登入頁
+        /// </summary>
+        protected Page MemberFunctionPage()
+        {
+            var memberDataBase = new MemberDataBaseService().GetMemberLoginInfo();
+            return memberDataBase != null ? (Page)new MemberPage(memberDataBase.LoginPhoneNumber) : new MemberLoginPage("");
+        }
 
         /// <summary>
         /// 顯示錯誤訊息
@@ -167,6 +177,7 @@ namespace TorveNex.App.ViewModels
                 NewFunctionMenu("AppointmentAssistance", "預約協助", "無障礙服務預約", "H_ICON4.png", () => new AppointmentAssistancePage()),
                 NewFunctionMenu("AppointmentInquiry", "預約查詢", "預約紀錄、取消預約", "H_ICON4.png", () => new AppointmentInquiryPage()),
                 NewFunctionMenu("DelayCertificate", "誤點證明", "列車延誤證明", "H_ICON4.png", () => new DelayCertificatePage()),
+                NewFunctionMenu("Member", "捷粉專區", "票卡登錄、捷粉消息、遺失物協尋", "login.png", MemberFunctionPage),
                 NewFunctionMenu("SystemSetting", "設定", "選單推播、字型大小、版權宣告", "H_ICON6.png", () => new SystemSettingPage()),
             };
         }
