@@ -19,6 +19,7 @@ public record RailLine(Dictionary<string, string> At, JsonElement[][] Stations, 
 public record Train(string No, int Type, int Dir, (int s, int arr, int dep)[] Stops);
 public record Maintenance(int Weekday, string From, string To, string Message);
 public record Emergency(string Status, string Url);
+public record CardRules(string[][] Types, double Co2PerKm, double[][] Refund, int RefundDay);
 
 /// <summary>The line's data (data.json beside the assembly, read once) and the answers computed from it.</summary>
 public class LineData
@@ -36,8 +37,12 @@ public class LineData
     public string[][] Facilities, Shops;
     public LockerKinds Locker;
     public FareRule Fare;
+    public CardRules Card;
     public Deal[] Deals;
     public Dictionary<string, RailLine> Rail;
+    /// <summary>Bike docks [id, name, lat, lon, capacity, version, address], car parks [id, name, address, lat, lon, cars, motorcycles], taxi apps [name, app name].</summary>
+    public JsonElement[][] Bikes, Parking;
+    public string[][] Taxi;
 
     static readonly CultureInfo CI = CultureInfo.InvariantCulture;
     static LineData loaded;
@@ -77,6 +82,28 @@ public class LineData
         var f = Fare;
         int g = Math.Min(f.Max, f.Base + (int)Math.Ceiling(Math.Max(0, Km(a, b) - f.FreeKm)) * f.PerKm);
         return (g, (int)Math.Round(g * f.Electronic), (int)Math.Round(g * f.Respect));
+    }
+
+    /// <summary>A card's rides in a month up to now: 4-23 trips drawn from the card number and the month (the same on every call), at the electronic fare, each with the CO2 a car would have spent more over its km.</summary>
+    public List<(DateTime Time, int From, int To, int Cost, double Co2)> Rides(string card, int year, int month, DateTime now)
+    {
+        var rng = new Random(BitConverter.ToInt32(MD5.HashData(Encoding.UTF8.GetBytes($"{card}:{year}{month:00}"))));
+        var list = new List<(DateTime, int, int, int, double)>();
+        int n = Stations.Length;
+        for (int k = rng.Next(4, 24); k > 0; k--)
+        {
+            var t = new DateTime(year, month, rng.Next(1, DateTime.DaysInMonth(year, month) + 1), rng.Next(6, 23), rng.Next(60), 0);
+            int a = rng.Next(n), b = (a + rng.Next(1, n)) % n;
+            if (t <= now) list.Add((t, a, b, Fares(a, b).electronic, Math.Round(Km(a, b) * Card.Co2PerKm, 2)));
+        }
+        return list.OrderByDescending(r => r.Item1).ToList();
+    }
+
+    /// <summary>The other number of a card registered by one number only: the chip number (a 4-byte id, decimal) of a printed number, or a 16-digit printed number of a chip number.</summary>
+    public static string OtherNumber(string number, bool printed)
+    {
+        ulong h = BitConverter.ToUInt64(MD5.HashData(Encoding.UTF8.GetBytes(number)));
+        return printed ? (h % 4294967296).ToString() : (h % 10000000000000000).ToString("D16");
     }
 
     /// <summary>The headway (minutes) of the band in effect at minute m of the day; bands are [start "hh:mm", minutes].</summary>
@@ -142,6 +169,17 @@ public class LineData
         return trains;
     }
 
+    /// <summary>Rows whose coordinates (columns la, la+1) lie within 1 km of a point, nearest first, with the distance in metres; none without a point.</summary>
+    public static IEnumerable<(JsonElement[] r, double m)> Near(JsonElement[][] rows, string lat, string lon, int la) =>
+        double.TryParse(lat, CI, out var a) && double.TryParse(lon, CI, out var o) ? rows.Select(r => (r, m: Meters(a, o, r[la].GetDouble(), r[la + 1].GetDouble()))).Where(x => x.m <= 1000).OrderBy(x => x.m) : [];
+
+    /// <summary>How many of cap places (bikes docked, cars parked) are taken at t: a daily wave peaking at an hour set by the id, and a smaller one within the hour.</summary>
+    public static int Taken(string id, int cap, DateTime t)
+    {
+        int k = id.Sum(c => c) % 24;
+        return (int)Math.Round(cap * (0.5 + 0.4 * Math.Cos((t.TimeOfDay.TotalHours - k) * Math.PI / 12) + 0.08 * Math.Sin((t.Minute + k) * Math.PI / 30)));
+    }
+
     public static bool Active(Ev e, DateTime now) => e.Start <= now && now < e.End.AddDays(1);
 
     /// <summary>A small banner image made from its name: a colour band picked by a hash of the name.</summary>
@@ -177,7 +215,7 @@ public class LineData
     static byte[] BE(uint v) => [(byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v];
 }
 
-/// <summary>What users create while the backend runs: device tokens, members, verify codes, read marks of member news, the emergency switch, assistance bookings.</summary>
+/// <summary>What users create while the backend runs: device tokens, members, verify codes, ticket cards, read marks of member news, the emergency switch, assistance bookings.</summary>
 public class State
 {
     public record Token(string UUID, string Value, bool IsPush, DateTime UpdateTime);
@@ -189,6 +227,9 @@ public class State
     public readonly Dictionary<string, (string Code, DateTime Until)> Codes = new();
     public readonly Dictionary<string, int> Sent = new();
     public Emergency Emergency;
+    /// <summary>A member's ticket card: Nvm the printed number, Des the chip number.</summary>
+    public record Card(int Id, string Phone, string Type, string Name, string Nvm, string Des);
+    public readonly List<Card> Cards = new();
 
     /// <summary>An assistance booking of one device; Cancelled is when the device cancelled it.</summary>
     public class Booking { public int ID; public Guid Guid; public DateTime ServiceDateTime, CreateTime; public DateTime? Cancelled; public string Start, End, UserName, UserMobile, DeviceId; }
