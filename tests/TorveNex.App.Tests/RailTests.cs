@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
-using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using Host;
 using Platform;
-using Rg.Plugins.Popup.Services;
 using TorveNex.App.Cores;
 using TorveNex.App.Models;
 using TorveNex.App.Services;
@@ -41,23 +39,10 @@ namespace TorveNex.App.Tests
             };
         }
 
-        /// <summary>A started app on its loaded home page (nearest station 市政中心), the advert closed.</summary>
-        static App Home()
-        {
-            var app = StartApp();
-            Loaded(app);
-            Phone.Invoke(() => PopupNavigation.Instance.PopAllAsync());
-            return app;
-        }
-
-        static void Tap(string text) => Assert.True(Screen.Tap(text), "no " + text);
-
         /// <summary>From the side menu's 捷運車站: the station page of name, its 轉乘導引 tab, then entry.</summary>
         static Page StationTransfer(App app, string name, string entry)
         {
-            Tap("OpenMenu");
-            Until(() => Popups().LastOrDefault() is MenuPopupPage);
-            Tap("捷運車站");
+            Menu("捷運車站");
             Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0);
             Tap(name);
             Until(() => Top(app) is StationNetworkDetailPage && Popups().Count == 0);
