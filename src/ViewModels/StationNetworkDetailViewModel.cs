@@ -801,12 +801,11 @@ namespace TorveNex.App.ViewModels
 
             await ShowLoading();
 
-            // TODO(issue 11): TransferQuideTrainPage 進入建置後取消下列註解
-            //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
-            //    Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTrainPage))
-            //{
-            //    Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTrainPage(site));
-            //}
+            if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
+                Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideTrainPage))
+            {
+                Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideTrainPage(site));
+            }
             IsBusy = false;
             await HideLoading();
         }
@@ -825,12 +824,11 @@ namespace TorveNex.App.ViewModels
             IsBusy = true;
             await ShowLoading();
 
-            // TODO(issue 11): TransferQuideHighSpeedRailPage 進入建置後取消下列註解
-            //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
-            //    Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideHighSpeedRailPage))
-            //{
-            //    Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideHighSpeedRailPage(site));
-            //}
+            if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
+                Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideHighSpeedRailPage))
+            {
+                Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideHighSpeedRailPage(site));
+            }
             IsBusy = false;
             await HideLoading();
         }
