@@ -113,8 +113,7 @@ namespace TorveNex.App.ViewModels
 
                 await ShowLoading();
                 // Same duplicate-page check as the bus guide, using the train page type.
-                // TODO(issue 11): TransferGuideTrainPage 進入建置後取消下列兩處註解
-                //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideTrainPage))
+                if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideTrainPage))
                 {
                     var siteViewModel = new SiteViewModel()
                     {
@@ -124,7 +123,7 @@ namespace TorveNex.App.ViewModels
                         PositionLon = SystemConfigService[Strings.AdjacentLongitude],
                         PositionLat = SystemConfigService[Strings.AdjacentLatitude]
                     };
-                    //await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideTrainPage(siteViewModel, SiteCollection));
+                    await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideTrainPage(siteViewModel, SiteCollection));
                 }
                 await HideLoading();
             }
@@ -151,8 +150,7 @@ namespace TorveNex.App.ViewModels
 
                 await ShowLoading();
                 // Same duplicate-page check as the bus guide, using the high-speed rail page type.
-                // TODO(issue 11): TransferGuideHighSpeedRailPage 進入建置後取消下列兩處註解
-                //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideHighSpeedRailPage))
+                if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferGuideHighSpeedRailPage))
                 {
                     var siteViewModel = new SiteViewModel()
                     {
@@ -162,7 +160,7 @@ namespace TorveNex.App.ViewModels
                         PositionLon = SystemConfigService[Strings.AdjacentLongitude],
                         PositionLat = SystemConfigService[Strings.AdjacentLatitude]
                     };
-                    //await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideHighSpeedRailPage(siteViewModel, SiteCollection));
+                    await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideHighSpeedRailPage(siteViewModel, SiteCollection));
                 }
                 await HideLoading();
             }
