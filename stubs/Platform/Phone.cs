@@ -40,6 +40,9 @@ namespace Platform
 
         static void Show(Alert alert) { lock (alerts) alerts.Add(alert); }
 
+        /// <summary>Drops every timer started so far, as when the app's process ends.</summary>
+        public static void EndTimers() => Invoke(Loop.EndTimers);
+
         static Page shownMain, shownTop;
 
         // Like the Android head after each turn of its loop: the main page and the top page of its
@@ -187,6 +190,11 @@ namespace Platform
         public void StartTimer(TimeSpan every, Func<bool> tick)
         {
             lock (work) { timers.Add(new Timer { Due = DateTime.UtcNow + every, Every = every, Tick = tick }); Monitor.Pulse(work); }
+        }
+
+        public void EndTimers()
+        {
+            lock (work) timers.Clear();
         }
 
         void Run()

@@ -49,6 +49,7 @@ namespace TorveNex.App.Tests
         {
             // the earlier apps of this process stop hearing the network, as if their process had ended
             typeof(Connectivity).GetField("ConnectivityChanged", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            Phone.EndTimers();
             foreach (var a in Phone.PendingAlerts) a.Answer(a.Buttons.Last());
             Phone.SetOnline(online);
             Phone.SetGps(Lat, Lon);

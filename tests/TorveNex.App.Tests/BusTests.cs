@@ -26,8 +26,6 @@ namespace TorveNex.App.Tests
 
         public void Dispose()
         {
-            // a route page left open would go on reloading every 15 s into later tests
-            Phone.Invoke(() => ((NavigationPage)Application.Current.MainPage).PopToRootAsync());
             BackendServer.Clock = clock;
             Phone.SetOnline(true);
         }
