@@ -16,6 +16,7 @@ namespace TorveNex.App.Cores
         public const string Youbike1 = "Youbike1";
         public const string Youbike2 = "Youbike2";
         public const string ParkingUrl = "ParkingUrl";
+        public const string BusUrl = "BusUrl";
         public const string LostDirections = "LostDirections";
         public const string LostSelectUrl = "LostSelectUrl";
         public const string LostWriteUrl = "LostWriteUrl";

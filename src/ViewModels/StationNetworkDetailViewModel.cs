@@ -753,14 +753,13 @@ namespace TorveNex.App.ViewModels
 
             // Push only when the stack is empty or its top page is not of the compared type, so a
             // repeated tap does not stack duplicate pages.
-            // TODO(issue 9): TransferQuideBusPage 進入建置後取消下列三行的註解
-            //if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
-            //    Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideBusPage))
+            if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 ||
+                Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.TransferQuideBusPage))
             {
                 await ShowLoading();
                 // PushAsync is not awaited, so the loading indicator is hidden as soon as the push
                 // starts.
-                //Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideBusPage(site));
+                Application.Current.MainPage.Navigation.PushAsync(new Views.TransferQuideBusPage(site));
                 await HideLoading();
             }
             IsBusy = false;

@@ -20,6 +20,8 @@ namespace TorveNex.App.ViewModels
     {
         public SiteViewModel Site { get; set; }
         public ICommand TransferGuideBusCommand { get; set; }
+        public ICommand MainLineBusCommand { get; set; }
+        public ICommand TransferQuideBikeCommand { get; set; }
         public ICommand TransferGuideTrainCommand { get; set; }
         public ICommand TransferGuideHighSpeedRailCommand { get; set; }
         public ICommand TransferGuideParkingCommand { get; set; }
@@ -36,6 +38,9 @@ namespace TorveNex.App.ViewModels
             // Each async lambda is awaited inside the Command, so the busy flag is released only
             // after the navigation finishes.
             TransferGuideBusCommand = new Command(async () => await ExecuteTransferGuideBusCommand());
+            // 幹線公車開啟與公車相同的公車轉乘頁
+            MainLineBusCommand = new Command(async () => await ExecuteTransferGuideBusCommand());
+            TransferQuideBikeCommand = new Command(async () => await ExecuteTransferQuideBikeCommand());
             TransferGuideTrainCommand = new Command(async () => await ExecuteTransferGuideTrainCommand());
             TransferGuideHighSpeedRailCommand = new Command(async () => await ExecuteTransferGuideHighSpeedRailCommand());
             TransferGuideParkingCommand = new Command(async () => await ExecuteTransferGuideParkingCommand());
@@ -156,6 +161,42 @@ namespace TorveNex.App.ViewModels
                         PositionLat = SystemConfigService[Strings.AdjacentLatitude]
                     };
                     await Application.Current.MainPage.Navigation.PushAsync(new Views.TransferGuideHighSpeedRailPage(siteViewModel, SiteCollection));
+                }
+                await HideLoading();
+            }
+            catch (Exception ex)
+            {
+            }
+            finally
+            {
+                IsBusy = false;
+            }
+        }
+
+        private async Task ExecuteTransferQuideBikeCommand()
+        {
+            if (IsBusy)
+                return;
+            IsBusy = true;
+            try
+            {
+                if (ConnectStatus == Xamarin.Essentials.NetworkAccess.Local || ConnectStatus == Xamarin.Essentials.NetworkAccess.None) { this.PopError("連線異常，請檢查網路連線"); return; }
+
+                // 關閉 Menu
+                if (PopupNavigation.PopupStack.Count > 0 && PopupNavigation.PopupStack.Last().GetType() == typeof(Views.MenuPopupPage)) await PopupNavigation.Instance.PopAsync(true);
+
+                await ShowLoading();
+                if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(Views.BikePage))
+                {
+                    var siteViewModel = new SiteViewModel()
+                    {
+                        SiteLine = SystemConfigService[Strings.AdjacentStationLine],
+                        SiteCode = SystemConfigService[Strings.AdjacentSiteCode],
+                        SiteName = SystemConfigService[Strings.AdjacentSiteName],
+                        PositionLon = SystemConfigService[Strings.AdjacentLongitude],
+                        PositionLat = SystemConfigService[Strings.AdjacentLatitude]
+                    };
+                    await Application.Current.MainPage.Navigation.PushAsync(new Views.BikePage(siteViewModel, SiteCollection));
                 }
                 await HideLoading();
             }
