@@ -110,6 +110,16 @@ namespace TorveNex.App.Tests
             Tap(entry);
         }
 
+        /// <summary>The side menu's 轉乘導引, then its card showing card; returns the page that card opened.</summary>
+        public static Page TransferCard(App app, string card)
+        {
+            Menu("轉乘導引");
+            Until(() => Top(app) is TransferGuidIndexPage && Popups().Count == 0);
+            Tap(card);
+            Until(() => !(Top(app) is TransferGuidIndexPage) && Popups().Count == 0);
+            return Top(app);
+        }
+
         public static App MemberPage(string phone)
         {
             var app = Home();

@@ -19,14 +19,6 @@ namespace TorveNex.App.Tests
     {
         public BikeParkingTaxiTests() => AppFixture.Start();
 
-        /// <summary>The app started at 市政中心 (110), home loaded, the advert closed.</summary>
-        /// <summary>The nearest station as the transfer menu hands it over.</summary>
-        static SiteViewModel Nearest()
-        {
-            var c = new SystemConfigService();
-            return new SiteViewModel { SiteLine = c[Strings.AdjacentStationLine], SiteCode = c[Strings.AdjacentSiteCode], SiteName = c[Strings.AdjacentSiteName], PositionLon = c[Strings.AdjacentLongitude], PositionLat = c[Strings.AdjacentLatitude] };
-        }
-
         /// <summary>A station as the station page hands it over.</summary>
         static SiteViewModel Station(string code)
         {
@@ -68,7 +60,7 @@ namespace TorveNex.App.Tests
         public void BikePageListsDocksNearTheNearestStationAndFollowsThePicker()
         {
             var app = Home();
-            Open(app, () => new BikePage(Nearest(), Vm(app).SiteCollection));
+            TransferCard(app, "公共自行車轉乘資訊");
             Assert.Contains("<市政中心>", Screen.Render());
             Assert.Contains("市政中心站  距捷運: 60公尺", Screen.Render());
 
@@ -94,7 +86,7 @@ namespace TorveNex.App.Tests
         public void ParkingListsLotsNearThePickedStationOrTheStationPagesOne()
         {
             var app = Home();
-            Open(app, () => new TransferGuideParkingPage(Nearest(), Vm(app).SiteCollection));
+            TransferCard(app, "停車場服務資訊");
             Assert.Contains("市府大道地下停車場", Screen.Render());
             Assert.True(Screen.Pick("市政中心", "高鐵晴川"));
             Assert.Contains("高鐵晴川停車場", Screen.Render());
@@ -122,7 +114,7 @@ namespace TorveNex.App.Tests
         public void MendsPullToRefreshEndsAndTaxiIconsLoad()
         {
             var app = Home();
-            var bike = Open(app, () => new BikePage(Nearest(), Vm(app).SiteCollection));
+            var bike = TransferCard(app, "公共自行車轉乘資訊");
             var vm = (BikeViewModel)bike.BindingContext;
             var list = bike.FindByName<ListView>("PtxBikeSiteList");
             vm.UpdateTime = default;

@@ -51,21 +51,11 @@ namespace TorveNex.App.Tests
                 .SelectMany(l => ((ITemplatedItemsView<Cell>)l).TemplatedItems.Select(c => Text(((ViewCell)c).View))).ToList();
         });
 
-        /// <summary>A started app on its loaded home page (nearest station 市政中心), the transfer guide opened from the side menu.</summary>
-        static App TransferGuide()
-        {
-            var app = Home();
-            Menu("轉乘導引");
-            Until(() => Top(app) is TransferGuidIndexPage && !Popups().Any());
-            return app;
-        }
-
         [Fact]
         public void TransferMenuOpensTheGuideWhoseMainLineBusAndBikeCardsOpenTheirGuides()
         {
-            var app = TransferGuide();
-            Tap("幹線公車轉乘資訊");
-            Until(() => Top(app) is TransferGuideBusPage && !Popups().Any());
+            var app = Home();
+            Assert.IsType<TransferGuideBusPage>(TransferCard(app, "幹線公車轉乘資訊"));
             var vm = (TransferGuideBusViewModel)Top(app).BindingContext;
             Assert.Equal("市政中心", vm.SelectedSite.SiteName);
             Assert.Equal(new[] { "35", "300" }, vm.PtxBusInfoCollection.Select(b => b.SubRouteNameTW));
@@ -80,9 +70,8 @@ namespace TorveNex.App.Tests
         [Fact]
         public void GuideBusListsTheRoutesAtTheNearestStationAndFollowsThePicker()
         {
-            var app = TransferGuide();
-            Tap("公車轉乘資訊");
-            Until(() => Top(app) is TransferGuideBusPage && !Popups().Any());
+            var app = Home();
+            Assert.IsType<TransferGuideBusPage>(TransferCard(app, "公車轉乘資訊"));
             var vm = (TransferGuideBusViewModel)Top(app).BindingContext;
 
             Assert.Equal(new[] { "35 市府大道 往市政中心轉運站 約6分", "300 市府大道 往書院 約3分" }, Rows(Top(app)));

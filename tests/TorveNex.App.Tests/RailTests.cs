@@ -28,17 +28,6 @@ namespace TorveNex.App.Tests
             try { f(); } finally { BackendServer.Clock = clock; }
         }
 
-        /// <summary>The station the transfer menu hands over: the nearest one, read from the settings at tap time.</summary>
-        static SiteViewModel Adjacent()
-        {
-            var config = new SystemConfigService();
-            return new SiteViewModel
-            {
-                SiteLine = config[Strings.AdjacentStationLine], SiteCode = config[Strings.AdjacentSiteCode], SiteName = config[Strings.AdjacentSiteName],
-                PositionLon = config[Strings.AdjacentLongitude], PositionLat = config[Strings.AdjacentLatitude]
-            };
-        }
-
         /// <summary>From the side menu's 捷運車站: the station page of name, its 轉乘導引 tab, then entry.</summary>
         static Page StationTransfer(App app, string name, string entry)
         {
@@ -61,7 +50,7 @@ namespace TorveNex.App.Tests
         public void GuideTrainPageShowsTheDeparturesOfThePickedStation() => AtNoon(() =>
         {
             var app = Home();
-            var page = Push(app, () => new TransferGuideTrainPage(Adjacent(), Vm(app).SiteCollection));
+            var page = TransferCard(app, "台鐵轉乘資訊");
             var vm = (TransferGuideTrainViewModel)page.BindingContext;
             Assert.Contains("<市政中心>", Screen.Render());
             Assert.True(vm.PtxTRADailyTimetableGoNorthMessageIsShow && vm.PtxTRADailyTimetableGoSouthMessageIsShow);
@@ -127,7 +116,7 @@ namespace TorveNex.App.Tests
         public void GuideHighSpeedRailPageShowsTheNextStopsOfThePickedStation() => AtNoon(() =>
         {
             var app = Home();
-            var page = Push(app, () => new TransferGuideHighSpeedRailPage(Adjacent(), Vm(app).SiteCollection));
+            var page = TransferCard(app, "高鐵轉乘資訊");
             var vm = (TransferGuideHighSpeedRailViewModel)page.BindingContext;
             Assert.True(vm.PtxThsrDailyTimetableGoNorthMessageIsShow && vm.PtxThsrDailyTimetableGoSouthMessageIsShow);
 
