@@ -120,6 +120,29 @@ namespace TorveNex.App.Tests
             return Top(app);
         }
 
+        /// <summary>The side menu's 捷運車站, the station showing station, its 轉乘導引 tab, then the card showing card; returns the page that card opened.</summary>
+        public static Page StationTransferCard(App app, string station, string card)
+        {
+            Menu("捷運車站");
+            Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0);
+            Tap(station);
+            Until(() => Top(app) is StationNetworkDetailPage && Popups().Count == 0);
+            Tap("轉乘導引");
+            Until(() => Popups().Count == 0);
+            Tap(card);
+            Until(() => !(Top(app) is StationNetworkDetailPage) && Popups().Count == 0);
+            return Top(app);
+        }
+
+        /// <summary>Pushes the page make gives, and waits until it is on top.</summary>
+        public static T Open<T>(App app, Func<T> make) where T : Page
+        {
+            var page = Phone.Invoke(make);
+            Phone.Invoke(() => Nav(app).PushAsync(page));
+            Until(() => Top(app) == page);
+            return page;
+        }
+
         public static App MemberPage(string phone)
         {
             var app = Home();

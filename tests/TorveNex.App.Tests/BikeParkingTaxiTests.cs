@@ -26,30 +26,6 @@ namespace TorveNex.App.Tests
             return new SiteViewModel { SiteCode = s.SiteCode, SiteName = s.SiteName, SiteLine = s.SiteLine, ProjSiteCode = s.ProjSiteCode, PositionLat = s.PositionLat, PositionLon = s.PositionLon };
         }
 
-        /// <summary>Side menu, 捷運車站, the station showing name, its 轉乘導引 tab, then the card showing card.</summary>
-        static Page FromStationPage(App app, string station, string card)
-        {
-            Assert.True(Screen.Tap("OpenMenu"));
-            Until(() => Popups().LastOrDefault() is MenuPopupPage);
-            Assert.True(Screen.Tap("捷運車站"));
-            Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0);
-            Assert.True(Screen.Tap(station));
-            Until(() => Top(app) is StationNetworkDetailPage && Popups().Count == 0);
-            Assert.True(Screen.Tap("轉乘導引"));
-            Until(() => Popups().Count == 0);
-            Assert.True(Screen.Tap(card));
-            Until(() => !(Top(app) is StationNetworkDetailPage) && Popups().Count == 0);
-            return Top(app);
-        }
-
-        static T Open<T>(App app, Func<T> make) where T : Page
-        {
-            var page = Phone.Invoke(make);
-            Phone.Invoke(() => Nav(app).PushAsync(page));
-            Until(() => Top(app) == page);
-            return page;
-        }
-
         static void Tapped(string text, string opened)
         {
             Assert.True(Screen.Tap(text));
@@ -74,7 +50,7 @@ namespace TorveNex.App.Tests
         public void StationPageBikeListsDocksNearThatStation()
         {
             var app = Home();
-            Assert.IsType<TransferQuideBikePage>(FromStationPage(app, "晴川車站", "公共自行車轉乘資訊"));
+            Assert.IsType<TransferQuideBikePage>(StationTransferCard(app, "晴川車站", "公共自行車轉乘資訊"));
             var screen = Screen.Render();
             Assert.Contains("L15晴川車站", screen);
             Assert.Contains("晴川車站前  距捷運: 61公尺", screen);
@@ -96,7 +72,7 @@ namespace TorveNex.App.Tests
             Tapped("停車場官網", AppConfig.ApiUrl + "web/parking");
 
             Screen.Back();
-            Assert.IsType<TransferGuideParkingPage>(FromStationPage(app, "南湖", "停車場服務資訊"));
+            Assert.IsType<TransferGuideParkingPage>(StationTransferCard(app, "南湖", "停車場服務資訊"));
             Assert.Contains("<南湖>", Screen.Render());
             Assert.Contains("南湖路平面停車場", Screen.Render());
         }
@@ -105,7 +81,7 @@ namespace TorveNex.App.Tests
         public void TaxiPageListsAppsAndOpensTheTappedOne()
         {
             var app = Home();
-            Assert.IsType<TransferQuideTaxiPage>(FromStationPage(app, "市政中心", "計程車服務資訊"));
+            Assert.IsType<TransferQuideTaxiPage>(StationTransferCard(app, "市政中心", "計程車服務資訊"));
             Assert.Contains("- 青嵐Go", Screen.Render());
             Tapped("雲台Taxi", "https://taxi2.example.invalid/app");
         }
@@ -148,7 +124,7 @@ namespace TorveNex.App.Tests
             }
 
             var app = Home();
-            FromStationPage(app, "蘭亭", "公共自行車轉乘資訊");
+            StationTransferCard(app, "蘭亭", "公共自行車轉乘資訊");
             Assert.Contains("附近無自行車站點", Screen.Render());
             Assert.DoesNotContain("導航", Screen.Render());
         }

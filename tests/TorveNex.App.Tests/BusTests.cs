@@ -96,13 +96,7 @@ namespace TorveNex.App.Tests
         public void StationBusStopsShowTheirDistanceAndOpenTheRoutesAtOneStop()
         {
             var app = Home();
-            Menu("捷運車站");
-            Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0);
-            Tap("市政中心");
-            Until(() => Top(app) is StationNetworkDetailPage && !Popups().Any());
-            Tap("轉乘導引");
-            Tap("公車轉乘資訊");
-            Until(() => Top(app) is TransferQuideBusPage && !Popups().Any());
+            Assert.IsType<TransferQuideBusPage>(StationTransferCard(app, "市政中心", "公車轉乘資訊"));
             var vm = (TransferQuideBusViewModel)Top(app).BindingContext;
 
             Assert.Equal(new[] { "市府大道 距離約61公尺", "市政中心轉運站 距離約82公尺" }, Rows(Top(app)));

@@ -28,21 +28,6 @@ namespace TorveNex.App.Tests
             try { f(); } finally { BackendServer.Clock = clock; }
         }
 
-        /// <summary>From the side menu's 捷運車站: the station page of name, its 轉乘導引 tab, then entry.</summary>
-        static Page StationTransfer(App app, string name, string entry)
-        {
-            Menu("捷運車站");
-            Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0);
-            Tap(name);
-            Until(() => Top(app) is StationNetworkDetailPage && Popups().Count == 0);
-            Tap("轉乘導引");
-            Until(() => Popups().Count == 0);
-            Tap(entry);
-            Until(() => !(Top(app) is StationNetworkDetailPage) && Popups().Count == 0);
-            return Top(app);
-        }
-
-        static T Push<T>(App app, Func<T> page) where T : Page => Phone.Invoke(() => { var p = page(); Nav(app).PushAsync(p); return p; });
         static T Field<T>(object page, string name) => (T)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
         static SiteViewModel Station(string code) => new SiteViewModel { SiteCode = code, SiteName = code, SiteLine = "青嵐線" };
 
@@ -70,7 +55,7 @@ namespace TorveNex.App.Tests
         public void StationTrainPageShowsTheDeparturesAndARowOpensTheTrainsStops() => AtNoon(() =>
         {
             var app = Home();
-            var page = StationTransfer(app, "高鐵晴川", "台鐵轉乘資訊");
+            var page = StationTransferCard(app, "高鐵晴川", "台鐵轉乘資訊");
             var vm = (TransferQuideTrainViewModel)page.BindingContext;
             Assert.Equal("T2", vm.Site.PtxSiteID);
             Assert.Equal(("T2", "1026", "12:25"), vm.PtxTRADailyTimetableGoNorthCollection.Select(t => (t.StationID, t.TrainNo, t.DepartureTime)).First());
@@ -133,7 +118,7 @@ namespace TorveNex.App.Tests
         public void StationHighSpeedRailPageHighlightsTheTappedTrain() => AtNoon(() =>
         {
             var app = Home();
-            var page = StationTransfer(app, "高鐵晴川", "高鐵轉乘資訊");
+            var page = StationTransferCard(app, "高鐵晴川", "高鐵轉乘資訊");
             Assert.Contains("高鐵轉乘資訊", Screen.Render());
             var vm = (TransferQuideHighSpeedRailViewModel)page.BindingContext;
             var rows = vm.PtxThsrDailyTimetableGoNorthCollection;
@@ -158,7 +143,7 @@ namespace TorveNex.App.Tests
             Phone.SetOnline(false);
             try
             {
-                Push(app, () => new TransferQuideHighSpeedRailPage(Station("119")));
+                Open(app, () => new TransferQuideHighSpeedRailPage(Station("119")));
                 Until(() => LastAlert()?.Message == "連線異常，請檢查網路連線");
             }
             finally
