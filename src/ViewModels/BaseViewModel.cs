@@ -177,14 +177,19 @@ namespace TorveNex.App.ViewModels
                 NewFunctionMenu("TransferGuide", "轉乘導引", "公車、自行車、台鐵、高鐵、停車場", "H_ICON3.png", () =>
                 {
                     // 轉乘導引以最近車站開啟，站點清單尚未載入時先載入
-                    if (SiteCollection == null) LoadSite();
+                    if (SiteCollection == null || SiteCollection.Count == 0) LoadSite();
                     return new TransferGuidIndexPage(new SiteViewModel { SiteCode = SystemConfigService[Cores.Strings.AdjacentSiteCode], SiteName = SystemConfigService[Cores.Strings.AdjacentSiteName] }, SiteCollection);
                 }),
                 NewFunctionMenu("AppointmentAssistance", "預約協助", "無障礙服務預約", "H_ICON4.png", () => new AppointmentAssistancePage()),
                 NewFunctionMenu("AppointmentInquiry", "預約查詢", "預約紀錄、取消預約", "H_ICON4.png", () => new AppointmentInquiryPage()),
                 NewFunctionMenu("DelayCertificate", "誤點證明", "列車延誤證明", "H_ICON4.png", () => new DelayCertificatePage()),
                 NewFunctionMenu("AccompanyMelleto", "捷伴台中遊", "綠線吃喝玩樂攻略、特色商家介紹", "H_ICON5.png", () => new GuideMapPage()),
-                NewFunctionMenu("ArrivalTime", "列車到站", "各站下一班車、時刻表", "H_ICON3.png", () => new ArrivalTimePage(CurrentLocation, SiteCollection)),
+                NewFunctionMenu("ArrivalTime", "列車到站", "各站下一班車、時刻表", "H_ICON3.png", () =>
+                {
+                    // 首頁找到的位置存於系統設定，由其他頁開啟時也以最近車站開啟
+                    var stored = double.TryParse(SystemConfigService[Cores.Strings.CurrentLocationLatitude], out var latitude) && double.TryParse(SystemConfigService[Cores.Strings.CurrentLocationLongitude], out var longitude) ? new Location(latitude, longitude) : null;
+                    return new ArrivalTimePage(CurrentLocation ?? stored, SiteCollection);
+                }),
                 NewFunctionMenu("MyFavorite", "我的最愛", "常用起訖站的下一班車", "H_ICON3.png", () => new MyFavoritePage()),
                 NewFunctionMenu("Member", "捷粉專區", "票卡登錄、捷粉消息、遺失物協尋", "login.png", MemberFunctionPage),
                 NewFunctionMenu("SystemSetting", "設定", "選單推播、字型大小、版權宣告", "H_ICON6.png", () => new SystemSettingPage()),
@@ -207,9 +212,12 @@ namespace TorveNex.App.ViewModels
                 TapCommand = new Command(async () =>
                 {
                     var navigation = Application.Current.MainPage.Navigation;
-                    if (navigation.NavigationStack.Count == 0 || navigation.NavigationStack.Last().GetType() != typeof(TPage))
+                    var top = navigation.NavigationStack.LastOrDefault();
+                    // 頁型別只在建立後才知道(捷粉專區)時，以建立的頁比對
+                    var page = top?.GetType() == typeof(TPage) ? null : createPage();
+                    if (page != null && page.GetType() != top?.GetType())
                     {
-                        await navigation.PushAsync(createPage());
+                        await navigation.PushAsync(page);
                     }
                 })
             };

@@ -27,7 +27,7 @@ namespace TorveNex.App.Views
             var isOpenedPopup = Application.Current.MainPage.Navigation.NavigationStack.Count > 0 && Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() == typeof(PersonalInformationUsePage);
             if (!isOpenedPopup)
             {
-                await Application.Current.MainPage.Navigation.PushAsync(new PersonalInformationUsePage());
+                await Application.Current.MainPage.Navigation.PushAsync(new PersonalInformationUsePage { BindingContext = BindingContext });
             }
         }
     }

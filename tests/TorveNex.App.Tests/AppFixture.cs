@@ -110,6 +110,13 @@ namespace TorveNex.App.Tests
             Tap(entry);
         }
 
+        /// <summary>The side menu's 捷運車站: a page other than home, whose view model loaded no stations or position.</summary>
+        public static void Stations(App app)
+        {
+            Menu("捷運車站");
+            Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0 && Popups().Count == 0);
+        }
+
         /// <summary>The side menu's 轉乘導引, then its card showing card; returns the page that card opened.</summary>
         public static Page TransferCard(App app, string card)
         {
@@ -123,8 +130,7 @@ namespace TorveNex.App.Tests
         /// <summary>The side menu's 捷運車站, the station showing station, its 轉乘導引 tab, then the card showing card; returns the page that card opened.</summary>
         public static Page StationTransferCard(App app, string station, string card)
         {
-            Menu("捷運車站");
-            Until(() => Top(app) is StationNetworkPage p && ((StationNetworkViewModel)p.BindingContext).SiteCollection.Count > 0);
+            Stations(app);
             Tap(station);
             Until(() => Top(app) is StationNetworkDetailPage && Popups().Count == 0);
             Tap("轉乘導引");

@@ -29,10 +29,11 @@ namespace TorveNex.App.Tests
 
         static void At(string time) => BackendServer.Clock = () => DateTime.Parse(time);
 
-        /// <summary>A started app on its loaded home page (GPS by 市政中心), the entry opened from the side menu.</summary>
-        static (App app, TViewModel vm) Open<TPage, TViewModel>(string entry)
+        /// <summary>A started app on its loaded home page (GPS by 市政中心), the entry opened from the side menu (of the stations page if asked).</summary>
+        static (App app, TViewModel vm) Open<TPage, TViewModel>(string entry, bool fromStations = false)
         {
             var app = Home();
+            if (fromStations) Stations(app);
             Menu(entry);
             Until(() => Top(app) is TPage && Popups().Count == 0);
             return (app, Phone.Invoke(() => (TViewModel)Top(app).BindingContext));
@@ -60,7 +61,7 @@ namespace TorveNex.App.Tests
         [Fact]
         public void ArrivalTimesShowTheNearestStationAndATrainShowsItsStopsFaresAndTimes()
         {
-            var (app, vm) = Open<ArrivalTimePage, ArrivalTimeViewModel>("列車到站");
+            var (app, vm) = Open<ArrivalTimePage, ArrivalTimeViewModel>("列車到站", fromStations: true);
             Assert.Equal("110", vm.SelectedSite.SiteCode);
             var st = vm.StationTime;
             Assert.Equal("2025-05-07", st.ThatDate);

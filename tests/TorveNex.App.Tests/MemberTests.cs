@@ -44,6 +44,10 @@ namespace TorveNex.App.Tests
             Tap("捷粉專區");
             Until(() => Top(app) is MemberPage);
             Assert.Contains("嗨，" + Masked(phone) + "，歡迎登入。", Screen.Render());
+            Menu("捷粉專區"); // already on top: nothing more is pushed
+            Until(() => Popups().Count == 0);
+            Phone.Run(TimeSpan.FromMilliseconds(300));
+            Assert.False(Stacked<MemberPage>(app));
         }
 
         [Fact]

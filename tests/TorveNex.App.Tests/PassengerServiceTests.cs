@@ -125,6 +125,8 @@ namespace TorveNex.App.Tests
             Phone.Invoke(() => consent.SendClicked());
             Phone.Run(TimeSpan.FromMilliseconds(200));
             Assert.Single(Phone.Invoke(() => Nav(app).Navigation.NavigationStack.OfType<PersonalInformationUsePage>().ToList()));
+            Tap("OpenMenu");
+            Until(() => Popups().LastOrDefault() is MenuPopupPage);
         }
 
         [Theory]

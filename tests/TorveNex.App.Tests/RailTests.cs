@@ -35,6 +35,7 @@ namespace TorveNex.App.Tests
         public void GuideTrainPageShowsTheDeparturesOfThePickedStation() => AtNoon(() =>
         {
             var app = Home();
+            Stations(app);
             var page = TransferCard(app, "台鐵轉乘資訊");
             var vm = (TransferGuideTrainViewModel)page.BindingContext;
             Assert.Contains("<市政中心>", Screen.Render());

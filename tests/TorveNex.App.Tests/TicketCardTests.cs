@@ -166,6 +166,11 @@ namespace TorveNex.App.Tests
             Assert.Contains($"- {refund.Year}/{refund.Month}", Screen.Render());
             Tap("編輯票卡");
             Until(() => Top(app) is MemberTicketCardEditPage);
+            Type("請輸入卡片名稱", "新名稱");
+            Tap("確認修改");
+            Alert("編輯成功。");
+            Until(() => Top(app) is MemberTicketCardPage);
+            Assert.False(Stacked<MemberTicketCardPage>(app) || Stacked<MemberTicketCardHistoryPage>(app));
         }
 
         [Fact]

@@ -119,10 +119,11 @@ namespace TorveNex.App.ViewModels.Member
                         if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count != 0)
                         {
                             // The stack is copied before removing pages. Afterwards only the
-                            // topmost list or edit page remains.
+                            // topmost list, history or edit page remains.
                             foreach (var page in Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.ToList())
                             {
                                 if (page.GetType() == typeof(MemberTicketCardPage) ||
+                                page.GetType() == typeof(MemberTicketCardHistoryPage) ||
                                 page.GetType() == typeof(MemberTicketCardEditPage))
                                 {
                                     if (page != Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last())
