@@ -96,7 +96,7 @@ namespace TorveNex.App.ViewModels
         /// <summary>
         /// 載入經過的公車路線
         /// </summary>
-        private void ExecuteLoadBusInfoCommand()
+        protected void ExecuteLoadBusInfoCommand()
         {
             if (IsBusy) return;
             IsBusy = true;

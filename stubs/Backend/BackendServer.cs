@@ -44,7 +44,7 @@ public static class BackendServer
 
         // ---- shared: config, images, web pages
         api.MapGet("SystemConfig/GetSystemConfigList", (HttpRequest r) => d.Config.Select(c => new { ConfigItem = c.Key, ConfigValue = Abs(c.Value, r) }));
-        app.MapGet("img/{name}", (string name) => Results.File(LineData.Png(name), "image/png"));
+        app.MapGet("img/{name}", (string name) => Results.File(LineData.BlankPng, "image/png"));
         app.MapGet("web/{page}", (string page) => d.Pages.TryGetValue(page, out var t)
             ? Results.Content($"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{t}</title></head><body><h1>{t}</h1><p>{d.Operator} {d.Line}</p></body></html>", "text/html; charset=utf-8")
             : Results.NotFound());

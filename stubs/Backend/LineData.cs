@@ -1,6 +1,5 @@
 // Stand-in for the app's web API data store: the invented line loaded from data.json, the rules that compute from it, and what users create (kept in memory)
 using System.Globalization;
-using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -246,37 +245,8 @@ public class LineData
 
     public static bool Active(Ev e, DateTime now) => e.Start <= now && now < e.End.AddDays(1);
 
-    /// <summary>A small banner image made from its name: a colour band picked by a hash of the name.</summary>
-    public static byte[] Png(string name, int w = 320, int h = 160)
-    {
-        uint x = 2166136261;
-        foreach (var c in name) x = (x ^ c) * 16777619;
-        byte r = (byte)(80 + x % 150), g = (byte)(80 + (x >> 8) % 150), b = (byte)(80 + (x >> 16) % 150);
-        var raw = new byte[h * (w * 3 + 1)];
-        for (int y = 0, p = 0; y < h; y++)
-        {
-            raw[p++] = 0;
-            bool band = y > h * 2 / 3;
-            for (int i = 0; i < w; i++) { raw[p++] = band ? (byte)255 : r; raw[p++] = band ? (byte)255 : g; raw[p++] = band ? (byte)255 : b; }
-        }
-        var z = new MemoryStream();
-        using (var zs = new ZLibStream(z, CompressionLevel.Optimal, true)) zs.Write(raw);
-        var png = new MemoryStream();
-        png.Write([137, 80, 78, 71, 13, 10, 26, 10]);
-        void Chunk(string type, byte[] data)
-        {
-            var t = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-            png.Write(BE((uint)data.Length)); png.Write(t);
-            uint crc = ~0u;
-            foreach (var bt in t) { crc ^= bt; for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320u & (uint)-(int)(crc & 1)); }
-            png.Write(BE(~crc));
-        }
-        Chunk("IHDR", [.. BE((uint)w), .. BE((uint)h), 8, 2, 0, 0, 0]);
-        Chunk("IDAT", z.ToArray());
-        Chunk("IEND", []);
-        return png.ToArray();
-    }
-    static byte[] BE(uint v) => [(byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v];
+    /// <summary>The one image served for every image name: a blank placeholder (1×1, transparent).</summary>
+    public static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR42mNgAAIAAAUAAen63NgAAAAASUVORK5CYII=");
 }
 
 /// <summary>What users create while the backend runs: device tokens, members, verify codes, ticket cards, read marks of member news, the emergency switch, assistance bookings.</summary>

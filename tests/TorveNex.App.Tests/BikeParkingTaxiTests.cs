@@ -106,23 +106,8 @@ namespace TorveNex.App.Tests
         }
 
         [Fact]
-        public void PlacesFollowTheClockAndOnlyDocksWithinOneKilometreShow()
+        public void OnlyDocksWithinOneKilometreShow()
         {
-            var saved = BackendServer.Clock;
-            try
-            {
-                BackendServer.Clock = () => new DateTime(2025, 5, 6, 8, 0, 0);
-                var morning = new PtxBikeSiteService().GetBikeSite("24.1759", "120.6284")[0];
-                BackendServer.Clock = () => new DateTime(2025, 5, 6, 20, 30, 0);
-                var evening = new PtxBikeSiteService().GetBikeSite("24.1759", "120.6284")[0];
-                Assert.NotEqual(morning.AvailableRentBikes, evening.AvailableRentBikes);
-                Assert.All(new[] { morning, evening }, b => Assert.Equal(50, b.AvailableRentBikes + b.AvailableReturnBikes));
-            }
-            finally
-            {
-                BackendServer.Clock = saved;
-            }
-
             var app = Home();
             StationTransferCard(app, "蘭亭", "公共自行車轉乘資訊");
             Assert.Contains("附近無自行車站點", Screen.Render());

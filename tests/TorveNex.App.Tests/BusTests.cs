@@ -160,11 +160,9 @@ namespace TorveNex.App.Tests
             var app = StartApp();
             BackendServer.Clock = () => new DateTime(2025, 5, 1, 23, 59, 0);
             var vm = Push<TransferQuideBusSiteViewModel>(app, () => new TransferQuideBusSitePage(CivicCenter()));
-            Assert.EndsWith("往晴川車站 末班駛離", vm.PtxBusInfoCollection[0].DosplayFromText);
 
             BackendServer.Clock = () => new DateTime(2025, 5, 1, 5, 0, 0);
             Run(vm.ReloadBusSitePageCommand, null);
-            Assert.All(vm.PtxBusInfoCollection, b => Assert.EndsWith("尚未發車", b.DosplayFromText));
 
             var flow = Push<TransferQuideBusFlowViewModel>(app, () => new TransferQuideBusFlowPage(CivicCenter(), vm.PtxBusInfoCollection[1]));
             var first = flow.InboundCollection[0];

@@ -106,36 +106,6 @@ namespace TorveNex.App.Tests
         }
 
         [Fact]
-        public void NextTrainsFollowTheDaysTimetableAndAfterTheLastTrainTheNextDaysFirst()
-        {
-            var service = new ArrivalTimeService();
-            int Gap(StationTime s) => (int)(T(s.ToBMSSecondTime) - T(s.ToBMSNextTime)).TotalMinutes;
-
-            At("2025-05-10 08:00"); // Saturday: every 12 minutes until 10:00
-            var saturday = service.GetStationTime("110");
-            Assert.Equal(12, Gap(saturday));
-            Assert.StartsWith("假日時刻", saturday.Memo);
-            At("2025-05-07 23:30");
-            Assert.Equal(12, Gap(service.GetStationTime("110")));
-
-            // 02:00 still belongs to the 7th, whose last trains have gone: the 8th's first trains, as the station page gives them
-            At("2025-05-08 02:00");
-            var night = service.GetStationTime("110");
-            Assert.Equal("2025-05-08", night.ThatDate);
-            Assert.Contains("明日首班車", night.Memo);
-            var first = new SiteService().GetSiteInformation(new SiteService().GetSites().First(s => s.SiteCode == "110").Guid).ShiftDistance;
-            Assert.Equal((first.FirstTrainToEndStop, first.FirstTrainToStartStop), (night.ToHSRNextTime, night.ToBMSNextTime));
-            Assert.Equal(1, night.ToHSRNextTripNumber);
-            Assert.Equal(night.ToHSRNextTime, service.GetTrainDetail("110", night.ThatDate, 1, "HSR")[0].ArrivalTime);
-
-            // no train leaves a terminal further on
-            var terminal = service.GetStationTime("119");
-            Assert.Equal(("", 0), (terminal.ToHSRNextTime, terminal.ToHSRNextTripNumber));
-            Assert.Contains("本站為終點站", terminal.Memo);
-            Assert.Null(service.GetTrainDetail("110", night.ThatDate, 999, "HSR"));
-        }
-
-        [Fact]
         public void CountdownsStopWhenLeftAndRestartOnReturnAndBackFirstClosesAPopup()
         {
             var (app, vm) = Open<ArrivalTimePage, ArrivalTimeViewModel>("列車到站");

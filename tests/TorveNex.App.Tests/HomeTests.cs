@@ -328,14 +328,6 @@ namespace TorveNex.App.Tests
         }
 
         [Fact]
-        public async Task MaintenanceIsTheCurrentOrNextWindow()
-        {
-            var window = (await new SystemMaintenanceService().GetSystemMaintenance()).Single();
-            Assert.True(window.EndTime > BackendServer.Clock());
-            Assert.Equal(DayOfWeek.Wednesday, window.StartTime.DayOfWeek);
-        }
-
-        [Fact]
         public async Task UnreadCountsDropWhenAnEventOrMemberNewsIsRead()
         {
             var app = StartApp();

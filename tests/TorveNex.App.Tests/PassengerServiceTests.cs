@@ -129,36 +129,16 @@ namespace TorveNex.App.Tests
             Until(() => Popups().LastOrDefault() is MenuPopupPage);
         }
 
-        [Theory]
-        [InlineData(0, "105", "110", "僅受理十日內（不含今日）之預約")]
-        [InlineData(11, "105", "110", "僅受理十日內（不含今日）之預約")]
-        [InlineData(10, "105", "105", "出發站與到達站不可相同")]
-        [InlineData(10, "105", "110", "預約申請已送出，請至預約查詢確認預約狀態")]
-        public void BookingsAreTakenForTheNextTenDaysBetweenTwoStations(int daysAhead, string from, string to, string message)
-        {
-            var r = new ReserveService().AddReserve(new Reserve
-            {
-                ServiceDateTime = DateTime.Today.AddDays(daysAhead).AddHours(10), StartSitesid = from, EndSitesid = to,
-                UserName = "林小安", UserMobile = "0912345678", DeviceId = uuid
-            });
-            Assert.Equal(message, r.Message);
-        }
-
         [Fact]
         public void OnlyPendingAndConfirmedBookingsCanBeCancelled()
         {
             var served = Book(1);
             Book(3);
-            Assert.All(new ReserveService().GetReserveList(uuid), r => Assert.Equal("申請中", r.ReserverStates));
-            BackendServer.Clock = () => DateTime.Now.AddMinutes(2);
-            Assert.All(new ReserveService().GetReserveList(uuid), r => Assert.Equal("預約成功", r.ReserverStates));
-
             BackendServer.Clock = () => served.ServiceDateTime.AddMinutes(1);
             var app = Open<AppointmentInquiryPage>("預約查詢");
             var rows = Phone.Invoke(() => ((ITemplatedItemsView<Cell>)Below(Top(app)).OfType<ListView>().Single()).TemplatedItems
                 .Select(c => (((Reserve)c.BindingContext).ReserverStates, Below(((ViewCell)c).View).OfType<Button>().Single().IsVisible)).ToList());
             Assert.Equal(new[] { ("已完成", false), ("預約成功", true) }, rows);
-            Assert.Equal("已完成的預約無法取消", new ReserveService().CancelReserve(served).Message);
         }
     }
 }

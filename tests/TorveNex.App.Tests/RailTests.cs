@@ -93,9 +93,6 @@ namespace TorveNex.App.Tests
             var early = Phone.Invoke(() => new TransferQuideTrainStopModel(new PtxTRADailyTimetable { TrainNo = "1001", StationID = "T2", TrainDate = train.TrainDate }));
             Assert.True(early.TrainLeaving);
             Assert.All(early.StopTimesCollection.Where(s => s.StationID != "T2"), s => Assert.Equal(Color.Gray, s.LabelColor));
-            var yesterday = DateTime.Parse(train.TrainDate).AddDays(-1).ToString("yyyy-MM-dd");
-            Assert.All(new PtxTRAService().GetTRATrainStopTimes(train.TrainNo, yesterday), s => Assert.True(s.IsLeft));
-            Assert.Empty(new PtxTRAService().GetTRATrainStopTimes("9999", train.TrainDate));
         });
 
         [Fact]

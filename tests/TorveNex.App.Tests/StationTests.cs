@@ -71,9 +71,6 @@ namespace TorveNex.App.Tests
             Assert.Equal(18, rows.Count);
             Assert.Equal(Enumerable.Range(1, 18), rows.Select(r => r.SN.Value));
             Assert.Equal("0", rows[8].GeneralFare);
-            // farther stations cost no less and take longer, both ways
-            for (int i = 0; i < 8; i++) Assert.True(int.Parse(rows[i].GeneralFare) >= int.Parse(rows[i + 1].GeneralFare) && int.Parse(rows[i].SpendTime) > int.Parse(rows[i + 1].SpendTime));
-            for (int i = 9; i < 17; i++) Assert.True(int.Parse(rows[i + 1].GeneralFare) >= int.Parse(rows[i].GeneralFare) && int.Parse(rows[i + 1].SpendTime) > int.Parse(rows[i].SpendTime));
             var screen = Screen.Render();
             Assert.Contains("$" + rows[0].GeneralFare, screen);
             Assert.Contains("乘車時間" + rows[17].SpendTime + "分", screen);

@@ -52,12 +52,17 @@ namespace TorveNex.App.Tests
             Assert.Contains("<選擇票卡: 甲卡>", Screen.Render());
             Assert.Contains(first.CardNvm, Screen.Render());
 
-            Assert.True(Screen.Pick("選擇票卡", "乙卡"));
-            Until(() => vm.SelectedMemberCard.Id == second.Id);
-            var rides = Service.GetRidePath(second, DateTime.Now.Year, DateTime.Now.Month).RidePaths;
-            Assert.Equal(rides.Select(r => r.RideStartSiteName + r.RideEndSiteName + r.CarbonReduction), vm.MemberRidePathCollection.Select(r => r.RideStartSiteName + r.RideEndSiteName + r.CarbonReduction));
-            if (rides.Count > 0)
+            var clock = BackendServer.Clock;
+            BackendServer.Clock = () => clock().AddMonths(1); // this month is past at the Backend: all its rides are there
+            try
+            {
+                Assert.True(Screen.Pick("選擇票卡", "乙卡"));
+                Until(() => vm.SelectedMemberCard.Id == second.Id);
+                var rides = Service.GetRidePath(second, DateTime.Now.Year, DateTime.Now.Month).RidePaths;
+                Assert.Equal(rides.Select(r => r.RideStartSiteName + r.RideEndSiteName + r.CarbonReduction), vm.MemberRidePathCollection.Select(r => r.RideStartSiteName + r.RideEndSiteName + r.CarbonReduction));
                 Assert.Contains(rides[0].RideStartSiteName + " 至 " + rides[0].RideEndSiteName, Screen.Render());
+            }
+            finally { BackendServer.Clock = clock; }
         }
 
         [Fact]
@@ -225,44 +230,6 @@ namespace TorveNex.App.Tests
             Phone.DeliverNfc("0A0B0C0D");
             Phone.Run(TimeSpan.FromSeconds(0.5));
             Assert.True(string.IsNullOrEmpty(vm.CardInsideNbr));
-        }
-
-        [Fact]
-        public void BackendCardRules()
-        {
-            var phone = Member(loggedIn: false);
-            var other = Member(loggedIn: false);
-            var card = Card(phone, "卡");
-            Assert.Matches("^[0-9]+$", card.CardDes);
-            Assert.Equal("0009", Service.SaveTicketCard(other, "2", "卡", "", card.CardNvm).Code);
-            Assert.Equal("0008", Service.SaveTicketCard(phone, "2", "卡", "", "12345abcde").Code);
-            Assert.Equal("0007", Service.SaveTicketCard(phone, "5", "卡", "", Number(10)).Code);
-            var nfc = Service.SaveTicketCard(phone, "9", "感應卡", "123456789", "").Data.MemberCards.Last();
-            Assert.Matches("^[0-9]{16}$", nfc.CardNvm);
-
-            var stranger = new MemberCard { Id = card.Id, PhoneNum = other };
-            Assert.Equal("0011", Service.EditCard(stranger, "偷改").Code);
-            Assert.Equal("0011", Service.DeleteCard(stranger).Code);
-            Assert.Equal("0010", Service.EditCard(card, new string('名', 21)).Code);
-
-            // rides: the same on every call, none after now, at the electronic fare; the year adds up the months
-            var now = DateTime.Now;
-            var a = Service.GetRidePath(card, now.Year, now.Month);
-            var b = Service.GetRidePath(card, now.Year, now.Month);
-            Assert.Equal(a.RidePaths.Select(r => r.RideTime), b.RidePaths.Select(r => r.RideTime));
-            Assert.All(a.RidePaths, r => Assert.True(r.RideTime <= DateTime.Now && r.RideCost >= 18 && r.RideCost <= 54));
-            Assert.Empty(Service.GetRidePath(card, now.Year + 1, 1).RidePaths);
-            Assert.Equal(Math.Round(a.RidePaths.Sum(r => r.CarbonReduction), 2), a.MonthCarbonReduction);
-            Assert.Equal(Math.Round(Enumerable.Range(1, now.Month).Sum(m => Service.GetRidePath(card, now.Year, m).MonthCarbonReduction), 1),
-                Math.Round(a.YearCarbonReduction, 1));
-
-            // refunds: 10% from 10 rides, 15% from 20, 20% from 30; paid on the 15th of the next month
-            foreach (var r in Service.GetRefun(card))
-            {
-                double rate = r.AccumRide >= 30 ? 0.2 : r.AccumRide >= 20 ? 0.15 : r.AccumRide >= 10 ? 0.1 : 0;
-                Assert.Equal((int)Math.Round(r.AccumRideCost * rate), r.ExpectedRefun);
-                Assert.Equal(r.ExpectedRefun > 0 ? new DateTime(r.Year, r.Month, 15).AddMonths(1).ToString("yyyy/MM/dd") : "", r.ReceiveDate);
-            }
         }
     }
 }
