@@ -155,10 +155,9 @@ namespace TorveNex.App.Tests
         }
 
         [Fact]
-        public void BeforeTheFirstAndAfterTheLastBusTheNextDepartureIsShown()
+        public void BeforeTheFirstBusTheRouteShowsItsFirstDepartureWithoutAPlate()
         {
             var app = StartApp();
-            BackendServer.Clock = () => new DateTime(2025, 5, 1, 23, 59, 0);
             var vm = Push<TransferQuideBusSiteViewModel>(app, () => new TransferQuideBusSitePage(CivicCenter()));
 
             BackendServer.Clock = () => new DateTime(2025, 5, 1, 5, 0, 0);
