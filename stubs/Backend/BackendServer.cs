@@ -6,6 +6,8 @@ public static class BackendServer
 {
     /// <summary>The backend's clock: local time, the time the phone shows too; tests may replace it.</summary>
     public static Func<DateTime> Clock = () => DateTime.Now;
+    /// <summary>The SMS gateway, stood in for: the text a phone number is sent (to stderr; a test may read it instead).</summary>
+    public static Action<string, string> Sms = (phone, text) => Console.Error.WriteLine($"[簡訊 {phone}] {text}");
 
     public static void Main(string[] args)
     {
@@ -379,7 +381,7 @@ public static class BackendServer
             });
         });
 
-        // ---- members and SMS verify codes (kept in memory); the SMS itself is stood in for by the answer's message
+        // ---- members and SMS verify codes (kept in memory); the code goes out only by SMS
         var notMember = R(null, "0003", "此手機號碼尚未註冊捷粉。");
         var badCode = R(null, "0006", "驗證碼錯誤或已逾時，請重新發送驗證碼。");
         object SendCode(string kind, string phone)
@@ -389,7 +391,8 @@ public static class BackendServer
             st.Sent[day] = st.Sent.GetValueOrDefault(day) + 1;
             var code = System.Security.Cryptography.RandomNumberGenerator.GetInt32(1000000).ToString("000000");
             st.Codes[kind + ":" + phone] = (code, now().AddMinutes(10));
-            return R(new { PhoneNum = phone, MemberPassword = new { VerifyCode = code } }, "0000", $"驗證碼已發送，10分鐘內有效。(簡訊：您的捷粉驗證碼為{code})");
+            Sms(phone, $"您的捷粉驗證碼為{code}");
+            return R(new { PhoneNum = phone }, "0000", "驗證碼已發送，10分鐘內有效。");
         }
         bool CodeOk(string kind, MemberReq q) => st.Codes.TryGetValue(kind + ":" + q.PhoneNum, out var c) && c.Code == q.VerifyCode && now() <= c.Until && st.Codes.Remove(kind + ":" + q.PhoneNum);
         State.Member Find(MemberReq q) => st.Members.GetValueOrDefault(q.PhoneNum ?? "");

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Host;
 using Platform;
 using Rg.Plugins.Popup.Services;
@@ -30,6 +32,7 @@ namespace TorveNex.App.Tests
         private static bool started;
         public static DateTime lastStart;
         public const double Lat = 24.1760, Lon = 120.6290; // 62 m from 市政中心 (110)
+        private static readonly ConcurrentDictionary<string, string> sms = new ConcurrentDictionary<string, string>();
 
         public static void Start()
         {
@@ -38,6 +41,7 @@ namespace TorveNex.App.Tests
                 if (started) return;
                 var dataDir = Path.Combine(Path.GetTempPath(), "torvenex-tests-" + Guid.NewGuid().ToString("N"));
                 Phone.Init(dataDir);
+                BackendServer.Sms = (phone, text) => sms[phone] = text;
                 var backend = BackendServer.Start("http://127.0.0.1:0");
                 AppConfig.ApiUrl = backend.Urls.First() + "/";
                 started = true;
@@ -80,7 +84,8 @@ namespace TorveNex.App.Tests
         {
             var phone = "09" + Random.Shared.Next(10000000, 99999999);
             var service = new MemberService();
-            Assert.Equal("0000", service.Register(phone, "abc123", service.GetVerifyCode(phone).Data.MemberPassword.VerifyCode, "").Code);
+            Assert.Equal("0000", service.GetVerifyCode(phone).Code);
+            Assert.Equal("0000", service.Register(phone, "abc123", SmsCode(phone), "").Code);
             var members = new MemberDataBaseService();
             members.DeleteAll();
             if (loggedIn)
@@ -88,6 +93,9 @@ namespace TorveNex.App.Tests
                     MemberId = service.Login(phone, "abc123", "").Data.MemberPassword.MemberId }).Wait();
             return phone;
         }
+
+        /// <summary>The verify code in the last SMS the Backend sent to phone.</summary>
+        public static string SmsCode(string phone) => Regex.Match(sms[phone], "驗證碼為([0-9]{6})").Groups[1].Value;
 
         /// <summary>A started app on its loaded home page, the advert (if any, it comes a second after the start) closed,
         /// after the 1 s timer of a member page built by an earlier test (it drops login pages) is done.</summary>

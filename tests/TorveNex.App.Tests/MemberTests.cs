@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Host;
 using Platform;
 using Rg.Plugins.Popup.Services;
@@ -19,12 +18,11 @@ namespace TorveNex.App.Tests
     {
         public MemberTests() => AppFixture.Start();
 
-        static string SmsCode()
+        /// <summary>The code reaches the phone by SMS alone: the app's alert does not show it.</summary>
+        static string Sent(string phone)
         {
-            Until(() => LastAlert()?.Message?.Contains("驗證碼為") == true);
-            var code = Regex.Match(LastAlert().Message, "驗證碼為([0-9]{6})").Groups[1].Value;
-            Tap("關閉");
-            return code;
+            Alert("驗證碼已發送，10分鐘內有效。");
+            return SmsCode(phone);
         }
         static string Masked(string phone) => phone.Substring(0, 4) + "***" + phone.Substring(7);
 
@@ -69,12 +67,12 @@ namespace TorveNex.App.Tests
         }
 
         [Fact]
-        public void LoginPageSendsAStoredLoginOnToHome()
+        public void LoginPageSendsAStoredLoginOnToHomeAndGoes()
         {
             Member();
             var app = Home();
             Phone.Invoke(() => Nav(app).PushAsync(new MemberLoginPage("")));
-            Until(() => Top(app) is IndexPage && Stacked<MemberLoginPage>(app));
+            Until(() => Top(app) is IndexPage && !Stacked<MemberLoginPage>(app));
         }
 
         [Fact]
@@ -97,7 +95,7 @@ namespace TorveNex.App.Tests
             Alert("確認密碼與所設定密碼不同，請重新輸入。");
             Type("請再次輸入密碼", "abc123");
             Tap("發送驗證碼");
-            Type("請輸入簡訊中的6碼數字", SmsCode());
+            Type("請輸入簡訊中的6碼數字", Sent(phone));
             Tap("立即註冊");
             Alert("捷粉註冊成功，導向捷粉登入頁面。");
 
@@ -122,7 +120,7 @@ namespace TorveNex.App.Tests
 
             Type("請輸入手機號碼(10碼)", phone);
             Tap("發送驗證碼");
-            Type("請輸入簡訊中的6碼數字", SmsCode());
+            Type("請輸入簡訊中的6碼數字", Sent(phone));
             Tap("重設新密碼");
             Alert("重設密碼成功，導向捷粉登入頁面。");
             Until(() => Top(app) is MemberLoginPage);

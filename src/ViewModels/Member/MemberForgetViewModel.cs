@@ -310,6 +310,7 @@ namespace TorveNex.App.ViewModels.Member
                     return;
                 }
 
+                if (result.Code == "0000")
                 Device.StartTimer(new TimeSpan(0, 0, 1), () =>
                 {
                     if (ReloadCountDown > 0)
@@ -335,7 +336,6 @@ namespace TorveNex.App.ViewModels.Member
 
                 if (result.Code == "0000")
                 {
-                    LabelVerifyCode = result.Data.MemberPassword.VerifyCode;
                     PhoneNbrEnabled = false;
                     await App.Current.MainPage.DisplayAlert("忘記密碼", result.Message, "關閉");
                 }

@@ -205,7 +205,7 @@ namespace TorveNex.App.ViewModels.Member
                 Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
             }
 
-            if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(MemberRegisterPage))
+            if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(MemberRegisterTermPage))
             {
                 // The PhoneNbr typed on the login form is passed on to the sign-up terms page.
                 Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new MemberRegisterTermPage(this.PhoneNbr));
@@ -250,13 +250,12 @@ namespace TorveNex.App.ViewModels.Member
             {
                 await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new IndexPage("", ""));
             }
-            // Runs after the push completes, so the login page is no longer the last page when the
-            // removal check runs.
+            // Runs after the push completes, so the login page now lies under the index page.
             this.RemoveMemberRelationPage();
         }
 
         /// <summary>
-        /// Removes a MemberLoginPage only when it is the current top page of the navigation stack.
+        /// Removes every MemberLoginPage below the top page of the navigation stack.
         /// </summary>
         public void RemoveMemberRelationPage()
         {
@@ -269,9 +268,7 @@ namespace TorveNex.App.ViewModels.Member
                 navigationStacks.Reverse();
                 foreach (var page in navigationStacks)
                 {
-                    // The top-of-stack comparison reads the live stack, so after one removal the
-                    // next page checked must again be the new top.
-                    if (page.GetType() == typeof(MemberLoginPage) && page == Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last())
+                    if (page.GetType() == typeof(MemberLoginPage) && page != Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last())
                     {
                         Xamarin.Forms.Application.Current.MainPage.Navigation.RemovePage(page);
                     }

@@ -155,9 +155,8 @@ namespace TorveNex.App.ViewModels.Member
                 {
                     Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
                 }
-                // The top-of-stack test looks for MemberTicketCardPage, not WebViewPage, so an
-                // open web page does not stop another from being pushed.
-                if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(MemberTicketCardPage))
+                // An open web page on top stops another from being pushed.
+                if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(WebViewPage))
                 {
                     string pageUrl = _SystemConfigServices[Strings.LostWriteUrl];
                     if (!string.IsNullOrEmpty(pageUrl))
@@ -204,7 +203,7 @@ namespace TorveNex.App.ViewModels.Member
                 {
                     Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
                 }
-                if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(MemberTicketCardPage))
+                if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(WebViewPage))
                 {
                     // Same rules as the write command: nothing opens without a configured address,
                     // and the member id is added as a query parameter.

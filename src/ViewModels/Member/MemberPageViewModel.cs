@@ -137,7 +137,7 @@ namespace TorveNex.App.ViewModels.Member
 			}
 			catch (Exception)
 			{
-
+				await PopError("登出失敗");
 			}
 			finally
 			{
@@ -233,6 +233,7 @@ namespace TorveNex.App.ViewModels.Member
 			}
 			catch (Exception)
 			{
+				await HideLoading();
 			}
 			finally
 			{
@@ -306,7 +307,7 @@ namespace TorveNex.App.ViewModels.Member
             else
             {
 				var memberId = vMember.MemberId.Value;
-				if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(WebViewPage))
+				if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(MemberLostPage))
 				{
 					await Application.Current.MainPage.Navigation.PushAsync(new MemberLostPage(memberId, PhoneNbr));
 				}

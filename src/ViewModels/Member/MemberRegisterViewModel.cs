@@ -183,6 +183,7 @@ namespace TorveNex.App.ViewModels.Member
                     return;
                 }
 
+                if (mApiResult.Code == "0000")
                 Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                 {
                     if (this.ReloadCountDown > 0)
@@ -206,7 +207,6 @@ namespace TorveNex.App.ViewModels.Member
 
                 if (mApiResult.Code == "0000")
                 {
-                    LabelVerifyCode = mApiResult.Data.MemberPassword.VerifyCode;
                     this.PhoneNbrEnabled = false;
                     this.PasswordEnabled = false;
                     this.CheckPasswordEnabled = false;

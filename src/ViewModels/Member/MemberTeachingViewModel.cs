@@ -12,7 +12,7 @@ namespace TorveNex.App.ViewModels.Member
         public MemberTeachingViewModel()
         {
             _SystemConfigServices = new SystemConfigService();
-            this.TeachingUrl = WebUtility.UrlDecode(_SystemConfigServices[Strings.MemberCardNumberExampleUrl]);
+            this.TeachingUrl = WebUtility.HtmlDecode(_SystemConfigServices[Strings.MemberCardNumberExampleUrl]);
             this.TeachingUrl = this.TeachingUrl.Replace("&amp;", "&");
         }
 

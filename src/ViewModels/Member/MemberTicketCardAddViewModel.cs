@@ -214,19 +214,22 @@ namespace TorveNex.App.ViewModels.Member
                             else
                             {
                                 CardNumberTitleText = "感應票卡卡號";
+                                bool blinking = IsInsideNbrShow && string.IsNullOrEmpty(CardInsideNbr);
                                 IsOutsideNbrShow = false;
                                 IsInsideNbrShow = true;
                                 CardOutsideNbr = "";
                                 KeyinModeBackground = Color.Transparent;
                                 NfcModeBackground = Color.White;
                                 // Handlers are subscribed before listening starts so that an early
-                                // tag is not missed. StopReadNFCCommand removes the same three
-                                // handlers.
+                                // tag is not missed, once however often the button is tapped.
+                                // StopReadNFCCommand removes the same three handlers.
+                                UnsubscribeEvents();
                                 SubscribeEvents();
                                 StartListen();
-                                // The 500 ms timer makes the prompt blink. It stops itself on the
-                                // first tick after a tag fills CardInsideNbr or after the view
-                                // leaves NFC mode.
+                                // The 500 ms timer makes the prompt blink; one runs while in NFC
+                                // mode. It stops itself on the first tick after a tag fills
+                                // CardInsideNbr or after the view leaves NFC mode.
+                                if (!blinking)
                                 Device.StartTimer(new System.TimeSpan(0, 0, 0, 0, 500), () =>
                                 {
                                     if (IsInsideNbrShow == true && string.IsNullOrEmpty(CardInsideNbr))
@@ -254,7 +257,7 @@ namespace TorveNex.App.ViewModels.Member
 
         /// <summary>
         /// IsBusy also guards Save, so a Save issued while the types are loading returns without
-        /// doing anything. An exception here is swallowed and the collection stays empty.
+        /// doing anything. An exception here is reported like a missing list.
         /// </summary>
         private async void LoadMemberCardType()
         {
@@ -280,6 +283,7 @@ namespace TorveNex.App.ViewModels.Member
             }
             catch (Exception ex)
             {
+                await PopError("取得票卡類型異常，請檢查網路連線狀況");
             }
             finally
             {
@@ -416,25 +420,23 @@ namespace TorveNex.App.ViewModels.Member
                         }
                         else
                         {
-                            // A card-list page left on the popup stack is dismissed without
-                            // awaiting, so the navigation below can run before that popup has
-                            // closed.
+                            // A card-list page left on the popup stack is dismissed before the
+                            // navigation below.
                             if (PopupNavigation.PopupStack.Count > 0)
                             {
                                 if (PopupNavigation.PopupStack.Last().GetType() == typeof(MemberTicketCardPage))
                                 {
                                     //做最後一頁
-                                    PopupNavigation.Instance.PopAsync(true);
+                                    await PopupNavigation.Instance.PopAsync(true);
                                 }
                             }
 
                             // The card list is pushed only when it is not already on top.
-                            // selectedCard matches a returned card on either number. The
-                            // MemberCards query runs before the null check that follows it, so a
-                            // null list throws and ends at the catch-all alert.
+                            // selectedCard matches a returned card on either number; with no
+                            // list returned, the card page fetches the cards itself.
                             if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(MemberTicketCardPage))
                             {
-                                MemberCard selectedCard = resPonse.Data.MemberCards.Where(x =>
+                                MemberCard selectedCard = resPonse.Data.MemberCards?.Where(x =>
                                 x.CardNvm == CardOutsideNbr || x.CardDes == CardInsideNbr
                             ).FirstOrDefault();
 
@@ -524,7 +526,7 @@ namespace TorveNex.App.ViewModels.Member
             if (IsInsideNbrShow == true)
             {
                 // reader
-                CardInsideNbr = Convert.ToInt32(tagInfo.SerialNumber, 16).ToString();
+                CardInsideNbr = Convert.ToInt64(tagInfo.SerialNumber, 16).ToString();
 
                 if (!string.IsNullOrEmpty(CardInsideNbr))
                 {
@@ -545,8 +547,8 @@ namespace TorveNex.App.ViewModels.Member
                 // they are turned into hex, so { 0x01, 0x02 } becomes "0201", which is 513.
                 tagId = Plugin.NFC.NFCUtils.ByteArrayToHexString(Enumerable.Reverse(tagInfo.Identifier).ToArray(), null);
 
-                // The value is parsed as Int64, so this allows up to 8 identifier bytes, unlike
-                // the Int32 parse in the other two handlers.
+                // The value is parsed as Int64, as in the other two handlers, so up to 7
+                // identifier bytes give a positive number.
                 CardInsideNbr = Convert.ToInt64(tagId, 16).ToString();
                 if (!string.IsNullOrEmpty(CardInsideNbr))
                 {
@@ -563,7 +565,7 @@ namespace TorveNex.App.ViewModels.Member
             if (IsInsideNbrShow == true)
             {
                 // reader
-                CardInsideNbr = Convert.ToInt32(tagInfo.SerialNumber, 16).ToString();
+                CardInsideNbr = Convert.ToInt64(tagInfo.SerialNumber, 16).ToString();
                 if (!string.IsNullOrEmpty(CardInsideNbr))
                 {
                     NFCMessage = "票卡感應完成";

@@ -104,7 +104,7 @@ namespace TorveNex.App.ViewModels.Member
                             if (Rg.Plugins.Popup.Services.PopupNavigation.PopupStack.Last().GetType() == typeof(MemberTicketCardPage))
                             {
                                 //做最後一頁
-                                Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
+                                await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
                             }
                         }
 
@@ -112,7 +112,7 @@ namespace TorveNex.App.ViewModels.Member
                         {
                             // The list shown is result.Data.MemberCards, which carries the new name.
                             // If the edited CardNvm is missing from the result, FirstOrDefault gives
-                            // null, and the exception that follows is swallowed by the catch below.
+                            // null, and the exception that follows ends at the failure alert below.
                             await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new MemberTicketCardPage(MemberCard.PhoneNum, result.Data.MemberCards, result.Data.MemberCards.Where(x => x.CardNvm == MemberCard.CardNvm).FirstOrDefault().CardNvm));
                         }
 
@@ -141,6 +141,7 @@ namespace TorveNex.App.ViewModels.Member
             }
             catch (Exception ex)
             {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("編輯票卡", "編輯失敗。", "關閉");
                 return;
             }
             finally
