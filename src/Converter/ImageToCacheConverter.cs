@@ -46,9 +46,7 @@ namespace TorveNex.App.Converter
                 var cacheDir = FileSystem.CacheDirectory;
                 var path = Path.Combine(cacheDir, filename);
 
-                var localFilename = Path.GetFileName(path);
-
-                return ImageSource.FromFile(localFilename);
+                return ImageSource.FromFile(path);
             }
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

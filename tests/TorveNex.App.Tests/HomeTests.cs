@@ -83,6 +83,25 @@ namespace TorveNex.App.Tests
         }
 
         [Fact]
+        public void OfflineStartShowsTheBackgroundCachedOnline()
+        {
+            StartApp();
+            Until(() => ImageService.CheckImage(Strings.CarouselDefaultImage) != null, 10);
+            var app = StartApp(online: false);
+            try
+            {
+                var source = Phone.Invoke(() =>
+                {
+                    var slide = (Image)((IndexPage)Nav(app).RootPage).FindByName<CarouselView>("TheCarousel").ItemTemplate.CreateContent();
+                    slide.BindingContext = Vm(app).EventCollection[0];
+                    return (FileImageSource)slide.Source;
+                });
+                Assert.Equal(ImageService.CheckImage(Strings.CarouselDefaultImage), source.File);
+            }
+            finally { Phone.SetOnline(true); }
+        }
+
+        [Fact]
         public void LostNetworkShowsANoticeAndItsReturnOnADeeperPageAnother()
         {
             var notices = new List<string>();
