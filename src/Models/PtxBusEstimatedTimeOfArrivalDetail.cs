@@ -57,14 +57,15 @@ namespace TorveNex.App.Models
         public int StopStatus { get; set; }
         public int MessageType { get; set; }
         /// <summary>
-        /// While DisplayEstimateText is null, empty or "-1", the value only fills the text as local
-        /// "HH:mm" and _NextBusTime keeps its old value. Order of assignment during deserialization
-        /// changes the result.
+        /// The value is always stored; while DisplayEstimateText is null, empty or "-1", it also
+        /// fills the text as local "HH:mm". Order of assignment during deserialization changes the
+        /// text.
         /// </summary>
         public DateTime NextBusTime { get => _NextBusTime; 
             set {
                 if (DisplayEstimateText == "-1" || string.IsNullOrEmpty(DisplayEstimateText))
                 {
+                    _NextBusTime = value;
                     DisplayEstimateText = value.ToLocalTime().ToString("HH:mm");
                     return;
                 }

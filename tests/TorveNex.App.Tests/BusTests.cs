@@ -166,6 +166,7 @@ namespace TorveNex.App.Tests
             var flow = Push<TransferQuideBusFlowViewModel>(app, () => new TransferQuideBusFlowPage(CivicCenter(), vm.PtxBusInfoCollection[1]));
             var first = flow.InboundCollection[0];
             Assert.Equal("05:30", first.DisplayEstimateText);
+            Assert.Equal("05:30", first.NextBusTime.ToLocalTime().ToString("HH:mm"));
             Assert.False(first.IsShowPlateNumb);
             Assert.Equal("", first.PlateNumb);
         }
