@@ -9,6 +9,11 @@ namespace TorveNex.App.Services
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            if (value == null)
+            {
+                return null;
+            }
+
             return ImageSource.FromStream(() => new MemoryStream(System.Convert.FromBase64String(value.ToString())));
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
