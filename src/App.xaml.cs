@@ -108,9 +108,9 @@ namespace TorveNex.App
         {
             GlobalConnectStatus = e.NetworkAccess;
 
-            // Any access other than None counts as restored, including Local and
+            // Any access other than None and Unknown counts as restored, including Local and
             // ConstrainedInternet.
-            if (GlobalConnectStatus != NetworkAccess.None)
+            if (GlobalConnectStatus != NetworkAccess.None && GlobalConnectStatus != NetworkAccess.Unknown)
             {
                 IsReload = true;
 
@@ -162,7 +162,7 @@ namespace TorveNex.App
                     if (m != null)
                     {
                         await Current.MainPage.Navigation.PushPopupAsync(m, true);
-                        System.Threading.Thread.Sleep(500);
+                        await System.Threading.Tasks.Task.Delay(500);
                         await Current.MainPage.Navigation.PopAllPopupAsync(true);
                     }
                     if (isMainPage)
@@ -191,7 +191,7 @@ namespace TorveNex.App
                 {
                     InternetTipsPage m = new InternetTipsPage("目前網路連線異常，請檢查網路連線");
                     await Current.MainPage.Navigation.PushPopupAsync(m, true);
-                    System.Threading.Thread.Sleep(1000);
+                    await System.Threading.Tasks.Task.Delay(1000);
                     await Current.MainPage.Navigation.PopAllPopupAsync(true);
                 }
             }
