@@ -458,6 +458,7 @@ namespace TorveNex.App.ViewModels
             }
             catch (Exception)
             {
+                PopError("請檢查網路連線狀況");
                 return;
             }
             finally
@@ -586,6 +587,7 @@ namespace TorveNex.App.ViewModels
             }
             catch (Exception)
             {
+                PopError("請檢查網路連線狀況");
                 return;
             }
             finally

@@ -104,7 +104,7 @@ namespace TorveNex.App.ViewModels
                 await ShowLoading();
 
                 //跳轉頁面
-                (Application.Current.MainPage).Navigation.PushAsync(new StationNetworkDetailPage(site));
+                await (Application.Current.MainPage).Navigation.PushAsync(new StationNetworkDetailPage(site));
 
                 //關閉Loading畫面
                 await HideLoading();
@@ -135,8 +135,8 @@ namespace TorveNex.App.ViewModels
                 if (collection != null)
                 {
                     // The first station draws no line above it and the last none below it. An
-                    // empty non-null list throws here; the catch swallows it and the old list
-                    // stays.
+                    // empty non-null list throws here; the catch shows the connection error and
+                    // the old list stays.
                     collection[0].IsShowUpLine = false;
                     collection[collection.Count-1].IsShowDownLine = false;
                     // Replace the whole collection rather than refilling it, so the setter raises
@@ -154,6 +154,8 @@ namespace TorveNex.App.ViewModels
             }
             catch (Exception e)
             {
+                Task.Run(async () =>
+                await this.PopError("連線異常，請檢查網路連線"));
                 return;
             }
             finally
