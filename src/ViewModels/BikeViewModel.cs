@@ -241,6 +241,10 @@ namespace TorveNex.App.ViewModels
             }
             catch (Exception)
             {
+                Task.Run(async () =>
+                {
+                    await PopError("連線異常，請檢查網路連線");
+                });
             }
             finally
             {

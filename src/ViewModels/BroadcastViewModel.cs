@@ -77,6 +77,7 @@ namespace TorveNex.App.ViewModels
             }
             catch (Exception)
             {
+                PopError("取得推播紀錄異常，請檢查網路連線狀況");
             }
             finally
             {

@@ -57,7 +57,7 @@ namespace TorveNex.App.ViewModels
         private async void LoadingMapSite(string siteCode)
         {
             // Runs as async void; the constructor returns before loading finishes, and failures
-            // inside are swallowed by the catch below.
+            // inside are shown as a connection error by the catch below.
             await ShowLoading();
             ExecuteLoadAccompanyMelletoConfigCommand(siteCode);
             await HideLoading();
@@ -78,6 +78,7 @@ namespace TorveNex.App.ViewModels
             }
             catch (Exception)
             {
+                PopError("連線異常，請檢查網路連線");
             }
             finally
             {

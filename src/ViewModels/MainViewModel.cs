@@ -395,8 +395,7 @@ namespace TorveNex.App.ViewModels
                     }
                     catch (Exception e)
                     {
-
-
+                        PopError("取得活動訊息異常，請檢查網路連線狀況");
                     }
 
                 }
@@ -655,7 +654,7 @@ namespace TorveNex.App.ViewModels
             }
             catch (Exception e)
             {
-
+                await PopError("連線異常，請檢查網路連線");
             }
             finally
             {

@@ -35,11 +35,8 @@ namespace TorveNex.App.ViewModels
         {
             MasterPageItemCollection = new ObservableCollection<MasterPageItem>();
             LoadMasterPageItemCommand = new Command(() => ExecuteMasterPageItemCommand());
-            // The list is built before EventCommand is assigned, so the first load stores a null
-            // TargetCommand in the items; only a reload through LoadMasterPageItemCommand picks up
-            // the command.
-            ExecuteMasterPageItemCommand();
             EventCommand = new Command(() => ExecuteEventCommand());
+            ExecuteMasterPageItemCommand();
 
         }
 

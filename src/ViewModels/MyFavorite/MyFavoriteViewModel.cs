@@ -967,8 +967,8 @@ namespace TorveNex.App.ViewModels.MyFavorite
                 myfavOption.HSR_Start_SiteCode3 = MyFav_HSR_Start_Site3?.SiteCode ?? "";
                 myfavOption.HSR_End_SiteCode3 = MyFav_HSR_End_Site3?.SiteCode ?? "";
 
-                // The result replaces the whole model. If the call throws, the catch leaves the
-                // previous model on screen and skips the saving below.
+                // The result replaces the whole model. If the call throws, the catch shows a
+                // connection error, leaves the previous model on screen and skips the saving below.
                 this.MyFavoriteResultModel = arrivalTimeService.GetMyFavoriteArrivalTime(myfavOption);
 
                 #endregion
@@ -1012,6 +1012,7 @@ namespace TorveNex.App.ViewModels.MyFavorite
             }
             catch (Exception)
             {
+                PopError("連線異常，請檢查網路連線");
             }
             finally
             {
