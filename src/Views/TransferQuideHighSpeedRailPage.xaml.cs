@@ -284,8 +284,9 @@ namespace TorveNex.App.Views
             // lookups below.
             var ViewModel = this.BindingContext as TransferQuideHighSpeedRailViewModel;
             // The selected item comes from the northbound collection, so it is cast to its item
-            // type.
+            // type; a cleared selection gives null and leaves the rows as they are.
             var item = (e.SelectedItem as PtxThsrDailyTimetableGoNorthItem);
+            if (item == null) return;
             // Each tap flips this color between the two values, and both passes below copy the
             // result to every row, so all rows always share one value.
             item.ColorIsdelaytimeholidayarea = item.ColorIsdelaytimeholidayarea == Color.FromHex("f59429") ? Color.FromHex("fbc98c") : Color.FromHex("f59429");
@@ -331,6 +332,7 @@ namespace TorveNex.App.Views
         {
             var ViewModel = this.BindingContext as TransferQuideHighSpeedRailViewModel;
             var item = (e.SelectedItem as PtxThsrDailyTimetableGoSouthItem);
+            if (item == null) return;
             item.ColorIsdelaytimeholidayarea = item.ColorIsdelaytimeholidayarea == Color.FromHex("f59429") ? Color.FromHex("fbc98c") : Color.FromHex("f59429");
             // Same rule as the northbound handler: rows are matched by TrainNo, not by reference.
             ViewModel.PtxThsrDailyTimetableGoSouthCollection.ToList().ForEach(items => { items.IsPtxThsrDailyTimetableSth = items.TrainNo == item.TrainNo ? true : false; });

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Host;
@@ -132,6 +133,36 @@ namespace TorveNex.App.Tests
             BackendServer.Clock = () => DateTime.Today.AddHours(20).AddMinutes(5);
             Phone.Invoke(() => vm.ReloadHighSpeedRailPageCommand.Execute(null));
             Assert.Equal(7, Phone.Invoke(() => ((IEnumerable)Field<ListView>(page, "PtxThsrDailyTimetableGoNorthList").ItemsSource).Cast<object>().Count()));
+        });
+
+        [Fact]
+        public void StationHighSpeedRailPageTakesAClearedSelectionInEitherTab() => AtNoon(() =>
+        {
+            var app = Home();
+            var page = StationTransferCard(app, "高鐵晴川", "高鐵轉乘資訊");
+            var vm = (TransferQuideHighSpeedRailViewModel)page.BindingContext;
+            var errors = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(errors); // the main thread reports what would end the app here
+            try
+            {
+                foreach (var (tab, list, train) in new[] { ("北上", "PtxThsrDailyTimetableGoNorthList", vm.PtxThsrDailyTimetableGoNorthCollection[1].TrainNo),
+                                                           ("南下", "PtxThsrDailyTimetableGoSouthList", vm.PtxThsrDailyTimetableGoSouthCollection[1].TrainNo) })
+                {
+                    Tap(tab);
+                    Tap(train);
+                    var tapped = Field<PtxThsrDailyTimetable>(page, "ptxThsrDailyTimetableCurrentItem");
+                    Assert.Equal(train, tapped.TrainNo);
+                    Phone.Invoke(() => Field<ListView>(page, list).SelectedItem = null);
+                    Phone.Invoke(() => { });
+                    Assert.Same(tapped, Field<PtxThsrDailyTimetable>(page, "ptxThsrDailyTimetableCurrentItem"));
+                }
+            }
+            finally
+            {
+                Console.SetError(stderr);
+            }
+            Assert.DoesNotContain("Exception", errors.ToString());
         });
 
         [Fact]
