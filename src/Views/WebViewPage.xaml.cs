@@ -42,9 +42,9 @@ namespace TorveNex.App.Views
                 List<Page> pages = Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.ToList();
                 foreach (Page page in pages)
                 {
-                    // Removes every WebViewPage in the stack, not only this one, as long as the
-                    // stack held more than one page when the copy was taken.
-                    if (page.GetType() == typeof(WebViewPage) && pages.Count > 1)
+                    // Removes only this page, and only when the stack held more than one page
+                    // when the copy was taken; a web page deeper in the stack stays.
+                    if (page == this && pages.Count > 1)
                     {
                         Xamarin.Forms.Application.Current.MainPage.Navigation.RemovePage(page);
                     }

@@ -200,6 +200,23 @@ namespace TorveNex.App.Tests
         }
 
         [Fact]
+        public void BackOnAWebPageOverAnotherLeavesTheOneBelow()
+        {
+            var app = Home();
+            Menu("公告訊息");
+            Until(() => Top(app) is BulletinPage);
+            Tap("端午連假疏運措施");
+            Until(() => Top(app) is WebViewPage);
+            var below = Top(app);
+            Open(app, () => new WebViewPage(AppConfig.ApiUrl + "web/fans"));
+
+            Tap("返回");
+            Until(() => Top(app) == below);
+            Tap("返回");
+            Until(() => Top(app) is BulletinPage);
+        }
+
+        [Fact]
         public void ListsOfflineShowTheirErrors()
         {
             var app = Home();
