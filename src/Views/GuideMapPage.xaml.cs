@@ -20,8 +20,8 @@ namespace TorveNex.App.Views
             // The fixed 1.357 ratio keeps the proportional tap zones on their stations; a width of
             // 400 gives a height of 542.8.
             MapLayout.HeightRequest = width * 1.357;
-            MapImg.WidthRequest = MapLayout.Width;
-            MapImg.HeightRequest = MapLayout.Height;
+            MapImg.WidthRequest = MapLayout.WidthRequest;
+            MapImg.HeightRequest = MapLayout.HeightRequest;
         }
     }
 }
