@@ -34,7 +34,7 @@ namespace TorveNex.App.Views
                     TheCarousel.Position = (TheCarousel.Position + 1) % vm.EventCollection.Count;
                 }
 
-                return true; // return true to repeat counting, false to stop timer
+                return Parent != null; // repeats while the page is on the navigation stack; a popped page stops its timer
             });
 
             SaveToken();//註冊會員(Token)
