@@ -175,7 +175,7 @@ namespace TorveNex.App.Tests
         }
 
         [Fact]
-        public void WebPageHandsMailAndPdfLinksToTheLauncherOnceAndBackLeavesIt()
+        public void WebPageHandsMailAndPdfLinksToTheLauncherOnceAndBackLeavesOnlyIt()
         {
             var app = Home();
             Menu("公告訊息");
@@ -195,21 +195,8 @@ namespace TorveNex.App.Tests
             Assert.False(Navigate(AppConfig.ApiUrl + "web/fans"));
             Assert.Equal(new[] { "mailto:service@example.invalid", AppConfig.ApiUrl + "files/fare.pdf" }, Phone.Opened.Skip(opened));
 
-            Tap("返回");
-            Until(() => Top(app) is BulletinPage);
-        }
-
-        [Fact]
-        public void BackOnAWebPageOverAnotherLeavesTheOneBelow()
-        {
-            var app = Home();
-            Menu("公告訊息");
-            Until(() => Top(app) is BulletinPage);
-            Tap("端午連假疏運措施");
-            Until(() => Top(app) is WebViewPage);
             var below = Top(app);
             Open(app, () => new WebViewPage(AppConfig.ApiUrl + "web/fans"));
-
             Tap("返回");
             Until(() => Top(app) == below);
             Tap("返回");
