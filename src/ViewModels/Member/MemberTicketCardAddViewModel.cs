@@ -401,13 +401,13 @@ namespace TorveNex.App.ViewModels.Member
                     }
 
                     // 呼叫服務
-                    var resPonse = MemberService.SaveTicketCard(this.PhoneNbr, SelectedMemberCardType.CardTypeId, this.CardName, this.CardInsideNbr, this.CardOutsideNbr);
-                    if (resPonse == null)
+                    var response = MemberService.SaveTicketCard(this.PhoneNbr, SelectedMemberCardType.CardTypeId, this.CardName, this.CardInsideNbr, this.CardOutsideNbr);
+                    if (response == null)
                     {
                         await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("新增票卡", "票卡名稱太長，請輸入20字內票卡名稱。", "關閉");
                         return;
                     }
-                    else if (resPonse.Code == "0000")
+                    else if (response.Code == "0000")
                     {
                         await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("新增票卡", "票卡新增成功。", "關閉");
                         // The success alert is shown before the connectivity check. With no
@@ -436,15 +436,15 @@ namespace TorveNex.App.ViewModels.Member
                             // list returned, the card page fetches the cards itself.
                             if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(MemberTicketCardPage))
                             {
-                                MemberCard selectedCard = resPonse.Data.MemberCards?.Where(x =>
+                                MemberCard selectedCard = response.Data.MemberCards?.Where(x =>
                                 x.CardNvm == CardOutsideNbr || x.CardDes == CardInsideNbr
                             ).FirstOrDefault();
 
-                                if (resPonse.Data.MemberCards != null)
+                                if (response.Data.MemberCards != null)
                                 {
-                                    resPonse.Data.MemberCards = resPonse.Data.MemberCards.OrderBy(x => x.Id).ToList();
+                                    response.Data.MemberCards = response.Data.MemberCards.OrderBy(x => x.Id).ToList();
                                 }
-                                await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new MemberTicketCardPage(this.PhoneNbr, resPonse.Data.MemberCards, selectedCard == null ? "" : selectedCard.CardDes));
+                                await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new MemberTicketCardPage(this.PhoneNbr, response.Data.MemberCards, selectedCard == null ? "" : selectedCard.CardDes));
                             
                             }
 
@@ -471,7 +471,7 @@ namespace TorveNex.App.ViewModels.Member
                     }
                     else
                     {
-                        await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("新增票卡", resPonse.Message, "關閉");
+                        await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("新增票卡", response.Message, "關閉");
                         return;
                     }
                     #endregion
