@@ -268,8 +268,8 @@ namespace TorveNex.App.ViewModels.Member
 
             try
             {
-                MemberService _MemberService = new MemberService();
-                var memberCardTypeCollection = _MemberService.GetMemberCardType();
+                MemberService memberService = new MemberService();
+                var memberCardTypeCollection = memberService.GetMemberCardType();
 
                 if (memberCardTypeCollection != null)
                 {

@@ -86,8 +86,8 @@ namespace TorveNex.App.ViewModels.Member
                     return;
                 }
 
-                MemberService _MemberService = new MemberService();
-                var result = _MemberService.EditCard(MemberCard, NewCardName);
+                MemberService memberService = new MemberService();
+                var result = memberService.EditCard(MemberCard, NewCardName);
 
                 if (result != null && result.Code == "0000")
                 {
