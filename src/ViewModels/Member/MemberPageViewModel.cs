@@ -80,8 +80,8 @@ namespace TorveNex.App.ViewModels.Member
 			IsBusy = true;
 			try
 			{
-				MemberService vMService = new MemberService();
-				var count = vMService.GetMemberNewsNotReadCount(PhoneNbr);
+				MemberService memberService = new MemberService();
+				var count = memberService.GetMemberNewsNotReadCount(PhoneNbr);
 
 				// 紅點是否顯示,依最新消息的未讀數數量判定
 				RedPointShow = count > 0 ? true : false;
@@ -102,8 +102,8 @@ namespace TorveNex.App.ViewModels.Member
 				MemberDataBaseService vService = new MemberDataBaseService();
 				var vMember = vService.GetMemberLoginInfo();
 
-				MemberService ver = new MemberService();
-				var info = ver.Logout(vMember.LoginPhoneNumber, GetToken());
+				MemberService memberService = new MemberService();
+				var info = memberService.Logout(vMember.LoginPhoneNumber, GetToken());
 
 				await vService.DeleteAllAsync();
 
