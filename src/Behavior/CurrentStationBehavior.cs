@@ -10,10 +10,10 @@ namespace TorveNex.App.Behavior
     /// </summary>
     internal class CurrentStationBehavior : Behavior<View>
     {
-        protected override void OnAttachedTo(View obj)
+        protected override void OnAttachedTo(View view)
         {
-            obj.BindingContextChanged += OnChangeTextColor;
-            base.OnAttachedTo(obj);
+            view.BindingContextChanged += OnChangeTextColor;
+            base.OnAttachedTo(view);
         }
 
         private void OnChangeTextColor(object sender, EventArgs e)
@@ -41,10 +41,10 @@ namespace TorveNex.App.Behavior
             }
         }
 
-        protected override void OnDetachingFrom(View obj)
+        protected override void OnDetachingFrom(View view)
         {
-            obj.BindingContextChanged -= OnChangeTextColor;
-            base.OnDetachingFrom(obj);
+            view.BindingContextChanged -= OnChangeTextColor;
+            base.OnDetachingFrom(view);
         }
     }
 }
