@@ -116,12 +116,12 @@ namespace TorveNex.App
 
                 // This is the index of the page on top of the navigation stack. MainPage must
                 // already be set when the event fires.
-                var LastPage = Current.MainPage.Navigation.NavigationStack.Count - 1;
+                var lastPageIndex = Current.MainPage.Navigation.NavigationStack.Count - 1;
 
-                if (Current.MainPage.Navigation.NavigationStack[LastPage].BindingContext is BaseViewModel BaseVm)
+                if (Current.MainPage.Navigation.NavigationStack[lastPageIndex].BindingContext is BaseViewModel baseVm)
                 {
                     // The top page's busy flag is cleared on every reconnect.
-                    BaseVm.IsBusy = false;
+                    baseVm.IsBusy = false;
                 }
                 if (IsFirstOpen)
                 {
@@ -138,30 +138,30 @@ namespace TorveNex.App
                 // not stack.
                 if (PopupNavigation.PopupStack.Count == 0 || PopupNavigation.PopupStack.Last().GetType() != typeof(InternetTipsPage))
                 {
-                    Xamarin.Forms.Page m = null;
-                    MainViewModel mainVm = Current.MainPage.Navigation.NavigationStack[LastPage].BindingContext as MainViewModel;
+                    Xamarin.Forms.Page tipsPage = null;
+                    MainViewModel mainVm = Current.MainPage.Navigation.NavigationStack[lastPageIndex].BindingContext as MainViewModel;
                     bool isMainPage = false;
                     // On the root MainViewModel page, the notice and reload happen only when the
                     // placeholder image or pending status texts show data was never loaded. Any
                     // deeper page gets a plain notice.
-                    if (LastPage == 0 && Current.MainPage.Navigation.NavigationStack[LastPage].BindingContext is MainViewModel)
+                    if (lastPageIndex == 0 && Current.MainPage.Navigation.NavigationStack[lastPageIndex].BindingContext is MainViewModel)
                     {
                         if ((mainVm.EventCollection != null && mainVm.EventCollection.Count > 0 && mainVm.EventCollection[0].File1ActualPath == "carouselview_default_image.png")
                             || mainVm.OperatingStatusContent == "取得營運狀態中"
                             || mainVm.AdjacentStationName == "定位中"
                             )
                         {
-                            m = new InternetTipsPage("網路恢復連線，稍後自動重新讀取資訊");
+                            tipsPage = new InternetTipsPage("網路恢復連線，稍後自動重新讀取資訊");
                             isMainPage = true;
                         }
                     }
                     else
                     {
-                        m = new InternetTipsPage("網路恢復連線");
+                        tipsPage = new InternetTipsPage("網路恢復連線");
                     }
-                    if (m != null)
+                    if (tipsPage != null)
                     {
-                        await Current.MainPage.Navigation.PushPopupAsync(m, true);
+                        await Current.MainPage.Navigation.PushPopupAsync(tipsPage, true);
                         await System.Threading.Tasks.Task.Delay(500);
                         await Current.MainPage.Navigation.PopAllPopupAsync(true);
                     }
@@ -189,8 +189,8 @@ namespace TorveNex.App
                 // This uses the same top-of-stack guard as the reconnect branch.
                 if (PopupNavigation.PopupStack.Count == 0 || PopupNavigation.PopupStack.Last().GetType() != typeof(InternetTipsPage))
                 {
-                    InternetTipsPage m = new InternetTipsPage("目前網路連線異常，請檢查網路連線");
-                    await Current.MainPage.Navigation.PushPopupAsync(m, true);
+                    InternetTipsPage tipsPage = new InternetTipsPage("目前網路連線異常，請檢查網路連線");
+                    await Current.MainPage.Navigation.PushPopupAsync(tipsPage, true);
                     await System.Threading.Tasks.Task.Delay(1000);
                     await Current.MainPage.Navigation.PopAllPopupAsync(true);
                 }
@@ -221,8 +221,8 @@ namespace TorveNex.App
             {
                 // GlobalConnectStatus is taken from Connectivity.NetworkAccess in the constructor,
                 // so this notice shows at start only when the device is offline at that time.
-                InternetTipsPage m = new InternetTipsPage("目前網路連線異常，請檢查網路連線");
-                Current.MainPage.Navigation.PushPopupAsync(m, true);
+                InternetTipsPage tipsPage = new InternetTipsPage("目前網路連線異常，請檢查網路連線");
+                Current.MainPage.Navigation.PushPopupAsync(tipsPage, true);
                 // This notice is not popped here. IsFirstOpen lets the next reconnect event close
                 // it.
                 IsFirstOpen = true;
