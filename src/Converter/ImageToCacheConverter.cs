@@ -37,8 +37,7 @@ namespace TorveNex.App.Converter
 
             if (HttpHelpers.IsConnected())
             {
-                var image = APIProvider.GetImageSourceFromURL(value.ToString());
-                return image;
+                return APIProvider.GetImageSourceFromURL(value.ToString());
             }
             else
             {

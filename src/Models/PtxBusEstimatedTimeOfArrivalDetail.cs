@@ -43,7 +43,6 @@ namespace TorveNex.App.Models
         public string DisplayEstimateText { get => _DisplayEstimateText;  set {
                 if (value == "-1")
                 {
-                    var next = (NextBusTime);
                     this._DisplayEstimateText = NextBusTime.ToLocalTime().ToString("HH:mm");
                     return;
                 }
