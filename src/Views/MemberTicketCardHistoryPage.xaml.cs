@@ -18,7 +18,7 @@ namespace TorveNex.App.Views
             BindingContext = new MemberTicketCardHistoryViewModel(memberCards, memberCard);
             // XAML 的兩個列範本只重複表頭，改用程式建立的列範本
             MemberRidePathList.ItemTemplate = CreateRideRecordTemplate();
-            MemberRefunList.ItemTemplate = new DataTemplate(() => new al().LoadDataTemplate());
+            MemberRefunList.ItemTemplate = new DataTemplate(() => new RefundItemTemplate().LoadDataTemplate());
         }
 
         private async void TapGestureRecognizer_ShowCo2Alert(object sender, EventArgs e)

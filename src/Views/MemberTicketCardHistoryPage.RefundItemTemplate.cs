@@ -6,7 +6,7 @@ namespace TorveNex.App.Views
 {
     public partial class MemberTicketCardHistoryPage : ContentPage
     {
-        private sealed partial class al
+        private sealed partial class RefundItemTemplate
         {
             /// <summary>
             /// Builds one ViewCell per row of the monthly history list; the returned object is used
