@@ -18,7 +18,7 @@ namespace TorveNex.App.Views
         {
             InitializeComponent();
             BindingContext = new MemberTicketCardViewModel(phoneNbr, memberCards, selectedCardNumber);
-            MemberRidePathList.ItemTemplate = new DataTemplate(() => new ap().LoadDataTemplate());
+            MemberRidePathList.ItemTemplate = new DataTemplate(() => new RideRecordItemTemplate().LoadDataTemplate());
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace TorveNex.App.Views
             };
         }
 
-        private sealed partial class ap
+        private sealed partial class RideRecordItemTemplate
         {
             /// <summary>
             /// Builds one list row per item; every binding path resolves against the row's binding

@@ -281,7 +281,7 @@ namespace TorveNex.App.Views
             };
             siteGatewayList.SetBinding(ListView.ItemsSourceProperty, "SiteGateWayCollection");
             siteGatewayList.SetBinding(VisualElement.HeightRequestProperty, "SiteGatewayListHeight");
-            var gatewayLoader = new bc();
+            var gatewayLoader = new GatewayCellTemplate();
             var gatewayTemplate = new DataTemplate(gatewayLoader.LoadDataTemplate);
             gatewayLoader.parentValues = new object[] { gatewayTemplate, siteGatewayList, info, this };
             gatewayLoader.root = this;
@@ -596,7 +596,7 @@ namespace TorveNex.App.Views
 {
     public partial class StationNetworkDetailPage : ContentPage
     {
-        private sealed partial class bc : ItemTemplateContext
+        private sealed partial class GatewayCellTemplate : ItemTemplateContext
         {
             /// <summary>
             /// Builds one ViewCell per list row. The frame around the grid draws the card.
