@@ -15,8 +15,6 @@ using TorveNex.App.Models;
 using TorveNex.App.Renderer;
 
 using Xam.TabView.Control;
-using ColorSame = Xamarin.Forms.Color;
-using ColorDifference = Xamarin.Forms.Color;
 
 namespace TorveNex.App.Views
 {
@@ -295,8 +293,8 @@ namespace TorveNex.App.Views
             ViewModel.PtxThsrDailyTimetableGoNorthCollection.ToList().ForEach(items => { items.IsPtxThsrDailyTimetabletNth = items.TrainNo == item.TrainNo ? true : false; });
             ViewModel.PtxThsrDailyTimetableGoNorthCollection.Where(items => items.IsPtxThsrDailyTimetabletNth == true).ToList().ForEach(items =>
             {
-                items.ColorSanme = ColorSame.FromHex("52c8f2");
-                items.ColorDifference = ColorDifference.FromHex("52c8f2");
+                items.ColorSanme = Color.FromHex("52c8f2");
+                items.ColorDifference = Color.FromHex("52c8f2");
                 items.ColorIsdelaytimeholidayarea = item.ColorIsdelaytimeholidayarea;
 
                 items.TrainNumberTextColor = Color.White;
@@ -311,8 +309,8 @@ namespace TorveNex.App.Views
             {
                 // Unselected rows alternate their background by the parity of the stop sort order,
                 // e.g. sort 4 gives the first shade and sort 5 the second.
-                items.ColorSanme = items.NorthStopsSort % 2 == 0 ? ColorSame.FromHex("222f3e") : ColorSame.FromHex("304860");
-                items.ColorDifference = items.NorthStopsSort % 2 == 0 ? ColorDifference.FromHex("e4e7ea") : ColorDifference.FromHex("e4e7ea");
+                items.ColorSanme = items.NorthStopsSort % 2 == 0 ? Color.FromHex("222f3e") : Color.FromHex("304860");
+                items.ColorDifference = items.NorthStopsSort % 2 == 0 ? Color.FromHex("e4e7ea") : Color.FromHex("e4e7ea");
                 items.ColorIsdelaytimeholidayarea = item.ColorIsdelaytimeholidayarea;
 
                 items.TrainNumberTextColor = Color.FromHex("#4f5d6c");
@@ -338,8 +336,8 @@ namespace TorveNex.App.Views
             ViewModel.PtxThsrDailyTimetableGoSouthCollection.ToList().ForEach(items => { items.IsPtxThsrDailyTimetableSth = items.TrainNo == item.TrainNo ? true : false; });
             ViewModel.PtxThsrDailyTimetableGoSouthCollection.Where(items => items.IsPtxThsrDailyTimetableSth == true).ToList().ForEach(items =>
             {
-                items.ColorSanme = ColorSame.FromHex("52c8f2");
-                items.ColorDifference = ColorDifference.FromHex("52c8f2");
+                items.ColorSanme = Color.FromHex("52c8f2");
+                items.ColorDifference = Color.FromHex("52c8f2");
                 items.ColorIsdelaytimeholidayarea = item.ColorIsdelaytimeholidayarea;
 
                 items.TrainNumberTextColor = Color.White;
@@ -354,8 +352,8 @@ namespace TorveNex.App.Views
             {
                 // Alternate shading follows SouthStopsSort parity, as the northbound list does
                 // with its own sort.
-                items.ColorSanme = items.SouthStopsSort % 2 == 0 ? ColorSame.FromHex("222f3e") : ColorSame.FromHex("304860");
-                items.ColorDifference = items.SouthStopsSort % 2 == 0 ? ColorDifference.FromHex("e4e7ea") : ColorDifference.FromHex("e4e7ea");
+                items.ColorSanme = items.SouthStopsSort % 2 == 0 ? Color.FromHex("222f3e") : Color.FromHex("304860");
+                items.ColorDifference = items.SouthStopsSort % 2 == 0 ? Color.FromHex("e4e7ea") : Color.FromHex("e4e7ea");
                 items.ColorIsdelaytimeholidayarea = item.ColorIsdelaytimeholidayarea;
 
                 items.TrainNumberTextColor = Color.FromHex("#4f5d6c");
