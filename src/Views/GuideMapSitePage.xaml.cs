@@ -16,10 +16,10 @@ namespace TorveNex.App.Views
 
         void CancelSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            ListView cardCollectionView = sender as ListView;
-            if (cardCollectionView != null)
+            ListView storeList = sender as ListView;
+            if (storeList != null)
             {
-                cardCollectionView.SelectedItem = null;
+                storeList.SelectedItem = null;
             }
         }
     }
