@@ -664,8 +664,7 @@ namespace TorveNex.App.Views
                     Content = grid
                 };
 
-                var cell = new ViewCell { View = frame };
-                return cell;
+                return new ViewCell { View = frame };
             }
 
             /// <summary>
@@ -842,8 +841,7 @@ namespace TorveNex.App.Views
 
                 // List views expect a Cell, so the frame is wrapped in a ViewCell before being
                 // returned.
-                var viewCell = new ViewCell { View = frame };
-                return viewCell;
+                return new ViewCell { View = frame };
             }
         }
 
@@ -950,9 +948,7 @@ namespace TorveNex.App.Views
                     Content = grid
                 };
 
-                var viewCell = new ViewCell();
-                viewCell.View = frame;
-                return viewCell;
+                return new ViewCell { View = frame };
             }
 
             /// <summary>
