@@ -279,7 +279,7 @@ namespace TorveNex.App.Views
 		{
 			var grid = new Grid
 			{
-				BackgroundColor = new Color(1d, 1d, 1d, 1d),
+				BackgroundColor = Color.White,
 				Margin = new Thickness(0d, 0d, 0d, 5d)
 			};
 			// Fixed 30-unit row height; the bottom margin of 5 leaves a gap between white rows.

@@ -105,7 +105,7 @@ namespace TorveNex.App.Views
 
                 var grid = new Grid
                 {
-                    BackgroundColor = new Color(1d, 1d, 1d, 1d),
+                    BackgroundColor = Color.White,
                     Margin = new Thickness(0, 0, 0, 5)
                 };
                 grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });

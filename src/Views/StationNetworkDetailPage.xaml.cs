@@ -655,7 +655,7 @@ namespace TorveNex.App.Views
 
                 var frame = new Frame
                 {
-                    BackgroundColor = new Color(1, 1, 1, 1),
+                    BackgroundColor = Color.White,
                     CornerRadius = 5f,
                     Padding = new Thickness(7),
                     HasShadow = false,
@@ -939,7 +939,7 @@ namespace TorveNex.App.Views
                 var frame = new Frame
                 {
                     CornerRadius = 5f,
-                    BackgroundColor = new Color(1, 1, 1, 1),
+                    BackgroundColor = Color.White,
                     Padding = new Thickness(0),
                     HasShadow = false,
                     Margin = new Thickness(0, 0, 0, 5),
