@@ -281,7 +281,7 @@ namespace TorveNex.App.Views
             };
             siteGatewayList.SetBinding(ListView.ItemsSourceProperty, "SiteGateWayCollection");
             siteGatewayList.SetBinding(VisualElement.HeightRequestProperty, "SiteGatewayListHeight");
-            var gatewayLoader = new bc();
+            var gatewayLoader = new GatewayCellTemplate();
             var gatewayTemplate = new DataTemplate(gatewayLoader.LoadDataTemplate);
             gatewayLoader.parentValues = new object[] { gatewayTemplate, siteGatewayList, info, this };
             gatewayLoader.root = this;
@@ -596,7 +596,7 @@ namespace TorveNex.App.Views
 {
     public partial class StationNetworkDetailPage : ContentPage
     {
-        private sealed partial class bc : ItemTemplateContext
+        private sealed partial class GatewayCellTemplate : ItemTemplateContext
         {
             /// <summary>
             /// Builds one ViewCell per list row. The frame around the grid draws the card.
@@ -655,7 +655,7 @@ namespace TorveNex.App.Views
 
                 var frame = new Frame
                 {
-                    BackgroundColor = new Color(1, 1, 1, 1),
+                    BackgroundColor = Color.White,
                     CornerRadius = 5f,
                     Padding = new Thickness(7),
                     HasShadow = false,
@@ -664,8 +664,7 @@ namespace TorveNex.App.Views
                     Content = grid
                 };
 
-                var cell = new ViewCell { View = frame };
-                return cell;
+                return new ViewCell { View = frame };
             }
 
             /// <summary>
@@ -842,8 +841,7 @@ namespace TorveNex.App.Views
 
                 // List views expect a Cell, so the frame is wrapped in a ViewCell before being
                 // returned.
-                var viewCell = new ViewCell { View = frame };
-                return viewCell;
+                return new ViewCell { View = frame };
             }
         }
 
@@ -941,7 +939,7 @@ namespace TorveNex.App.Views
                 var frame = new Frame
                 {
                     CornerRadius = 5f,
-                    BackgroundColor = new Color(1, 1, 1, 1),
+                    BackgroundColor = Color.White,
                     Padding = new Thickness(0),
                     HasShadow = false,
                     Margin = new Thickness(0, 0, 0, 5),
@@ -950,9 +948,7 @@ namespace TorveNex.App.Views
                     Content = grid
                 };
 
-                var viewCell = new ViewCell();
-                viewCell.View = frame;
-                return viewCell;
+                return new ViewCell { View = frame };
             }
 
             /// <summary>
