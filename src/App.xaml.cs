@@ -173,7 +173,7 @@ namespace TorveNex.App
                         {
                             if (IsReload)
                             {
-                                mainVm.IsLodingMainPage();
+                                mainVm.ReloadMainPage();
                             }
                             else
                             {

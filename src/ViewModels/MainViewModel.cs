@@ -311,7 +311,7 @@ namespace TorveNex.App.ViewModels
             //點擊Action Command
             ClickActionCommand = new Command(() => ExecuteClickActionCommand());
             //重新讀取主畫面Command
-            ReloadMainPageCommand = new Command(async () => await IsLodingMainPage());
+            ReloadMainPageCommand = new Command(async () => await ReloadMainPage());
             //第一次初始化主畫面Command
             FirstLoadMainPageCommand = new Command(() => LoadingMainPage(false));
 
@@ -486,7 +486,7 @@ namespace TorveNex.App.ViewModels
         /// <summary>
         /// 判作是否開啟Home
         /// </summary>
-        public async Task IsLodingMainPage()
+        public async Task ReloadMainPage()
         {
             // Offline or unknown network stops the reload before the loading overlay shows, so the
             // overlay is never left open.
