@@ -717,21 +717,21 @@ namespace TorveNex.App.ViewModels
 
             // The index comes from the carousel position and must be within EventCollection; the
             // placeholder slide has ID 0 and no BannerUrl, so tapping it does nothing.
-            Models.Event events = EventCollection[EventPageIndex];
-            if (events != null)
+            Models.Event carouselEvent = EventCollection[EventPageIndex];
+            if (carouselEvent != null)
             {
                 // Events without a banner URL open the in-app detail page; events with one open
                 // the URL externally.
-                if (String.IsNullOrEmpty(events.BannerUrl) && events.ID != 0)
+                if (String.IsNullOrEmpty(carouselEvent.BannerUrl) && carouselEvent.ID != 0)
                 {
                     if (Application.Current.MainPage.Navigation.NavigationStack.Count == 0 || Application.Current.MainPage.Navigation.NavigationStack.Last().GetType() != typeof(NewsDetailPage))
                     {
-                        await Application.Current.MainPage.Navigation.PushAsync(new NewsDetailPage(events));
+                        await Application.Current.MainPage.Navigation.PushAsync(new NewsDetailPage(carouselEvent));
                     }
                 }
-                else if (!String.IsNullOrEmpty(events.BannerUrl))
+                else if (!String.IsNullOrEmpty(carouselEvent.BannerUrl))
                 {
-                    string url = events.BannerUrl;
+                    string url = carouselEvent.BannerUrl;
                     // UrlCheck may rewrite url through ref, for example to normalise it, and the
                     // rewritten value is what gets launched.
                     bool checkUrl = ConvertService.UrlCheck(ref url);
@@ -850,33 +850,33 @@ namespace TorveNex.App.ViewModels
 
             try
             {
-                // The timeout is 10 seconds; a failure sets locationInformation to null, and the
+                // The timeout is 10 seconds; a failure sets location to null, and the
                 // outer catch then resets the nearest-station display.
-                Xamarin.Essentials.Location locationInformation = new Xamarin.Essentials.Location();
+                Xamarin.Essentials.Location location = new Xamarin.Essentials.Location();
                 try
                 {
                     //取得位置資訊
-                    locationInformation = await Geolocation.GetLocationAsync(new GeolocationRequest
+                    location = await Geolocation.GetLocationAsync(new GeolocationRequest
                     {
                         DesiredAccuracy = GeolocationAccuracy.Best,
                         Timeout = TimeSpan.FromSeconds(10)
                     });//GeolocationRequest
                       //請求位置資訊
-                      //如果locationInformation為空的要Catch
-                    SystemConfigService[Strings.CurrentLocationLatitude] = locationInformation.Latitude.ToString();
-                    SystemConfigService[Strings.CurrentLocationLongitude] = locationInformation.Longitude.ToString();
+                      //如果location為空的要Catch
+                    SystemConfigService[Strings.CurrentLocationLatitude] = location.Latitude.ToString();
+                    SystemConfigService[Strings.CurrentLocationLongitude] = location.Longitude.ToString();
                 }
                 catch
                 {
-                    locationInformation = null;
+                    location = null;
                 }
 
-                CurrentLocation = locationInformation;
+                CurrentLocation = location;
 
                 SiteService siteService = new SiteService();
                 // The site service picks the nearest station for these coordinates; null means no
                 // station was found and the display falls back to the placeholder.
-                TorveNex.App.Models.LocationInformation tempLocationInformation = siteService.GetLocationInformation(locationInformation.Latitude, locationInformation.Longitude);
+                TorveNex.App.Models.LocationInformation tempLocationInformation = siteService.GetLocationInformation(location.Latitude, location.Longitude);
                 if (tempLocationInformation != null)
                 {
                     LocationInformation = tempLocationInformation;
@@ -918,11 +918,11 @@ namespace TorveNex.App.ViewModels
         {
             if (!String.IsNullOrEmpty(LocationInformation.PositionLat) && !String.IsNullOrEmpty(LocationInformation.PositionLon))
             {
-                Location locations = new Location(Convert.ToDouble(LocationInformation.PositionLat), Convert.ToDouble(LocationInformation.PositionLon));
+                Location location = new Location(Convert.ToDouble(LocationInformation.PositionLat), Convert.ToDouble(LocationInformation.PositionLon));
                 var options = new MapLaunchOptions { Name = LocationInformation.AdjacentStationName};
                 try
                 {
-                    await Map.OpenAsync(locations, options);
+                    await Map.OpenAsync(location, options);
                 }
                 catch (Exception e)
                 {
