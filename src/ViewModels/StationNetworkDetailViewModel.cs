@@ -334,7 +334,7 @@ namespace TorveNex.App.ViewModels
                 // text into minutes plus seconds. For example, 4 and 30 give "4分30秒", while 6 with
                 // null or 0 seconds gives "6分鐘".
                 WaitingMinutesForPeakShiftsWeekday = SiteViewModel.ShiftDistance.PeakMinuteWeekday.ToString("F0");
-                if (SiteViewModel.ShiftDistance.PeakSecondWeekday != null && (int?)SiteViewModel.ShiftDistance.PeakSecondWeekday != 0)
+                if (SiteViewModel.ShiftDistance.PeakSecondWeekday != null && SiteViewModel.ShiftDistance.PeakSecondWeekday != 0)
                 {
                     WaitingMinutesForPeakShiftsWeekday += "分" + SiteViewModel.ShiftDistance.PeakSecondWeekday + "秒";
                 }
@@ -343,7 +343,7 @@ namespace TorveNex.App.ViewModels
                     WaitingMinutesForPeakShiftsWeekday += "分鐘";
                 }
                 WaitingMinutesForOffPeakDeparturesWeekday = SiteViewModel.ShiftDistance.OffPeakMinuteWeekday.ToString("F0");
-                if (SiteViewModel.ShiftDistance.OffPeakSecondWeekday != null && (int?)SiteViewModel.ShiftDistance.OffPeakSecondWeekday != 0)
+                if (SiteViewModel.ShiftDistance.OffPeakSecondWeekday != null && SiteViewModel.ShiftDistance.OffPeakSecondWeekday != 0)
                 {
                     WaitingMinutesForOffPeakDeparturesWeekday += "分" + SiteViewModel.ShiftDistance.OffPeakSecondWeekday + "秒";
                 }
@@ -356,7 +356,7 @@ namespace TorveNex.App.ViewModels
                 WaitingMinutesForAfter2300Weekday = SiteViewModel.ShiftDistance.LateNightMinuteWeekday.ToString("#.##");
                 WaitingMinutesForPeakShiftsHoliday = SiteViewModel.ShiftDistance.PeakMinuteHoliday.ToString("F0");
 
-                if (SiteViewModel.ShiftDistance.PeakSecondHoliday != null && (int?)SiteViewModel.ShiftDistance.PeakSecondHoliday != 0)
+                if (SiteViewModel.ShiftDistance.PeakSecondHoliday != null && SiteViewModel.ShiftDistance.PeakSecondHoliday != 0)
                 {
                     WaitingMinutesForPeakShiftsHoliday += "分" + SiteViewModel.ShiftDistance.PeakSecondHoliday + "秒";
                 }
@@ -367,7 +367,7 @@ namespace TorveNex.App.ViewModels
 
                 WaitingMinutesForOffPeakDeparturesHoliday = SiteViewModel.ShiftDistance.OffPeakMinuteHoliday.ToString("F0");
 
-                if (SiteViewModel.ShiftDistance.OffPeakSecondHoliday != null && (int?)SiteViewModel.ShiftDistance.OffPeakSecondHoliday != 0)
+                if (SiteViewModel.ShiftDistance.OffPeakSecondHoliday != null && SiteViewModel.ShiftDistance.OffPeakSecondHoliday != 0)
                 {
                     WaitingMinutesForOffPeakDeparturesHoliday += "分" + SiteViewModel.ShiftDistance.OffPeakSecondHoliday + "秒";
                 }
