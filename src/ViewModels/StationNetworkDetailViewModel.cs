@@ -562,12 +562,11 @@ namespace TorveNex.App.ViewModels
                 {
                     // 閘門排序
                     response.SiteGateway = response.SiteGateway.OrderBy(a => a.GatewayNo).ToList();
-                    var data = response;
                     // Devices and gateways are copied into new collections, so bound lists are
                     // replaced rather than changed in place.
-                    SiteDeviceCollection = new ObservableCollection<PublicSiteFacility>(data.SiteDevice);
-                    SiteGateWayCollection = new ObservableCollection<PublicSiteGateway>(data.SiteGateway);
-                    SiteNote = data.SiteNote;
+                    SiteDeviceCollection = new ObservableCollection<PublicSiteFacility>(response.SiteDevice);
+                    SiteGateWayCollection = new ObservableCollection<PublicSiteGateway>(response.SiteGateway);
+                    SiteNote = response.SiteNote;
                     SiteLocker = response.Locker;
                     // The locker section is shown only when the response carries locker data.
                     IsShowLocker = (SiteLocker != null ? true : false);
@@ -576,7 +575,7 @@ namespace TorveNex.App.ViewModels
                     // the layout map path is assigned on that path.
                     if (IsLoadedSiteInfo)
                     {
-                        SiteLayoutMapimgActualPath = data.SiteLayoutMapimgActualPath;
+                        SiteLayoutMapimgActualPath = response.SiteLayoutMapimgActualPath;
                     }
                 }
                 else
