@@ -1118,13 +1118,9 @@ namespace TorveNex.App.ViewModels.MyFavorite
                     ReloadCountDown = CountDownForMs / 1000;
                 }
                 //進度條
-                float progressTemp = 50;
-                float reloadCountDownTemp = 15000;
-
                 // Each tick adds 50/15000, about 0.0033, so Progress reaches about 1.0 after 300
                 // ticks, in step with the countdown.
-                var progress = progressTemp / reloadCountDownTemp;
-                Progress += progress;
+                Progress += 50f / 15000f;
                 #endregion
 
                 #region 倒數完畢 呼叫API
