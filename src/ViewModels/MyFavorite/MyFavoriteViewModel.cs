@@ -560,13 +560,13 @@ namespace TorveNex.App.ViewModels.MyFavorite
                 if (this.SiteCollection.Count < 1)
                 {
                     var siteService = new SiteService();
-                    var SiteTemp = siteService.GetSiteForDdl();
-                    if (SiteTemp != null)
+                    var siteList = siteService.GetSiteForDdl();
+                    if (siteList != null)
                     {
-                        SiteCollection = new ObservableCollection<Site>(SiteTemp);
+                        SiteCollection = new ObservableCollection<Site>(siteList);
                         // In descending order the lowest SiteSn is last, so RemoveAt(Count - 1)
                         // drops it. Example: SiteSn 1..5 gives a BMS start list of 5,4,3,2.
-                        var BMS_StartSiteCollectionTemp = SiteTemp.OrderByDescending(x => x.SiteSn).ToList();
+                        var BMS_StartSiteCollectionTemp = siteList.OrderByDescending(x => x.SiteSn).ToList();
                         // With an empty station list, this index is -1 and RemoveAt throws. The
                         // catch below swallows the exception, and the start lists stay unchanged.
                         BMS_StartSiteCollectionTemp.RemoveAt(BMS_StartSiteCollectionTemp.Count - 1);
@@ -574,7 +574,7 @@ namespace TorveNex.App.ViewModels.MyFavorite
 
                         // In ascending order the highest SiteSn is last. Example: SiteSn 1..5
                         // gives an HSR start list of 1,2,3,4.
-                        var HSR_StartSiteCollectionTemp = SiteTemp.OrderBy(x => x.SiteSn).ToList();
+                        var HSR_StartSiteCollectionTemp = siteList.OrderBy(x => x.SiteSn).ToList();
                         HSR_StartSiteCollectionTemp.RemoveAt(HSR_StartSiteCollectionTemp.Count - 1);
                         HSR_StartSiteCollection = new ObservableCollection<Site>(HSR_StartSiteCollectionTemp);
                     }
@@ -888,42 +888,42 @@ namespace TorveNex.App.ViewModels.MyFavorite
         /// </summary>
         private void ResetEndSiteCollection(string endSite)
         {
-            var SiteCollectionForBMS = new List<Site>();
+            var endSiteList = new List<Site>();
             switch (endSite)
             {
                 case "BMS_End_1":
                     // This dereferences the start site. The start setters call this method only
                     // after storing a non-null value.
-                    SiteCollectionForBMS = SiteCollection.Where(x => x.SiteSn <= MyFav_BMS_Start_Site1.SiteSn).ToList();
-                    BMS_End_Site_Collection_1 = new ObservableCollection<Site>(SiteCollectionForBMS.OrderByDescending(x => x.SiteSn).ToList());
+                    endSiteList = SiteCollection.Where(x => x.SiteSn <= MyFav_BMS_Start_Site1.SiteSn).ToList();
+                    BMS_End_Site_Collection_1 = new ObservableCollection<Site>(endSiteList.OrderByDescending(x => x.SiteSn).ToList());
                     // Going through the end setter means that, once the page is open, changing a
                     // start also reloads arrivals and restarts the countdown, because the end
                     // value changes.
                     MyFav_BMS_End_Site1 = MyFav_BMS_Start_Site1;
                     break;
                 case "BMS_End_2":
-                    SiteCollectionForBMS = SiteCollection.Where(x => x.SiteSn <= MyFav_BMS_Start_Site2.SiteSn).ToList();
-                    BMS_End_Site_Collection_2 = new ObservableCollection<Site>(SiteCollectionForBMS.OrderByDescending(x => x.SiteSn).ToList());
+                    endSiteList = SiteCollection.Where(x => x.SiteSn <= MyFav_BMS_Start_Site2.SiteSn).ToList();
+                    BMS_End_Site_Collection_2 = new ObservableCollection<Site>(endSiteList.OrderByDescending(x => x.SiteSn).ToList());
                     MyFav_BMS_End_Site2 = MyFav_BMS_Start_Site2;
                     break;
                 case "BMS_End_3":
-                    SiteCollectionForBMS = SiteCollection.Where(x => x.SiteSn <= MyFav_BMS_Start_Site3.SiteSn).ToList();
-                    BMS_End_Site_Collection_3 = new ObservableCollection<Site>(SiteCollectionForBMS.OrderByDescending(x => x.SiteSn).ToList());
+                    endSiteList = SiteCollection.Where(x => x.SiteSn <= MyFav_BMS_Start_Site3.SiteSn).ToList();
+                    BMS_End_Site_Collection_3 = new ObservableCollection<Site>(endSiteList.OrderByDescending(x => x.SiteSn).ToList());
                     MyFav_BMS_End_Site3 = MyFav_BMS_Start_Site3;
                     break;
                 case "HSR_End_1":
-                    SiteCollectionForBMS = SiteCollection.Where(x => x.SiteSn >= MyFav_HSR_Start_Site1.SiteSn).ToList();
-                    HSR_End_Site_Collection_1 = new ObservableCollection<Site>(SiteCollectionForBMS.OrderBy(x => x.SiteSn).ToList());
+                    endSiteList = SiteCollection.Where(x => x.SiteSn >= MyFav_HSR_Start_Site1.SiteSn).ToList();
+                    HSR_End_Site_Collection_1 = new ObservableCollection<Site>(endSiteList.OrderBy(x => x.SiteSn).ToList());
                     MyFav_HSR_End_Site1 = MyFav_HSR_Start_Site1;
                     break;
                 case "HSR_End_2":
-                    SiteCollectionForBMS = SiteCollection.Where(x => x.SiteSn >= MyFav_HSR_Start_Site2.SiteSn).ToList();
-                    HSR_End_Site_Collection_2 = new ObservableCollection<Site>(SiteCollectionForBMS.OrderBy(x => x.SiteSn).ToList());
+                    endSiteList = SiteCollection.Where(x => x.SiteSn >= MyFav_HSR_Start_Site2.SiteSn).ToList();
+                    HSR_End_Site_Collection_2 = new ObservableCollection<Site>(endSiteList.OrderBy(x => x.SiteSn).ToList());
                     MyFav_HSR_End_Site2 = MyFav_HSR_Start_Site2;
                     break;
                 case "HSR_End_3":
-                    SiteCollectionForBMS = SiteCollection.Where(x => x.SiteSn >= MyFav_HSR_Start_Site3.SiteSn).ToList();
-                    HSR_End_Site_Collection_3 = new ObservableCollection<Site>(SiteCollectionForBMS.OrderBy(x => x.SiteSn).ToList());
+                    endSiteList = SiteCollection.Where(x => x.SiteSn >= MyFav_HSR_Start_Site3.SiteSn).ToList();
+                    HSR_End_Site_Collection_3 = new ObservableCollection<Site>(endSiteList.OrderBy(x => x.SiteSn).ToList());
                     MyFav_HSR_End_Site3 = MyFav_HSR_Start_Site3;
                     break;
                 // An unknown key changes nothing.
