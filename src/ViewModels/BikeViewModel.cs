@@ -195,8 +195,8 @@ namespace TorveNex.App.ViewModels
             // location.
             if (string.IsNullOrEmpty(SelectedSite?.PositionLat) || string.IsNullOrEmpty(SelectedSite?.PositionLon))
             {
-                var ssv = new SystemConfigService();
-                list = service.GetBikeSite(ssv[Strings.CurrentLocationLatitude], ssv[Strings.CurrentLocationLongitude]);
+                var systemConfigService = new SystemConfigService();
+                list = service.GetBikeSite(systemConfigService[Strings.CurrentLocationLatitude], systemConfigService[Strings.CurrentLocationLongitude]);
             }
             else
             {
