@@ -886,10 +886,10 @@ namespace TorveNex.App.ViewModels.MyFavorite
         /// and sets the end to the start itself. The comparisons are inclusive (&lt;= and &gt;=),
         /// so the start appears in its own end list.
         /// </summary>
-        private void ResetEndSiteCollection(string endSite)
+        private void ResetEndSiteCollection(string endSiteKey)
         {
             var endSiteList = new List<Site>();
-            switch (endSite)
+            switch (endSiteKey)
             {
                 case "BMS_End_1":
                     // This dereferences the start site. The start setters call this method only
