@@ -334,7 +334,7 @@ namespace TorveNex.App.ViewModels
                 // text into minutes plus seconds. For example, 4 and 30 give "4分30秒", while 6 with
                 // null or 0 seconds gives "6分鐘".
                 WaitingMinutesForPeakShiftsWeekday = SiteViewModel.ShiftDistance.PeakMinuteWeekday.ToString("F0");
-                if (SiteViewModel.ShiftDistance.PeakSecondWeekday != null && (int?)SiteViewModel.ShiftDistance.PeakSecondWeekday != 0)
+                if (SiteViewModel.ShiftDistance.PeakSecondWeekday != null && SiteViewModel.ShiftDistance.PeakSecondWeekday != 0)
                 {
                     WaitingMinutesForPeakShiftsWeekday += "分" + SiteViewModel.ShiftDistance.PeakSecondWeekday + "秒";
                 }
@@ -343,7 +343,7 @@ namespace TorveNex.App.ViewModels
                     WaitingMinutesForPeakShiftsWeekday += "分鐘";
                 }
                 WaitingMinutesForOffPeakDeparturesWeekday = SiteViewModel.ShiftDistance.OffPeakMinuteWeekday.ToString("F0");
-                if (SiteViewModel.ShiftDistance.OffPeakSecondWeekday != null && (int?)SiteViewModel.ShiftDistance.OffPeakSecondWeekday != 0)
+                if (SiteViewModel.ShiftDistance.OffPeakSecondWeekday != null && SiteViewModel.ShiftDistance.OffPeakSecondWeekday != 0)
                 {
                     WaitingMinutesForOffPeakDeparturesWeekday += "分" + SiteViewModel.ShiftDistance.OffPeakSecondWeekday + "秒";
                 }
@@ -356,7 +356,7 @@ namespace TorveNex.App.ViewModels
                 WaitingMinutesForAfter2300Weekday = SiteViewModel.ShiftDistance.LateNightMinuteWeekday.ToString("#.##");
                 WaitingMinutesForPeakShiftsHoliday = SiteViewModel.ShiftDistance.PeakMinuteHoliday.ToString("F0");
 
-                if (SiteViewModel.ShiftDistance.PeakSecondHoliday != null && (int?)SiteViewModel.ShiftDistance.PeakSecondHoliday != 0)
+                if (SiteViewModel.ShiftDistance.PeakSecondHoliday != null && SiteViewModel.ShiftDistance.PeakSecondHoliday != 0)
                 {
                     WaitingMinutesForPeakShiftsHoliday += "分" + SiteViewModel.ShiftDistance.PeakSecondHoliday + "秒";
                 }
@@ -367,7 +367,7 @@ namespace TorveNex.App.ViewModels
 
                 WaitingMinutesForOffPeakDeparturesHoliday = SiteViewModel.ShiftDistance.OffPeakMinuteHoliday.ToString("F0");
 
-                if (SiteViewModel.ShiftDistance.OffPeakSecondHoliday != null && (int?)SiteViewModel.ShiftDistance.OffPeakSecondHoliday != 0)
+                if (SiteViewModel.ShiftDistance.OffPeakSecondHoliday != null && SiteViewModel.ShiftDistance.OffPeakSecondHoliday != 0)
                 {
                     WaitingMinutesForOffPeakDeparturesHoliday += "分" + SiteViewModel.ShiftDistance.OffPeakSecondHoliday + "秒";
                 }
@@ -562,12 +562,11 @@ namespace TorveNex.App.ViewModels
                 {
                     // 閘門排序
                     response.SiteGateway = response.SiteGateway.OrderBy(a => a.GatewayNo).ToList();
-                    var data = response;
                     // Devices and gateways are copied into new collections, so bound lists are
                     // replaced rather than changed in place.
-                    SiteDeviceCollection = new ObservableCollection<PublicSiteFacility>(data.SiteDevice);
-                    SiteGateWayCollection = new ObservableCollection<PublicSiteGateway>(data.SiteGateway);
-                    SiteNote = data.SiteNote;
+                    SiteDeviceCollection = new ObservableCollection<PublicSiteFacility>(response.SiteDevice);
+                    SiteGateWayCollection = new ObservableCollection<PublicSiteGateway>(response.SiteGateway);
+                    SiteNote = response.SiteNote;
                     SiteLocker = response.Locker;
                     // The locker section is shown only when the response carries locker data.
                     IsShowLocker = (SiteLocker != null ? true : false);
@@ -576,7 +575,7 @@ namespace TorveNex.App.ViewModels
                     // the layout map path is assigned on that path.
                     if (IsLoadedSiteInfo)
                     {
-                        SiteLayoutMapimgActualPath = data.SiteLayoutMapimgActualPath;
+                        SiteLayoutMapimgActualPath = response.SiteLayoutMapimgActualPath;
                     }
                 }
                 else
